@@ -1,0 +1,42 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FontChanger : MonoBehaviour
+{
+    public FontFamily.fontKey fontKey;
+    public bool ignoreSize;
+    Text m_text;
+
+
+    void OnEnable()
+    {
+        Localization.Instance.OnLanguageSwitchEvent += ChangeFont;
+    }
+
+    void OnDisable()
+    {
+        Localization.Instance.OnLanguageSwitchEvent -= ChangeFont;
+    }
+
+    void Start()
+    {
+        ChangeFont();
+    }
+
+    void ChangeFont()
+    {
+        if (!m_text)
+        {
+            m_text = GetComponent<Text>();
+        }
+        if (!ignoreSize)
+        {
+            var fontFamily = Localization.Instance.GetFont(fontKey);
+            
+            m_text.font = fontFamily.font;
+            
+            m_text.fontSize = fontFamily.fontSize;
+        }
+    }
+}

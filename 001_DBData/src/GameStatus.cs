@@ -1,0 +1,58 @@
+using UnityEngine;
+
+/// <summary>
+/// Tutorial steps run from 10000 to 18000 in steps of 1000; gameplay states start at 20000.
+/// </summary>
+public enum GameStatus
+{
+    NOT_STARTED = 0,
+    TUTORIAL_START = 10000,
+    TUTORIAL_SLICE_50K = 11000,
+    TUTORIAL_SLICE_2K = 12000,
+    TUTORIAL_SLICE_100K = 13000,
+    TUTORIAL_SLICE_FIRST_ATTACK = 14000,
+    TUTORIAL_SLICE_SHIELD = 15000,
+    TUTORIAL_BUILD_SEQUENCE = 16000,
+    TUTORIAL_SLICE_STEAL = 17000,
+    TUTORIAL_REVENGE = 18000,
+
+    GAMEPLAY_DEFAULT = 20000,
+
+    /// <summary>
+    /// Sub-modes add 100 and variants add 1; for example, ATTACK5 is 21003, not 21005.
+    /// </summary>
+    GAMEPLAY_ATTACK = 21000,
+    GAMEPLAY_ATTACK2 = 21001,
+    GAMEPLAY_ATTACK3 = 21002,
+    GAMEPLAY_ATTACK5 = 21003,
+
+    GAMEPLAY_ATTACK_POWER = 21100,
+    GAMEPLAY_ATTACK_POWER2 = 21101,
+    GAMEPLAY_ATTACK_POWER3 = 21102,
+    GAMEPLAY_ATTACK_POWER5 = 21103,
+
+    GAMEPLAY_STEAL = 22000,
+    GAMEPLAY_STEAL2 = 22001,
+    GAMEPLAY_STEAL3 = 22002,
+    GAMEPLAY_STEAL5 = 22003,
+
+    GAMEPLAY_STEAL_ONEOFF = 22100,
+    GAMEPLAY_STEAL_ONEOFF2 = 22101,
+    GAMEPLAY_STEAL_ONEOFF3 = 22102,
+    GAMEPLAY_STEAL_ONEOFF5 = 22103,
+
+    /// <summary>
+    /// For example, STEAL_TWOOFF3 is 22202, which is 22000 plus 200 plus 2.
+    /// </summary>
+    GAMEPLAY_STEAL_TWOOFF = 22200,
+    GAMEPLAY_STEAL_TWOOFF2 = 22201,
+    GAMEPLAY_STEAL_TWOOFF3 = 22202,
+    GAMEPLAY_STEAL_TWOOFF5 = 22203,
+
+    /// <summary>
+    /// Values are explicit, so new entries need unused numbers.
+    /// </summary>
+    ISLAND_COMPLETE = 23000,
+
+    LEADERBOARD_PROMOTED = 24000
+}

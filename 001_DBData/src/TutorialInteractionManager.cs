@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class TutorialInteractionManager : InteractionManager
+{
+    /// <summary>
+    /// Gestures stay off until the game status is past the tutorial.
+    /// </summary>
+    public override void EnableGestures()
+    {
+        if (app.gameStatus > GameStatus.TUTORIAL)
+        {
+            base.EnableGestures();
+        }
+    }
+
+    /// <summary>
+    /// Left empty, so the back button has no effect while this manager is in use.
+    /// </summary>
+    public override void BackButton()
+    {
+    }
+}
