@@ -136,7 +136,7 @@ public class AccountLogin : MonoBehaviour {
     public void ShowLoading()
     {
         FlowManager.SetScreen(FlowManager.screen.Loading);
-        application.scenesManager.loadingOverlay.ShowFullScreenLoading(blackFade: false);
+        application.scenesManager.loadingOverlay.ShowFullScreenLoading(showLoading: false);
         application.scenesManager.loadingOverlay.SetLoadingPercentage(5);
         m_pnlAccount.SetActive(false);
     }
@@ -144,7 +144,7 @@ public class AccountLogin : MonoBehaviour {
     public void ShowAccountPnl()
     {
         FlowManager.SetScreen(FlowManager.screen.AccountLogin);
-        application.scenesManager.loadingOverlay.ShowFullScreenLoading(blackFade: false);
+        application.scenesManager.loadingOverlay.ShowFullScreenLoading(showLoading: false);
         PlayerPrefs.SetInt(LastLoginKey, 0);
         m_pnlAccount.SetActive(true);
     }

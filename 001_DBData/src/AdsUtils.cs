@@ -1,4 +1,3 @@
-using DBExtension;
 using DBData;
 using System.Collections.Generic;
 using UnityEngine;

@@ -41,5 +41,9 @@ public enum AudioNames
     Play_WinShield,
     Play_ShieldHUD,
     Play_TransitionRouletteToBuild,
-    Play_TransitionBuildToRoulette
+    Play_TransitionBuildToRoulette,
+    Battle,
+    Steal,
+    Music_Battle,
+    Music_Steal
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using ALVOLIX.MVC;
 
 /// <summary>
 /// One building that can stand on a base; its price comes from the island price table.

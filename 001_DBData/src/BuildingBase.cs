@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-using ALVOLIX.MVC;
 
 /// <summary>
 /// A spot on an island holding a chain of buildings; one shared button is switched among attack,

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DialogHUD.Purchase;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -104,7 +103,7 @@ public class BundleItemView : MVCElement
 			Localization.Instance.OnLanguageSwitchEvent += OnLanguageSwitch;
 		}
 
-		if(BundleItem.Kind == ShopData.ItemKind.GEMS)
+		if(BundleItem.Kind == ShopData.ItemKind.IAP)
 		{
 			// Real-money bundles take their price from the store asynchronously; the texts stay as
 			// they were until products arrive, and stay unchanged if no product id matches.
@@ -180,109 +179,54 @@ public class BundleItemView : MVCElement
 
 	public void OpenConfirmation()
 	{
-		// The dialog below is only built when CanBuy reports false.
-		InventoryManager.instance.CanBuy(DBData.UserResourcesKey.Gems, BundleItem.Price, this.addAction<bool>((canBuy) =>
-    	{
-			if(!canBuy )
+		// As in BundlePopup: a gem-priced bundle reaches the confirmation only when the player can
+		// afford it, otherwise the out-of-gems popup opens; a real-money bundle goes straight to
+		// the store purchase.
+		if(BundleItem.Kind == ShopData.ItemKind.IAI)
+		{
+			InventoryManager.instance.CanBuy(DBData.UserResourcesKey.Gems, BundleItem.Price, this.addAction<bool>((canBuy) =>
 			{
-				var window = (GenericButtonWindow)PopupManager.instance.CreatePopup("GenericButtonWindow", transform.parent, true);
-				window.headerText.text = Localization.Instance.GetText("shop_itemBuy");
-				window.contentText.text = string.Format(Localization.Instance.GetText("iap_popupConfirmGems"), BundleItem.Price, BundleItem.Id);
-				window.SetButton1Action(() =>
-				                      {
-                     				                  // In the Debug environment the purchase is simulated
-                     				                  // locally: cash is raised by the number of items in
-                     				                  // the bundle and purchase info and attribution are
-                     				                  // updated without the store.
-                     				                  if(SharedFromPregame.ec.Equals(SharedFromPregame.EnvironmentConfig.Debug))
-                     				                  {
-                                 				                  var analyticData = new DCAnalyticData();
-                                 				                  analyticData.SetValueModificationType(Convert.ToString((int)ValueModificationReasons.IAP_BUNDLE));               		
-                                 				                  analyticData.SetItemyType(Convert.ToString((int)DBData.UserResourcesKey.Cash));
-                                 				                  analyticData.SetItemId(BundleItem.Id);
-                                 				                  analyticData.SetValueEarned(Convert.ToString(BundleItem.Items.Count));
-                                  
-                                                         // The local value is changed before the server
-                                                         // update, so the display does not wait for the
-                                                         // server reply.
-                                                         app.model.UserModel.UserResources[DBData.UserResourcesKey.Cash] += BundleItem.Items.Count;
-
-                				                         UserDB.UpdateUserResources(((int) DBData.UserResourcesKey.Cash), analyticData, (userResources) => 
-                				                         {
-                                                         WelcomeHUD.RefreshResources();
-                                                     });
-
-                    				                      var purchaseInfo = new DBData.PurchasesInfo();
-
-                    				                      purchaseInfo.LastBuy = DateTime.UtcNow;
-
-                    				                      // FirstBuy is set only when none was recorded;
-                    				                      // otherwise the new info leaves it at its default.
-                    				                      if(app.model.UserModel.PurchasesInfo.FirstBuy == default(DateTime))
-                    				                      {
-                    					                      purchaseInfo.FirstBuy = DateTime.UtcNow;
-                    				                      }
-
-                    				                      purchaseInfo.NumberBuys = app.model.UserModel.PurchasesInfo.NumberBuys + 1;
-
-                    				                      UserDB.UpdatePurchaseInfo(purchaseInfo, (purchaseResult) => app.model.UserModel.PurchasesInfo = purchaseInfo);	
-
-                    				                      window.gObjReference.detailCash.SetActive(true);
-
-                    				                      string headText = Localization.Instance.GetText("shared_iapSuccess_head");
-
-                    				                      window.headerText.text = headText;
-                    				                      window.contentText.text = Localization.Instance.GetText("shared_iapSucess_text");
-                    				                      window.gameObject.SetActive(false);
-
-                    				                      window.gObjReference.detailCash.SetActive(false);
-                    				                      window.SetButton1Action(null);
-                    					                  PopupManager.instance.ReorderPopupStack();
-                                 				                  DBData.NotifyAttribution(new AttributionData("bundle_purchase", "usd_" + BundleItem.Price, "gems"));
-                              			                  }
-                              			                  else
-                              			                  {
-                    				                      window.gObjReference.detailGems.SetActive(false);
-
-                    				                      window.gObjReference.containerBtn1.SetActive(false);
-                    				                      window.gameObject.SetActive(true);
-                    				                      ((ItemStoreFactory)StoreFactory.Instance()).StoreObject.SetGenericWindow(window);
-                    				                      BuyProduct();
-                    			                  }
-                		                  });	
-                		                  window.SetButton2Action(null);
-			        }  
-    		    }
-	     ));	
-    }
+				if(canBuy)
+				{
+					app.hudManager.popUpsHandler.storePopup.OpenConfirmation(BundleItem, BuyProduct);
+				}
+				else
+				{
+					app.hudManager.popUpsHandler.storePopup.OpenOutOfGems();
+				}
+			}));
+		}
+		else
+		{
+			BuyProduct();
+		}
+	}
 
 	/// <summary>
-	/// After a successful store purchase, records attribution and increments the buy count; the
-	/// model is replaced only after the server call returns.
+	/// After a successful purchase, plays the purchase effects and records the bundle as
+	/// purchased; the model is replaced only after the server call returns.
 	/// </summary>
 	public virtual void BuyProduct()
 	{
 		app.controller.shopController.BuyProduct(ShopData.ItemKind.BUNDLE, BundleItem.Id, (result)=>
-    	{			
+		{
 			if(result)
 			{
-                DBData.NotifyAttribution(new AttributionData("bundle_purchase", "usd_" + BundleItem.Price, "gems"));
-
-				var purchaseInfo = new DBData.PurchasesInfo();
-
-				purchaseInfo.LastBuy = DateTime.UtcNow;
-
-				if(app.model.UserModel.PurchasesInfo.FirstBuy == default(DateTime))
+				if (BundleItem.Kind == ShopData.ItemKind.IAI)
 				{
-					purchaseInfo.FirstBuy = DateTime.UtcNow;
+					app.hudManager.storeConfirmationHUDHandler.SetupToShowFX(BundleItem);
+				}
+				else
+				{
+					app.hudManager.storeConfirmationHUDHandler.ShowFX(ShopData.ItemKind.BUNDLE);
 				}
 
-				purchaseInfo.NumberBuys = app.model.UserModel.PurchasesInfo.NumberBuys + 1;
-
-                UserDB.UpdatePurchaseInfo(purchaseInfo, (purchaseResult) =>
-                {
-                    app.model.UserModel.PurchasesInfo = purchaseInfo ; 
-                });
+				app.hudManager.upperHUDHandler.UpdateMainTexts();
+				app.controller.shopController.CountUpGemsCoins();
+				UserDB.SetItemPurchased(BundleItem.Id, DBData.ItemPurchased.FromBundle(BundleItem), (DBData.PurchasesInfo purchaseInfo) =>
+				{
+					app.model.UserModel.PurchasesInfo = purchaseInfo;
+				});
 			}
 		});
 	}

@@ -120,6 +120,17 @@ public class CashKingIsland : MVCElement
         islandRect.localScale = Vector3.one * 0.18f;
     }
 
+    /// <summary>
+    /// Rules this wrong island out after an easy steal: its button goes, the island shrinks away
+    /// and is hidden once the shrink ends (1.7 s). ActivateAfterEasySteal undoes it.
+    /// </summary>
+    public void DeactivateOnEasySteal()
+    {
+        DeactivateButton();
+        ScaleIslandDown();
+        this.ExecuteDelayed(() => islandRect.gameObject.Deactivate(), 1.7f);
+    }
+
     void ScaleIslandDown()
     {
         // The shrink starts after 1.2 s and finishes at 1.7 s.

@@ -10,7 +10,7 @@ public class ChangeRankUpMsg : UpperMessage
     /// <summary>
     /// Ranks are zero-based; the HUD shows them plus one.
     /// </summary>
-    public ChangeRankUpMsg(int showTime, int division, int rank, int previousRank)
+    public ChangeRankUpMsg(float showTime, int division, int rank, int previousRank)
     {
         ShowTimer = showTime;
         m_division = division;

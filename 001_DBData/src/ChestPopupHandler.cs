@@ -171,6 +171,29 @@ public partial class ChestPopupHandler : MVCElement
     }
 
     /// <summary>
+    /// Opens a chest taken from a slot of the treasure screen. It costs keys like a general chest,
+    /// and the back button is shown, because on this screen it returns to the treasures.
+    /// treasuresCB runs when the popup closes.
+    /// </summary>
+    public void ActivatePopupOnTreasureScreen(List<IChest> chestsToReceive, Action treasuresCB = null)
+    {
+        currentScreen = screen.TREASURE;
+        freeChest = false;
+
+        InitPopup(chestsToReceive);
+
+        chestSlotsPanel.gameObject.Deactivate();
+        chestFound.gameObject.Deactivate();
+        backButton.gameObject.Activate();
+        chestQueuePanel.Deactivate();
+
+        if (treasuresCB != null)
+        {
+            OnClose = treasuresCB;
+        }
+    }
+
+    /// <summary>
     /// Common setup for every entry point. The back button is blocked and all touches disabled
     /// until the chest skin has loaded. Only after that does the panel show and the chest start
     /// moving.
@@ -275,6 +298,25 @@ public partial class ChestPopupHandler : MVCElement
     {
         GetChestUtils.MoveChestToCenter(chestSpine, centerOfScreen);
         InitiatePopUp();
+    }
+
+    /// <summary>
+    /// Shows what DeactivateObjectsOnStart hid: the title, the cards count and the decision
+    /// buttons (each button decides for itself whether it applies to this screen), then previews
+    /// the queued chests. The idle loop starts once the 0.2 s fall to the centre is over.
+    /// </summary>
+    private void InitiatePopUp()
+    {
+        titleChest.Activate();
+        cardsAmount.transform.parent.gameObject.Activate();
+
+        OpenNowButton(true);
+        OpenLaterButton(true);
+        SwapButton(true);
+
+        ActivateChestsOnQueue();
+
+        this.ExecuteDelayed(SetChestIdleAnimation, 0.2f);
     }
 
     internal void SetCardsToReceive(Dictionary<CardRarity, List<Card>> cardsToReceive)
@@ -673,6 +715,24 @@ public partial class ChestPopupHandler : MVCElement
     }
 
     /// <summary>
+    /// Drops the chest just handled. If another chest is waiting, its skin is set, which shows the
+    /// spine hidden above, and it then arrives like the first one; otherwise the popup closes.
+    /// </summary>
+    private void CheckIfChestsOver()
+    {
+        m_chestsToReceive.RemoveAt(0);
+
+        if (m_chestsToReceive.Count > 0)
+        {
+            GetChestUtils.SetChestSkin(GetCurrentChest(), chestSpine, ShowNextChest);
+        }
+        else
+        {
+            DeactivatePopUp();
+        }
+    }
+
+    /// <summary>
     /// Pet upgrade checks run before the gestures return and the island-complete check is sent.
     /// Close also runs right away, so OnClose may fire before that callback.
     /// </summary>
@@ -736,7 +796,7 @@ public partial class ChestPopupHandler : MVCElement
 
         app.hudManager.interactionManager.BlockBackButton = true;
 
-        if (app.hudManager.screenNavigationHandler.currentGameplayScreenSection == GameplaySections.STATIC)
+        if (app.hudManager.screenNavigationHandler.currentGameplayScreenSection == GameplayScreenSection.Upper)
         {
             app.hudManager.screenNavigationHandler.SetActivateUpperScreen(false, false);
         }
@@ -759,7 +819,7 @@ public partial class ChestPopupHandler : MVCElement
             app.hudManager.interactionManager.BlockBackButton = false;
         }
 
-        if (app.hudManager.screenNavigationHandler.currentGameplayScreenSection == GameplaySections.STATIC)
+        if (app.hudManager.screenNavigationHandler.currentGameplayScreenSection == GameplayScreenSection.Upper)
         {
             app.hudManager.screenNavigationHandler.workersHUDHandler.gameObject.Activate();
             app.hudManager.screenNavigationHandler.SetActivateUpperScreen(true, false);

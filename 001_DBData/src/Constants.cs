@@ -168,5 +168,8 @@ public static class Constants {
         public const int Missions = 1;
     }
 
+    // Players below this status (still in the tutorial) skip the startup popup queue.
+    public const GameStatus GameStatusMinValueToGoThruStartQueue = GameStatus.GAMEPLAY_DEFAULT;
+
 
 }

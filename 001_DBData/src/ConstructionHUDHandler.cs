@@ -208,6 +208,20 @@ public class ConstructionHUDHandler : NavigableHUD
         this.SetRibbonTextToIslandComplete(true);
     }
 
+    /// <summary>
+    /// Undoes PlayIslandCompleteAnimation once the advance button is pressed: the button and both
+    /// ribbons go away (the back clone is destroyed) and the ribbon text is hidden.
+    /// </summary>
+    public void EndIslandCompleteAnimation()
+    {
+        this.advanceButton.Deactivate();
+
+        this.ribbonAndBuilderSpine.gameObject.Deactivate();
+        Destroy(this.backCompleteRibbon);
+
+        this.SetRibbonTextToIslandComplete(false);
+    }
+
     private void IslandToCenter()
     {
         this.objectRect.localPosition = this.centerTransform.localPosition;

@@ -1,9 +1,7 @@
 using GameSparks.Core;
-using Schema;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ShopData;
 using DBData;
 using GameSparks.Api.Responses;
 

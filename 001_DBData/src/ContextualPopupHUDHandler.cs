@@ -73,6 +73,51 @@ public class ContextualPopupHUDHandler : MVCElement
         }
     }
 
+    /// <summary>
+    /// Fills the popup from the chosen entry and opens it; closeCB runs on Close. A bundle builds its
+    /// offer view and shows the content only once its price is known, while any other popup shows
+    /// at once with its confirm button. Entries that ask for it get the countdown. Gestures stay off
+    /// until Close turns them back on.
+    /// </summary>
+    public void Setup(IPopup popup, Action closeCB)
+    {
+        CurrentPopup = popup;
+        OnClose = closeCB;
+        CanExecute = true;
+
+        m_title.text = CurrentPopup.Title;
+        m_title2.text = CurrentPopup.Title;
+        m_subTitle.text = CurrentPopup.SubTitle;
+        m_description.text = CurrentPopup.Description;
+
+        m_imageLoading.Activate();
+        AssetsManager.instance.AssignDownloadImage(m_mainImage, CurrentPopup.Image, () =>
+        {
+            m_imageLoading.Deactivate();
+        });
+
+        FlowManager.SetScreen(FlowManager.screen.ContextualPopup);
+        app.hudManager.interactionManager.DisableGestures();
+        gameObject.Activate();
+
+        if (CurrentPopup is BundlePopup)
+        {
+            SetBundlePopup();
+            SetBundleItem();
+            SetFullPrice(Open);
+        }
+        else
+        {
+            SetInfoPopup();
+            Open();
+        }
+
+        if (CurrentPopup.ShowTimer)
+        {
+            StartTimer();
+        }
+    }
+
     private void SetBundleItem()
     {
         m_pnlShopBundle.Activate();

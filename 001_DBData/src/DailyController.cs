@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Schema;
 using GameSparks.Core;
 using UnityEngine;
 using FullInspector;

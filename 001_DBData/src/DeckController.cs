@@ -2,10 +2,6 @@ using System;
 using UnityEngine;
 using Spine.Unity;
 using Spine;
-using Schema;
-
-using DamageResults = Schema.DamageResults;
-using GameStates = Schema.GameStates;
 
 public class DeckController : InGamePlayNotifiable
 {

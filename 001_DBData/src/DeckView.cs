@@ -34,7 +34,7 @@ public class DeckView : MVCElement
 
     public FXManager deckFX;
     public Vector3 deckOriginalPosition;
-    public List<Animation> deckAnimations;
+    public List<UnityEngine.Animation> deckAnimations;
     public GameObject petSpot;
     public GameObject holdText;
     public GameObject multiplierWarningContainer;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 
-using Quavano;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
@@ -230,9 +229,9 @@ public static class ExtensionMethods
   }
 
   public static void PlayPetSound(this PetType petType, PetSounds petSound) {
-    // Pet voice lines are muted until the game reaches the in-game transition status or a later
-    // one.
-    if ((int)MVCApplication.instance.gameStatus >= (int)GameStatus.TransitionScenesInGame) {
+    // Pet voice lines are muted until the game reaches TUTORIAL_START, set on leaving the intro
+    // scene, or a later status.
+    if ((int)MVCApplication.instance.gameStatus >= (int)GameStatus.TUTORIAL_START) {
       SoundManager.instance.PlayLocution(petType, petSound);
     }
   }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Holds only the view references for one news feed entry.
+/// One news feed entry: its view references, filled by SetupData.
 /// </summary>
 public class FeedHUDHandler : MonoBehaviour
 {
@@ -14,4 +14,23 @@ public class FeedHUDHandler : MonoBehaviour
     public GameObject imgLoadingObj;
 
     private FeedNews m_feedItem;
+
+    /// <summary>
+    /// Shows one feed entry: title, text and date, and its picture, which is downloaded (or read
+    /// from the cache) while the loading object shows.
+    /// </summary>
+    public void SetupData(FeedNews feedItem)
+    {
+        m_feedItem = feedItem;
+
+        txTitle.text = m_feedItem.Title;
+        txDescription.text = m_feedItem.Description;
+        txDate.text = m_feedItem.Date.ToShortDateString();
+
+        imgLoadingObj.Activate();
+        AssetsManager.instance.AssignDownloadImage(imgDescription, m_feedItem.Image, () =>
+        {
+            imgLoadingObj.Deactivate();
+        });
+    }
 }

@@ -151,7 +151,7 @@ public class FlowManager : MVCElement
                         app.hudManager.CheckStartupTutorials(false, null);
                     }
 
-                    if (app.gameStatus >= GameStatus.IDLE)
+                    if (app.gameStatus >= GameStatus.GAMEPLAY_DEFAULT)
                     {
                         app.hudManager.upperHUDHandler.SetShopButtonsActive(true);
 
@@ -168,7 +168,7 @@ public class FlowManager : MVCElement
                 }
             case screen.Building:
                 {
-                    if (app.gameStatus >= GameStatus.IDLE)
+                    if (app.gameStatus >= GameStatus.GAMEPLAY_DEFAULT)
                     {
                         app.hudManager.upperHUDHandler.SetShopButtonsActive(true);
                     }
@@ -176,7 +176,7 @@ public class FlowManager : MVCElement
                 }
             case screen.Idle:
                 {
-                    if (app.gameStatus >= GameStatus.IDLE)
+                    if (app.gameStatus >= GameStatus.GAMEPLAY_DEFAULT)
                     {
                         app.hudManager.upperHUDHandler.SetShopButtonsActive(true);
                     }

@@ -17,7 +17,7 @@ public class FriendLeadeboardItem : MonoBehaviour
     /// <summary>
     /// Rank is the position in the friends list; globalRank of zero or less hides the global label.
     /// </summary>
-    public void FillData(int rank, int exp, DBData.SocialInfo socialInfo, bool isVIP, int globalRank)
+    public void FillData(int rank, int exp, DBData.SocialInfo socialInfo, bool isVIP, int globalRank = 0)
     {
         // The same background tint is applied to filled and empty rows, so a row reused after
         // SetBgColor gets its default colour back.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DBData;
-using DBData.Leaderboards;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
 using UnityEngine;

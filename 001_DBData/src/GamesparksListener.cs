@@ -20,9 +20,9 @@ public class GamesparksListener
 
     public void ScriptMessage(ScriptMessage message)
     {
-        // Messages are dropped, not queued, before Gameplay; with no MVCApplication instance they
+        // Messages are dropped, not queued, before GAMEPLAY_DEFAULT; with no MVCApplication instance they
         // are still handled.
-        var isNotInGame = MVCApplication.instance && MVCApplication.instance.gameStatus < MVCApplication.GameStatus.Gameplay;
+        var isNotInGame = MVCApplication.instance && MVCApplication.instance.gameStatus < GameStatus.GAMEPLAY_DEFAULT;
         if (isNotInGame)
         {
             return;

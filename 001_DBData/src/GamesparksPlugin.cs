@@ -266,7 +266,7 @@ public class GamesparksPlugin : MonoBehaviour {
         SendGenericRequest(request, logSuccess, logError);
     }
 
-    public void SendJsonTODB(string scriptName, GSRequestData json, Action<LogEventResponse> logSuccess, Action<string> logError) {
+    public void SendJsonTODB(string scriptName, GSRequestData json, Action<LogEventResponse> logSuccess, Action<string> logError = null) {
         var request = new LogEventRequest()
             .SetEventKey(scriptName)
             .SetEventAttribute("id", UserID)
@@ -306,12 +306,12 @@ public class GamesparksPlugin : MonoBehaviour {
         SendGenericRequest(request, logSuccess, logError);
     }
 
-    public void GetRawFromDB(string scriptName, string id, Action<LogEventResponse> logSuccess, Action<string> logError) {
+    public void GetRawFromDB(string scriptName, string id, Action<LogEventResponse> logSuccess, Action<string> logError = null) {
         var request = new LogEventRequest().SetEventAttribute("id", id).SetEventKey(scriptName);
         SendGenericRequest(request, logSuccess, logError);
     }
 
-    public void GetRawFromDB(string scriptName, GSRequestData json, Action<LogEventResponse> logSuccess, Action<string> logError) {
+    public void GetRawFromDB(string scriptName, GSRequestData json, Action<LogEventResponse> logSuccess, Action<string> logError = null) {
         var request = new LogEventRequest().SetEventAttribute("json", json).SetEventKey(scriptName);
         SendGenericRequest(request, logSuccess, logError);
     }
@@ -321,7 +321,7 @@ public class GamesparksPlugin : MonoBehaviour {
         SendGenericRequest(request, logSuccess, logError);
     }
 
-    public void GetLeaderboard(string lbName, Action<LeaderboardDataResponse> logSuccess, Action<string> logError) {
+    public void GetLeaderboard(string lbName, Action<LeaderboardDataResponse> logSuccess, Action<string> logError = null) {
         // Always asks for the top 20 entries.
         var request = new LeaderboardDataRequest().SetLeaderboardShortCode(lbName).SetEntryCount(20);
         SendGenericRequest(request, logSuccess, logError);

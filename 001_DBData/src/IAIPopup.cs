@@ -23,7 +23,7 @@ public class IAIPopup : IPopup {
           if (success)
           {
             // Chest items use a staged FX setup; everything else shows the IAI FX right away.
-            if (shopItem.Type == ShopData.ItemType.Chest) {
+            if (shopItem.Type == ShopData.ItemKind.CHEST) {
               MVCApplication.instance.hudManager.storeConfirmationHUDHandler.SetupToShowFX(shopItem);
             } else {
               MVCApplication.instance.hudManager.storeConfirmationHUDHandler.ShowFX(ShopData.ItemKind.IAI);

@@ -1,4 +1,3 @@
-using Quavano;
 using UnityEngine;
 
 public static class IAIPopupExtension {

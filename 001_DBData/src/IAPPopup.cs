@@ -19,7 +19,7 @@ public class IAPPopup : IPopup {
       .BuyProduct(shopItem.Type, shopItem.ID, (bool success) => {
         if (success)
         {
-          if (shopItem.Type == ShopData.ItemType.Chest) {
+          if (shopItem.Type == ShopData.ItemKind.CHEST) {
             MVCApplication.instance.hudManager.storeConfirmationHUDHandler.SetupToShowFX(shopItem);
           } else {
             MVCApplication.instance.hudManager.storeConfirmationHUDHandler.ShowFX(ShopData.ItemKind.IAP);

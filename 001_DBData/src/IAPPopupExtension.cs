@@ -1,5 +1,4 @@
 using UnityEngine;
-using Quavano;
 
 public static class IAPPopupExtension {
   /// <summary>

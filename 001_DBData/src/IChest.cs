@@ -1,9 +1,5 @@
 using UnityEngine;
 
-public enum Chest {
-	Wood, Silver, Gold, Royal, Pet, CustomChest,
-}
-
 /// <summary>
 /// Base for reward chests. Subclasses set chestType and level.
 /// </summary>
@@ -22,7 +18,7 @@ public class RegularChest : IChest {
 	}
 
 	/// <summary>
-	/// Pet and CustomChest fall through and return an empty key.
+	/// Pet falls through and returns an empty key.
 	/// </summary>
 	public override string GetChestTitleKey() {
 		switch (chestType) {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TabTale;
 using UnityEngine.UI;
 using Spine.Unity;
 

@@ -2,13 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using RadicalLibrary.ExtensionMethods;
-using dialogs;
 using DBData;
-using Radical.Helpers;
 using UnityEngine.UI;
 using TMPro;
-using Radical.FlowManager;
 using UnityEngine.Events;
 
 
@@ -61,7 +57,7 @@ public class InGamePlayController : InGamePlayNotifiable
 				app.hudManager.screenNavigationHandler.currentBottomGameScreen = BottomGameScreens.Attack;
 				SoundManager.instance.TransitionAudioSnapshots(AudioNames.Battle.ToString(), SoundManager.instance.longSnapshotTransitionTime);
 				SoundManager.instance.CrossFadeMusics(AudioNames.Music_Battle.ToString(), true);
-				app.view.deckView.AddMultiplierAnimation(0, "idle_x" + app.model.RouletteModel.currentMultiplier);
+				app.view.deckView.AddMultiplierAnimation(0, "idle_x" + app.model.RouletteModel.currentMultiplier, false, 0f);
 				app.InGamePlayNotify("start.attack.process");
 				break;
 
@@ -161,7 +157,7 @@ public class InGamePlayController : InGamePlayNotifiable
 		// Records the watched video and then shows the granted amount with the wallet values the
 		// callback returns.
 		UserDB.SetWatchAds(_rai.type, true, _rai.videosPerRefreshWatched, _rai.valuePerVideo, (_adsInfos, _currentValues) =>
-			app.hudManager.rouletteHUDHandler.DisplayRewardedVideo(_rai.type, _rai.valuePerVideo, _currentValues));
+			app.hudManager.screenNavigationHandler.rouletteHUDHandler.DisplayRewardedVideo(_rai.type, _rai.valuePerVideo, _currentValues));
 	}
 
 	void WatchAd()
@@ -180,7 +176,7 @@ public class InGamePlayController : InGamePlayNotifiable
 			{
                 AnalyticsPlugin.LogEvent("Ads", new Dictionary<string, string>{ { "Island_Progress", ((int) (IslandUtils.PlayerIslandCompletedPercentage()*100f)).ToString() }, { "Screen", FlowManager.CurrentScreen }, { "Wallet_Shields", usrResources[UserResourcesKey.Shields].ToString() }, { "Resource", _rai.ToString() }, { "Resource_Value", rscValue.ToString() }, { "Resource_Value_Wallet", usrResources[_rai.type].ToString() }, { "Status", "Clicked" } });
                 AnalyticsPlugin.LogEvent("Clicked", new Dictionary<string, string>{ { "Island_Progress", ((int) (IslandUtils.PlayerIslandCompletedPercentage()*100f)).ToString() }, { "Screen", FlowManager.CurrentScreen }, { "Wallet_Shields", usrResources[UserResourcesKey.Shields].ToString() }, { "Resource", _rai.ToString() }, { "Resource_Value", rscValue.ToString() }, { "Resource_Value_Wallet", usrResources[_rai.type].ToString() }});
-			}, forceOnline: true);
+			}, cashed: false);
 			AdsPlugin.Instance.VideoReward(true, () =>
 			{
 				Firebase.Analytics.FirebaseAnalytics.LogEvent("Ads_Watched" + _rai.type.ToString());
@@ -192,7 +188,7 @@ public class InGamePlayController : InGamePlayNotifiable
 				{
 					AnalyticsPlugin.LogEvent("Ads", new Dictionary<string, string>{ { "Island_Progress", ((int) (IslandUtils.PlayerIslandCompletedPercentage()*100f)).ToString() }, { "Screen", FlowManager.CurrentScreen }, { "Wallet_Shields", usrResources[UserResourcesKey.Shields].ToString() }, { "Resource", _rai.ToString() }, { "Resource_Value", rscValue.ToString() }, { "Resource_Value_Wallet", usrResources[_rai.type].ToString() }, { "Status", "Completed" } });
 					AnalyticsPlugin.LogAppsFlyerOnly("Completed", new Dictionary<string, string>{ { "Island_Progress", ((int) (IslandUtils.PlayerIslandCompletedPercentage()*100f)).ToString() }, { "Screen", FlowManager.CurrentScreen }, { "Wallet_Shields", usrResources[UserResourcesKey.Shields].ToString() }, { "Resource", _rai.ToString() }, { "Resource_Value", rscValue.ToString() }, { "Resource_Value_Wallet", usrResources[_rai.type].ToString() }});
-				}, forceOnline: true);
+				}, cashed: false);
 				// A completed view resets the offer timer and counts one more video for this
 				// refresh period.
 				AdsUtils.rewardedVideoTimer = 0;
@@ -226,7 +222,7 @@ public class InGamePlayController : InGamePlayNotifiable
 				{
 					AnalyticsPlugin.LogEvent("Ads", new Dictionary<string, string>{ { "Island_Progress", ((int) (IslandUtils.PlayerIslandCompletedPercentage()*100f)).ToString() }, { "Screen", FlowManager.CurrentScreen }, { "Wallet_Shields", usrResources[UserResourcesKey.Shields].ToString() }, { "Resource", _rai.ToString() }, { "Resource_Value", rscValue.ToString() }, { "Resource_Value_Wallet", usrResources[_rai.type].ToString() }, { "Status", status } });
 					AnalyticsPlugin.LogAppsFlyerOnly(status, new Dictionary<string, string>{ { "Island_Progress", ((int) (IslandUtils.PlayerIslandCompletedPercentage()*100f)).ToString() }, { "Screen", FlowManager.CurrentScreen }, { "Wallet_Shields", usrResources[UserResourcesKey.Shields].ToString() }, { "Resource", _rai.ToString() }, { "Resource_Value", rscValue.ToString() }, { "Resource_Value_Wallet", usrResources[_rai.type].ToString() }});
-				}, forceOnline: true);
+				}, cashed: false);
 				Firebase.Analytics.FirebaseAnalytics.LogEvent(errorString, new Firebase.Analytics.Parameter("ResourceOffered", _rai.ToString()), new Firebase.Analytics.Parameter("Placement", "RouletteBunny"));
 				app.view.rewardVideoView.ShowError(errorCode);
 				app.InGamePlayNotify("claim.reward.video.resource", null, false);

@@ -2,12 +2,6 @@ using System ;
 using System.Collections ;
 using UnityEngine;
 
-using  DBData.Structure;
-using Logic;
-using Logic.Logitronz;
-using MVC;
-using MVC.World.Adt;
-using MVC.World.Models;
 using Spine.Unity;
 using TMPro;
 using UnityEngine.Events;
@@ -18,7 +12,7 @@ using UnityEngine.UI;
 /// Base for scene elements that register with the MVC controller once the app exists and receive
 /// MVCStart plus in-game notifications.
 /// </summary>
-public abstract class InGamePlayNotifiable : MVC.MVCElement
+public abstract class InGamePlayNotifiable : MVCElement
 {
 	
 	void OnEnable(){

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using RadicalLibrary.ExtensionMethods;
-using dialogs;
-using Radical.FlowManager;
-using Radical.Chat;
 
 /// <summary>
 /// Holds key bindings as string pairs.

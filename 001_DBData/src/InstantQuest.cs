@@ -1,5 +1,4 @@
 using System;
-using Quavano;
 
 /// <summary>
 /// A step counts once the quantity reported in a single event reaches the difficulty's value; the

@@ -121,8 +121,8 @@ public class InventoryManager : MVCElement
             app.model.UserModel.PlayerStatus = playerStatus;
             app.model.UserModel.RouletteType = rouletteInfo.RouletteType;
             // Slice chances are refilled for the possibly changed roulette type only once the game
-            // has reached Stealing or later.
-            if (app.gameStatus >= GameStatus.Stealing)
+            // has reached GAMEPLAY_DEFAULT or later.
+            if (app.gameStatus >= GameStatus.GAMEPLAY_DEFAULT)
             {
                 app.model.RouletteModel.FillRouletteSliceChances(app.model.UserModel.RouletteType);
             }
@@ -220,7 +220,7 @@ public class InventoryManager : MVCElement
         {
             app.model.UserModel.PlayerStatus = playerStatus;
             app.model.UserModel.RouletteType = rouletteInfo.RouletteType;
-            if (app.gameStatus >= GameStatus.Stealing)
+            if (app.gameStatus >= GameStatus.GAMEPLAY_DEFAULT)
             {
                 app.model.RouletteModel.FillRouletteSliceChances(app.model.UserModel.RouletteType);
             }

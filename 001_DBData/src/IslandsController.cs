@@ -407,6 +407,53 @@ public partial class IslandsController : InGamePlayNotifiable
     }
 
     /// <summary>
+    /// Prepares the island-complete flow when the last building is maxed; StartIslandCompleteSequence
+    /// runs it once the building's chests are dealt with. It has two halves. The first shows the
+    /// complete ribbon and the advance button, whose press leads to the mystery guess and the
+    /// island's chest (IslandCompleteSequenceOnPressButton), and then puts the second half in its
+    /// place. "check.island.complete", sent when that chest popup closes, starts the second half:
+    /// the map, the move to the next island, the spins slice and the unlocks. Its last step clears
+    /// the reference, so later chest popups start nothing.
+    /// </summary>
+    void IslandCompleteSequence()
+    {
+        app.gameStatus = GameStatus.ISLAND_COMPLETE;
+
+        var _screenNavigation = app.hudManager.screenNavigationHandler;
+
+        MethodSequencer _nextIslandSequence = new MethodSequencer();
+        _nextIslandSequence.AddToQueue(BlockBackButton);
+        _nextIslandSequence.AddToQueue(app.hudManager.interactionManager.DisableAllTouches);
+        _nextIslandSequence.AddToQueue(_screenNavigation.GoToMapScreenOnComplete);
+        _nextIslandSequence.AddToQueue(UpgradeIsland, 2f);
+        _nextIslandSequence.AddToQueue(_screenNavigation.workersHUDHandler.ActivateNextIsland);
+        _nextIslandSequence.AddToQueue(ResetIsland);
+        _nextIslandSequence.AddToQueue(PlaySkyMovementWhenActive);
+        _nextIslandSequence.AddToQueue(_screenNavigation.workersHUDHandler.RestoreHUDSAfterComplete, 2f);
+        _nextIslandSequence.AddToQueue(_screenNavigation.BackToIslandOnComplete);
+        _nextIslandSequence.AddToQueue(AddBouceToBuildings, 2f);
+        _nextIslandSequence.AddToQueue(ShowTimedShield, 0.5f);
+        _nextIslandSequence.AddToQueue(_screenNavigation.GoToRouletteHUD, 1f);
+        _nextIslandSequence.AddToQueue(app.view.deckView.ShowDeck, true);
+        _nextIslandSequence.AddNotificationToQueue("deck.travel");
+        _nextIslandSequence.AddToQueue(SetRouletteToSpinSlice, 1f);
+        _nextIslandSequence.AddToQueue(UpdateHUDIslandComplete, 1f);
+        _nextIslandSequence.AddToQueue(app.hudManager.popUpsHandler.petQuestsPopup.UnlockPanel);
+        _nextIslandSequence.AddToQueue(app.hudManager.interactionManager.EnableAllTouches);
+        _nextIslandSequence.AddToQueue(CheckNewIsland);
+        _nextIslandSequence.AddToQueue(NullIslandCompletedMSReference);
+
+        islandCompleteSequence = new MethodSequencer();
+        islandCompleteSequence.AddToQueue(BlockBackButton);
+        islandCompleteSequence.AddToQueue(app.hudManager.interactionManager.DisableAllTouches);
+        islandCompleteSequence.AddToQueue(_screenNavigation.constructionHUDManager.PlayIslandCompleteAnimation);
+        // The island has flown back in from depth (0.5 s) before it is lowered for the fireworks.
+        islandCompleteSequence.AddToQueue(_screenNavigation.constructionHUDManager.MoveIslandOnComplete, 0.5f);
+        islandCompleteSequence.AddToQueue(() => { islandCompleteSequence = _nextIslandSequence; }, 0.5f);
+        islandCompleteSequence.AddToQueue(app.hudManager.interactionManager.EnableTouchesOnly);
+    }
+
+    /// <summary>
     /// Ends the completion animation, then either runs the mystery guess (HUD after 1 second, then
     /// sound and enabling buttons) or, if the mystery is already over, goes straight to its result.
     /// </summary>
@@ -1846,6 +1893,31 @@ public partial class IslandsController : InGamePlayNotifiable
             app.hudManager.powerUpHud.Use(UserResourcesKey.CPowerShot, success == false);
             
         });
+    }
+
+    /// <summary>
+    /// Loads the power shot: from here the next hit does double damage and pays double (see
+    /// DamageBuilding and TryToDamageTarget, which clear the flag after the shot). The deck loads
+    /// the power-shot cannon, the power-shot text shows, and touches come back, which
+    /// AttackStartProcess and LoadPowerShot took away.
+    /// </summary>
+    public void PowerShotVisuals()
+    {
+        app.model.IslandsModel.isPowerShotEnabled = true;
+
+        app.view.deckView.LoadPowerShot();
+        Instantiate(app.inGameObjectReferences.powerShotText, app.hudManager.screenNavigationHandler.m_pnlisland_Roulette, false);
+
+        app.hudManager.interactionManager.EnableTouchesOnly();
+    }
+
+    /// <summary>
+    /// "building.max.level.reached" (island, building base): plays the building-complete ribbon
+    /// and effect, which ends by itself after 2 seconds.
+    /// </summary>
+    void BuildingCompleteAction(object island, object buildingBase)
+    {
+        app.hudManager.screenNavigationHandler.constructionHUDManager.PlayBuildingCompleteAnimation();
     }
 
     public void ConsumeEasySteal(int gemsPrice) {

@@ -226,7 +226,7 @@ public class IslandsIdleController : InGamePlayNotifiable
                             gemsParameters.Add(new Firebase.Analytics.Parameter("wallet_" + userResourcesKey.ToString(), usrResources[userResourcesKey]));
                     }
                     Firebase.Analytics.FirebaseAnalytics.LogEvent("PremiumSpend", gemsParameters.ToArray());
-                }, sendToAnalytics: true, callOnStart: true);
+                });
             }
 
             if (price > 0)

@@ -32,7 +32,7 @@ public class Localize_TMPro : MonoBehaviour {
 
 		m_text.text = Localization.Instance.GetText (m_key);
 		if (m_typeWritter) {
-			m_text.ShowAsTyperWritter ();	
+			m_text.ShowAsTyperWritter (0.01f, 0.5f);	
 		}
 	}
 

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using GameSparks.RT;
 using UnityEngine;
 using System;
-using Schema;
 using Facebook.Unity;
 using Firebase.Analytics;
 using Firebase.Messaging;
 using DBData;
-using ShopData;
-using Stores;
 
 public class MVCApplication : MonoBehaviour
 {
@@ -230,7 +227,7 @@ public class MVCApplication : MonoBehaviour
 
                 if (!string.IsNullOrEmpty(AnalyticsPlugin.LinkFriendCode))
                 {
-                    SocialManager.instance.AnswerInviteRequest(AnalyticsPlugin.LinkFriendCode);
+                    SocialManager.instance.AnswerInviteRequest(AnalyticsPlugin.LinkFriendCode, true, true, false, null);
                     AnalyticsPlugin.LinkFriendCode = string.Empty;
                 }
 

@@ -491,7 +491,7 @@ public class MVCMainScene : MVCScene
     {
         // Players before the treasures tutorial get shop, island and touches disabled while the
         // tutorial runs; others lose the tutorial object.
-        if (application.gameStatus < GameStatus.TUTORIAL_TREASURES)
+        if (application.gameStatus < GameStatus.GAMEPLAY_DEFAULT)
         {
             hudManager.upperHUDHandler.SetShopButtonsActive(false);
             hudManager.screenNavigationHandler.rouletteHUDHandler.islandTouchButton.interactable = false;

@@ -269,6 +269,40 @@ public partial class MainOptionsHUDHandler : MonoBehaviour
     }
 
     /// <summary>
+    /// Switches the menu between its options page and its social page: the objects of each page are
+    /// swapped, the overlay button is taken away, and the panel slides one width further in to
+    /// show the social page (or back to its open place to hide it). OnSocialMenuMoveComplete runs
+    /// when the slide ends and clears isOpening.
+    /// </summary>
+    public void ShowSocialMenu(bool show)
+    {
+        isOpening = true;
+        isSocialEnabled = show;
+        MVCApplication.instance.hudManager.screenNavigationHandler.mainOverlay.GetComponent<Button>().interactable = false;
+
+        for (int i = 0; i < m_socialGO.Length; i++)
+        {
+            m_socialGO[i].SetActive(show);
+        }
+        for (int i = 0; i < m_notSocialGO.Length; i++)
+        {
+            m_notSocialGO[i].SetActive(!show);
+        }
+
+        float xPos = panelRect.rect.width * (show ? 1.5f : 0.5f);
+
+        iTween.ValueTo(panelRect.gameObject,
+            iTween.Hash("from", panelRect.anchoredPosition,
+                "to", new Vector2(xPos, 0),
+                "time", 0.5f,
+                "easeType", "EaseInSine",
+                "onupdatetarget", gameObject,
+                "onupdate", "MoveMainGuiElement",
+                "oncompletetarget", gameObject,
+                "oncomplete", "OnSocialMenuMoveComplete"));
+    }
+
+    /// <summary>
     /// Clears isOpening and gives back raycasts, horizontal gestures and the overlay button taken
     /// away when the move began.
     /// </summary>

@@ -121,7 +121,7 @@ public class NewsfeedList : MVCElement
         if (!CheckLastInteraction(m_loadedFeed, false)
             || m_invites.Count > 0
             || m_loadedNews.Count > 0
-            || app.model.InGameplayModel.canNotify[(int)PopUpNotificationType.Newsfeed])
+            || app.model.InGameplayModel.canNotify[(int)NotificationType.Newsfeed])
         {
             // Should not show Newsfeed if first Expedition is first step active
             if (app.hudManager.popUpsHandler.petQuestsPopup.isFirstTime && app.model.IslandsModel.PlayerIsland.IslandNumber >= 1 )

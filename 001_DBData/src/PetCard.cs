@@ -72,4 +72,8 @@ public class PetCard : Card {
 
     SoundManager.instance.PlaySoundEffect(string.Format("Treasure_Earn{0}Pet", type));
   }
+
+  public override string GetDescription() {
+    return Localization.Instance.GetText("cards_" + title);
+  }
 }

@@ -109,7 +109,7 @@ public class PetController : InGamePlayNotifiable
                         // shuffled in. This happens only from island 1 onward.
                         if (pets[i].PetType == petType && pets[i].Level == 1)
                         {
-                            app.controller.questController.ShuffleNewPetQuest(petType);
+                            app.controller.questController.ShuffleNewPetQuest(petType, false);
                         }
                     }
 

@@ -401,7 +401,7 @@ public class PetHUDHandler : MVCElement {
         if(app.model.UserModel.PlayerStatus.InGamePlayTutorials.Contains(InGamePlayTutorial.Missions) && app.model.InGameplayModel.canNotify[5] && isFirstTime){
             app.controller.petController.GetUpgradablePets((List<PetType> unlockablePets) => {
                 if(unlockablePets.Contains(PetType.Pig)){
-                    if(app.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Island || app.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Construction){
+                    if(app.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Roulette || app.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Construction){
                         needsCB(true);
                     }
                     else{
@@ -430,7 +430,7 @@ public class PetHUDHandler : MVCElement {
                 app.hudManager.popUpsHandler.petPopup.isFirstTime = false;
                 app.controller.petController.GetUpgradablePets((List<PetType> unlockablePets) => {
                     if(unlockablePets.Contains(PetType.Pig)){
-                        if(app.hudManager.screenNavigationHandler.currentGameplayScreenSection == GameplayIslandSection.IslandPets){
+                        if(app.hudManager.screenNavigationHandler.currentGameplayScreenSection == GameplayScreenSection.Upper){
                             app.hudManager.screenNavigationHandler.GoToLowerScreensByButton();
                         }
                         // The tutorial launches now only on the Roulette screen while the wheel is

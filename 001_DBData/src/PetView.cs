@@ -74,7 +74,7 @@ public class PetView : MVCElement {
 
     public void PetReactionButton()
     {
-        if (app.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreenName.InGame)
+        if (app.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Roulette)
         {
             // A tap during Laugh is ignored, so the pet doesn't restart Laugh and the quest
             // progress isn't counted twice.

@@ -48,4 +48,12 @@ public class PopUpsHandler : MonoBehaviour
 	{
 		loadingSpine.transform.parent.gameObject.Deactivate();
 	}
+
+	/// <summary>
+	/// Plays the screen fade that covers a scene change, such as the move to the steal islands.
+	/// </summary>
+	public void FadeScreen()
+	{
+		screenFader.SetTrigger("fade");
+	}
 }

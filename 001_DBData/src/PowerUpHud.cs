@@ -1,6 +1,4 @@
 using DBData ;
-using DBData.Structure ;
-using DBManager ;
 using UnityEngine ;
 using UnityEngine.UI ;
 using TMPro ;

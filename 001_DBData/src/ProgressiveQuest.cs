@@ -1,5 +1,4 @@
 using System;
-using Quavano;
 
 /// <summary>
 /// Quantities add up across events; completion comes once Progression reaches the difficulty's

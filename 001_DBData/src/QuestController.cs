@@ -5,7 +5,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Firebase.Analytics;
-using OtterUtils;
 
 public class QuestController : MVCElement {
     private bool canClaim = true;
@@ -62,8 +61,8 @@ public class QuestController : MVCElement {
             bool petQuestExists =
                 app.model.QuestsModel.QuestList.Exists(
                     q => q.GetPetType().Equals(pet.PetType) || q.IsEmptyQuest());
-            // Pets that are not unlocked (level 0) and the Vault pet never get a quest.
-            if (!petQuestExists && pet.Level > 0 && pet.PetType != PetType.Vault) {
+            // Pets that are not unlocked (level 0) never get a quest.
+            if (!petQuestExists && pet.Level > 0) {
                 SetNewPetQuest(pet.PetType, IQuest.GetEmptyQuest(), false);
             }
         }
@@ -287,7 +286,7 @@ public class QuestController : MVCElement {
     /// </summary>
     public void CheckAllQuests() {
         for (int i = 0; i < app.model.QuestsModel.QuestList.Count; i++) {
-            if (app.model.QuestsModel.QuestList[i].QuestState != QuestStates.Inactive) {
+            if (app.model.QuestsModel.QuestList[i].QuestState != QuestStates.Empty) {
                 app.model.QuestsModel.QuestList[i].CheckProgress();
             }
         }
@@ -300,16 +299,16 @@ public class QuestController : MVCElement {
     /// <param name="source">Quest source</param>
     /// <param name="subType">Quest sub type</param>
     /// <param name="quantity">Amount of quests</param>
-    public void EventProgress(QuestType type, QuestSources source, string subType, int quantity) {
+    public void EventProgress(QuestType type, QuestSources source, string subType, int quantity = 1) {
         IQuest currentQuest;
         for (int i = 0; i < app.model.QuestsModel.QuestList.Count; i++) {
             currentQuest = app.model.QuestsModel.QuestList[i];
             if ((currentQuest.QuestState == QuestStates.Progress) && (currentQuest.Type == type) &&
                 app.model.UserModel.pets.Exists(p => p.PetType.Equals(currentQuest.GetPetType()) && p.Level > 0)) {
                 if (currentQuest.IsGeneralQuest()) {
-                    // General quests take progress only from events that have source NA and
+                    // General quests take progress only from events that have source Any and
                     // subtype Any.
-                    if ((source == QuestSources.NA) && subType == AnyPetQuest.Any.ToString()) {
+                    if ((source == QuestSources.Any) && subType == AnyPetQuest.Any.ToString()) {
                         currentQuest.IncrementProgress(quantity);
                     }
                 }
@@ -330,9 +329,9 @@ public class QuestController : MVCElement {
                         }
                     }
 
-                    // A quest whose source is NA accepts any source, as long as its subtype
+                    // A quest whose source is Any accepts any source, as long as its subtype
                     // matches or is Any.
-                    if (!handledByPet && (currentQuest.Source == source || currentQuest.Source == QuestSources.NA)) {
+                    if (!handledByPet && (currentQuest.Source == source || currentQuest.Source == QuestSources.Any)) {
                         if (currentQuest.Subtype == subType || currentQuest.Subtype == AnyPetQuest.Any.ToString()) {
                             if (!currentQuest.IsGeneralQuest()) {
                                 currentQuest.IncrementProgress(quantity);
@@ -360,7 +359,7 @@ public class QuestController : MVCElement {
                     (currentQuest.Type == progressList[j].questType) &&
                     app.model.UserModel.pets.Exists(p => p.PetType.Equals(currentQuest.GetPetType()) && p.Level > 0)) {
                     if (currentQuest.IsGeneralQuest()) {
-                        if (progressList[j].questSource == QuestSources.NA &&
+                        if (progressList[j].questSource == QuestSources.Any &&
                             progressList[j].questSubType == AnyPetQuest.Any.ToString()) {
                             currentQuest.IncrementProgress(progressList[j].quantity);
                             // After a match the quest index is advanced as well as the event
@@ -393,7 +392,7 @@ public class QuestController : MVCElement {
                         }
 
                         if (!handledByPet && (currentQuest.Source == progressList[j].questSource ||
-                            currentQuest.Source == QuestSources.NA)) {
+                            currentQuest.Source == QuestSources.Any)) {
                             if (currentQuest.Subtype == progressList[j].questSubType ||
                                 currentQuest.Subtype == AnyPetQuest.Any.ToString()) {
                                 if (!currentQuest.IsGeneralQuest()) {
@@ -475,7 +474,7 @@ public class QuestController : MVCElement {
 }
 
 /// <summary>
-/// One action to apply to quests. Subtype Any together with source NA also feeds general quests.
+/// One action to apply to quests. Subtype Any together with source Any also feeds general quests.
 /// </summary>
 public class QuestProgress {
     public QuestType questType;

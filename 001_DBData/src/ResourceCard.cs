@@ -109,4 +109,9 @@ public class ResourceCard : Card
 
         SoundManager.instance.PlaySoundEffect(string.Format("Treasure_Earn{0}", soundType));
     }
+
+    public override string GetDescription()
+    {
+        return Localization.Instance.GetText("cards_" + title);
+    }
 }

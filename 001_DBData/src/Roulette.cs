@@ -90,9 +90,9 @@ public class Roulette : MonoBehaviour
 
         CreateSlices();
 
-        // Starts the wheel at the slice named GoldTier3, or at the first slice if no slice has
-        // that name.
-        SliceComponent testSlice = GetSliceByName("GoldTier3");
+        // Starts the wheel at the slice named Gold3, or at the first slice if no slice has that
+        // name.
+        SliceComponent testSlice = GetSliceByName("Gold3");
 
         SetToSlice(testSlice);
 
@@ -338,7 +338,7 @@ public class Roulette : MonoBehaviour
     /// </summary>
     int GetRouletteDirection()
     {
-        if(rouletteDirection == RouletteRotation.clockwise)
+        if(rouletteDirection == RouletteRotation.Clockwise)
         {
             return 1 * -1;
         }

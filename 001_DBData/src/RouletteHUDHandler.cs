@@ -163,4 +163,38 @@ public class RouletteHUDHandler : NavigableHUD
     {
         rouletteAnimator.SetTrigger("Show");
     }
+
+    /// <summary>
+    /// Ends a claimed rewarded video: the wallet the server returned becomes the local one, the
+    /// HUD counter of the granted resource counts up by amount (spins with their earn effect), the
+    /// reward popup closes and the bunny leaves, which restarts the offer loop. WatchAd took the
+    /// touches away; they come back here.
+    /// </summary>
+    public void DisplayRewardedVideo(DBData.UserResourcesKey resource, int amount, DBData.UserResources userResources)
+    {
+        InventoryManager.instance.UpdateAllLocalResources(userResources, false);
+
+        if (resource == DBData.UserResourcesKey.Cash)
+        {
+            app.hudManager.upperHUDHandler.UpdateGold(amount);
+        }
+        else if (resource == DBData.UserResourcesKey.Gems)
+        {
+            app.hudManager.upperHUDHandler.UpdateGems(amount);
+        }
+        else if (resource == DBData.UserResourcesKey.Shields)
+        {
+            app.hudManager.upperHUDHandler.UpdateShield();
+        }
+        else if (resource == DBData.UserResourcesKey.Spins)
+        {
+            app.view.rouletteView.ShowEarnSpinsFromRoulette(amount);
+            app.view.rouletteView.UpdateSpinsValueHUD(false);
+        }
+
+        app.view.rewardVideoView.popUp.gameObject.Deactivate();
+        app.view.rewardVideoView.MoveBunnyUp();
+
+        app.hudManager.interactionManager.EnableAllTouches();
+    }
 }

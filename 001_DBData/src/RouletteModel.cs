@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using GameSparks.Api.Responses;
-using LambdaJson;
 using Facebook.Unity;
 
 /// <summary>

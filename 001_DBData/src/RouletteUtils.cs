@@ -145,7 +145,7 @@ public static class RouletteUtils
     public static void SetLocalNotification()
     {
         // Relies on GameStatus ordering. Nothing is scheduled before main game logic.
-        if (app.gameStatus < GameStatus.MAIN_GAME_LOGIC)
+        if (app.gameStatus < GameStatus.GAMEPLAY_DEFAULT)
             return;
 
         SetSpinsNotification();

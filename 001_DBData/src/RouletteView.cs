@@ -1,5 +1,4 @@
 using DBData;
-using SpriteGradients;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,6 +29,8 @@ public class RouletteView : MVCElement
 
     public TextMeshProUGUI rouletteSpinTimer, rouletteSpinToEarnOnTimer;
     public GameObject rouletteSpinGroup;
+    public Image rouletteSpinTimerBG;
+    public RouletteTimerBGColors rouletteTimerBGColors;
 
     public ResourceEffect earnSpinsImage;
 
@@ -249,7 +250,7 @@ public class RouletteView : MVCElement
         SoundManager.instance.PlaySoundEffect(audio);
         app.hudManager.upperHUDHandler.UpdateGold(0, 0.55f);
 
-        if (app.gameStatus >= GameStatus.GAMEPLAY_EFFECT)
+        if (app.gameStatus >= GameStatus.GAMEPLAY_DEFAULT)
         {
             this.ExecuteDelayed(() =>
             {
@@ -357,9 +358,9 @@ public class RouletteView : MVCElement
 
     public void SpinRoulette(bool checkTouch)
     {
-        // Only an idle wheel, at or below GAMEPLAY_EFFECT, can start a spin. A press while it is
+        // Only an idle wheel, at or below GAMEPLAY_DEFAULT, can start a spin. A press while it is
         // busy and touches are free plays the push-fail animation instead.
-        if (app.model.RouletteModel.rouletteReference.isSpinning == false && app.gameStatus <= GameStatus.GAMEPLAY_EFFECT)
+        if (app.model.RouletteModel.rouletteReference.isSpinning == false && app.gameStatus <= GameStatus.GAMEPLAY_DEFAULT)
         {
             if (checkTouch == false || (checkTouch && app.hudManager.interactionManager.touchBlocker.activeSelf == false))
             {
@@ -417,7 +418,7 @@ public class RouletteView : MVCElement
         Roulette.OnRouletteMiddleDeceleration -= RouletteMiddleDecelerating;
     }
 
-    void StartUpgradeAnimation(SliceComponent sliceToUpgrade)
+    public void StartUpgradeAnimation(SliceComponent sliceToUpgrade)
     {
         // Go to upgrade slice
         app.model.RouletteModel.rouletteReference.GoToSlice(sliceToUpgrade, InstantiateRouletteUpgradeFX);
@@ -494,7 +495,7 @@ public class RouletteView : MVCElement
             // The shown count is capped at the maximum, so 12 spins with a max of 10 reads
             // "10/10".
             spins.text = (Math.Min(app.model.RouletteModel.SpinsLeft, app.model.RouletteModel.rouletteMaxSpins)) + "/" + app.model.RouletteModel.rouletteMaxSpins;
-            app.view.rouletteView.UpdateRouletteTimer(app.model.RouletteModel.secondsPassed);
+            app.view.rouletteView.UpdateRouletteTimer((float)app.model.RouletteModel.secondsPassed);
             UpdateSpinCounterValue();
         }));
     }
@@ -607,7 +608,7 @@ public class RouletteView : MVCElement
 
     private void FinishShieldEffect(int spinsBack)
     {
-        if (app.gameStatus >= GameStatus.GAMEPLAY_EFFECT)
+        if (app.gameStatus >= GameStatus.GAMEPLAY_DEFAULT)
             app.hudManager.interactionManager.EnableAllTouches();
         EnableRouletteSpin();
         // Spins are refunded when any shield could not be shown. Otherwise the out-of-spins check
@@ -656,9 +657,9 @@ public class RouletteView : MVCElement
     /// <param name="value"></param>
     public void UpdateRouletteTimer(float value)
     {
-        if (app.gameStatus < GameStatus.GAMEPLAY_EFFECT)
+        if (app.gameStatus < GameStatus.GAMEPLAY_DEFAULT)
         {
-            // Before GAMEPLAY_EFFECT the whole timer group is hidden, whatever LockSpins is.
+            // Before GAMEPLAY_DEFAULT the whole timer group is hidden, whatever LockSpins is.
             rouletteSpinToEarnOnTimer.gameObject.Deactivate();
             rouletteSpinGroup.Deactivate();    
             rouletteSpinTimer.gameObject.Deactivate();
@@ -700,19 +701,21 @@ public class RouletteView : MVCElement
 
     public void SetTimerBGColor()
     {
+        // One colour per world, indexed like the "world" + IslandNumber sprite bundles.
+        rouletteSpinTimerBG.color = rouletteTimerBGColors.GetCurrentColor(app.model.IslandsModel.PlayerIsland.IslandNumber);
     }
 
     public void GetCashKing()
     {
-        // The live leaderboard king is fetched only after the bonus wheel stage. Before that,
+        // The live leaderboard king is fetched only after the tutorial steal step. Before that,
         // GetDummyCashKing supplies a tutorial one.
-        if (app.gameStatus > GameStatus.GAMEPLAY_BONUS_WHEEL_DONE)
+        if (app.gameStatus > GameStatus.TUTORIAL_SLICE_STEAL)
             SocialManager.instance.GetCashKing(FillCashKingSocialInfo, true);
     }
 
     public void GetDummyCashKing(SocialUser socialUser)
     {
-        if (app.gameStatus <= GameStatus.GAMEPLAY_BONUS_WHEEL_DONE)
+        if (app.gameStatus <= GameStatus.TUTORIAL_SLICE_STEAL)
         {
             var tempCashKing = SocialManager.instance.GetTutorialCashKing(socialUser);
             FillCashKingSocialInfo(tempCashKing);

@@ -145,7 +145,7 @@ public class ScreenNavigationHandler : MVCElement
             MVCApplication.instance.hudManager.screenNavigationHandler.pnlMain.gameObject.Activate();
             MoveMainOptionsMenuByButton();
         }
-        else if (app.gameStatus > GameStatus.TUTORIAL && app.gameStatus <= GameStatus.GAMEPLAY_DEFAULT && !isMainActive && !isMissionActive)
+        else if (app.gameStatus > GameStatus.TUTORIAL_REVENGE && app.gameStatus <= GameStatus.GAMEPLAY_DEFAULT && !isMainActive && !isMissionActive)
         {
             if (currentGameplayScreenSection == GameplayScreenSection.Lower)
             {
@@ -181,7 +181,7 @@ public class ScreenNavigationHandler : MVCElement
         {
             MoveMissionsMenuByButton();
         }
-        else if (app.gameStatus > GameStatus.TUTORIAL && app.gameStatus <= GameStatus.GAMEPLAY_DEFAULT && !isMainActive && !isMissionActive)
+        else if (app.gameStatus > GameStatus.TUTORIAL_REVENGE && app.gameStatus <= GameStatus.GAMEPLAY_DEFAULT && !isMainActive && !isMissionActive)
         {
             if (currentGameplayScreenSection == GameplayScreenSection.Lower)
             {
@@ -448,6 +448,63 @@ public class ScreenNavigationHandler : MVCElement
 
             app.hudManager.interactionManager.DisableGestures();
         }
+    }
+
+    /// <summary>
+    /// Reverse of the attack transition (AttackStartProcess and GoToAttackHUD): the target island
+    /// slides out and is reset once hidden, the view pans back, the player's island, the roulette
+    /// and the spin deck come back in, and the options panel shows again. The confirm that
+    /// ended the attack took the touches away, so they come back once the 2 s slide is over.
+    /// </summary>
+    public void BackFromAttackHUD()
+    {
+        attackHUDHandler.MoveObject();
+        PanToAttack(60f);
+        MoveCurrentIslandOutOfScreen();
+        rouletteHUDHandler.MoveObject();
+        app.view.deckView.SetDeckBackFromAttack();
+        app.view.rouletteView.PlaySkyMovementAnimation();
+
+        mainOptionsHUDHandler.panelRect.gameObject.Activate();
+
+        currentBottomGameScreen = BottomGameScreens.Roulette;
+        app.model.RouletteModel.SetRouletteVisibility();
+
+        this.ExecuteDelayed(attackHUDHandler.ResetAttackIsland, 2f);
+        this.ExecuteDelayed(FlowManager.SetScreen, FlowManager.screen.Roulette, 2f);
+        this.ExecuteDelayed(app.hudManager.interactionManager.EnableAllTouches, 2f);
+    }
+
+    /// <summary>
+    /// Reverse of the steal transition (StartStealProcess and GoToCashKingHUD): the rivals leave as
+    /// between two steal rounds, but with the plain exit. After that 1 s the steal panel is
+    /// dismissed and its islands reset for the next steal, the deck and pet come back from steal
+    /// mode, the player's island and the roulette come back in with the idle music, and the
+    /// options panel shows again. Touches come back once the roulette has slid in.
+    /// </summary>
+    public void BackFromCashKingHUD()
+    {
+        cashKingHUDHandler.MoveIslandToCamera(false);
+        SoundManager.instance.PlaySoundEffect(AudioNames.Steal_TransitionBack.ToString());
+
+        this.ExecuteDelayed(() =>
+        {
+            app.view.rouletteView.StopSkyLoopAnimation();
+            cashKingHUDHandler.DismissHUD();
+            cashKingHUDHandler.ResetCashKing();
+            app.controller.deckController.BackFromSteal();
+            MoveCurrentIslandOutOfScreen();
+            rouletteHUDHandler.MoveObject();
+            CrossFadeToIdleMusic();
+
+            mainOptionsHUDHandler.panelRect.gameObject.Activate();
+
+            currentBottomGameScreen = BottomGameScreens.Roulette;
+            app.model.RouletteModel.SetRouletteVisibility();
+            FlowManager.SetScreen(FlowManager.screen.Roulette);
+        }, 1f);
+
+        this.ExecuteDelayed(app.hudManager.interactionManager.EnableAllTouches, 2f);
     }
     #endregion
 
@@ -848,7 +905,7 @@ public class ScreenNavigationHandler : MVCElement
     /// Closes both side menus at once and removes their screen log entries before clearing the
     /// flags, since the flags decide which entries to remove.
     /// </summary>
-    public void ResetLateralMenus(bool instant)
+    public void ResetLateralMenus(bool instant = false)
     {
 
         mainOverlay.Deactivate();

@@ -15,7 +15,8 @@ public class ShopData
         RESOURCE,
 		BUNDLE,
         REWARD,
-        SUBSCRIPTION
+        SUBSCRIPTION,
+        CHEST
     }
 
 	private string id;

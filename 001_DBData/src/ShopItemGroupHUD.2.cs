@@ -1,10 +1,10 @@
 using UnityEngine;
 
-public class ShopItemGroupHUD : MonoBehaviour 
+public partial class ShopItemGroupHUD
 {
 	public ShopData.ItemKind ItemKind;
 	public Transform ItemsParent;
-	public ShopData.Item.Type[] TypesToDisplay;
+	public ShopData.ItemKind[] TypesToDisplay;
 
 	/// <summary>
 	/// Filling is delegated to the shop controller using the kind and types set on this group.

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Groups shop items under a keyGroup name.
 /// </summary>
-public class ShopItemGroupHUD : MVCElement
+public partial class ShopItemGroupHUD : MVCElement
 {
     private List<GameObject> m_items = new List<GameObject>();
     public string keyGroup;

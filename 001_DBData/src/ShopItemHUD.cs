@@ -49,7 +49,7 @@ public class ShopItemHUD : ShopItemView
     {
         // Only items the player can afford reach the confirmation; otherwise the out-of-gems popup
         // opens instead.
-        InventoryManager.instance.CanBuy(ShopItem.PriceResource, ShopItem.Price, ((Action<bool>)(canBuyCB => {
+        InventoryManager.instance.CanBuy(ShopItem.PriceResource, ShopItem.Price, this.addAction<bool>(canBuyCB => {
             if (canBuyCB)
             {
                 // The store popup is hidden before the confirmation opens so the two do not show
@@ -61,7 +61,7 @@ public class ShopItemHUD : ShopItemView
             {
                 app.hudManager.popUpsHandler.storePopup.OpenOutOfGems(m_onCloseOutOfGems);
             }
-        })).addAction(this));
+        }));
     }
 
     public void BuyProduct()

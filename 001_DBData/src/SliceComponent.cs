@@ -28,8 +28,8 @@ public class SliceComponent : MonoBehaviour
 
     public void CreateSlice()
     {
-        // Filled slices size by angle; other types use a sprite.
-        if (sliceData.slicetype == SliceTypes.FilledImage)
+        // Single-colour slices are a filled image sized by angle; other types use a sprite.
+        if (sliceData.slicetype == SliceTypes.SingleColor)
         {
             SetFillAmount();
         }

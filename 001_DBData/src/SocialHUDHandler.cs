@@ -13,7 +13,7 @@ public class SocialHUDHandler : MonoBehaviour
     /// The SocialInfo is stored first because both the picture and the name are read from the
     /// field.
     /// </summary>
-    public void StartSocialPanel(DBData.SocialInfo socialInfo, bool isVip, bool shortName = false)
+    public void StartSocialPanel(DBData.SocialInfo socialInfo, bool isVip = false, bool shortName = false)
     {
         this.socialInfo = socialInfo;
         FillSocialPanelData(shortName, isVip);

@@ -112,7 +112,7 @@ public class SocialMenuHUDManager : MVCElement
 
 	private void FillSocial()
 	{
-		SocialManager.instance.GetSocialInfo(socialInfo => {
+		SocialManager.instance.GetSocialInfo(this.addAction<DBData.SocialInfo>(socialInfo => {
 			m_displayName.text = socialInfo.DisplayName.EncodeGS();
 			m_pictureHud.GetUserPicture(socialInfo, app.controller.subscriptionController.IsVIP);
 			// A 16-character code is shown in groups of four, e.g. ABCD-EFGH-IJKL-MNOP; any other
@@ -121,16 +121,16 @@ public class SocialMenuHUDManager : MVCElement
 
 			// The associate button shows only while no Facebook ID is linked.
 			m_associateButton.SetActive(string.IsNullOrEmpty(socialInfo.FacebookId));
-		}.addAction(this));
+		}));
 
 		m_uid.text = string.Format("ID: {0}", GamesparksPlugin.Instance.UserID);
 
-		InventoryManager.instance.GetResources(resources => {
+		InventoryManager.instance.GetResources(this.addAction<UserResources>(resources => {
 			m_stars.text = ((int)resources[UserResourcesKey.Exp]).ToString();
 			m_coins.text = NumberFormatter.ToFormattedString((int)resources[UserResourcesKey.Cash]);
 			m_spins.text = ((int)resources[UserResourcesKey.Spins]).ToString();
 		}
-		.addAction(this), true, true);
+		), true, true);
 	}
 
 	private void FillStats()

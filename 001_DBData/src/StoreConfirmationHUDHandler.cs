@@ -258,6 +258,16 @@ public partial class StoreConfirmationHUDHandler : MVCElement
     }
 
     /// <summary>
+    /// Plays the purchase effects for the item kind and shows the back button that confirming hid,
+    /// so the player can close the popup. The back-button block stays until Close.
+    /// </summary>
+    public void ShowFX(ShopData.ItemKind kind)
+    {
+        ConsumeFX(kind);
+        m_backButton.Activate();
+    }
+
+    /// <summary>
     /// One effect per bundle or reward entry, or a single effect otherwise, spaced 0.5 s apart,
     /// e.g. 3 entries fire at 0, 0.5 and 1.0 s.
     /// </summary>

@@ -88,7 +88,7 @@ public partial class StoreHUDHandler : MVCElement
 	public void OnEnable()
 	{
 		app.hudManager.interactionManager.AddBackButtonPriority(BackButton);
-		SoundManager.instance.TransitionAudioSnapshots("Shop Screen", SoundManager.instance.shortSnapshotTransitionTime, isGameplay: false, null);
+		SoundManager.instance.TransitionAudioSnapshots("Shop Screen", SoundManager.instance.shortSnapshotTransitionTime, isSaving: false, null);
 		SoundManager.instance.PlaySoundEffect("Play_PopUpOpen");
 		SetToggle(currentTab);
 	}
@@ -475,6 +475,26 @@ public partial class StoreHUDHandler : MVCElement
 				}
 			});
 		}, true);
+	}
+
+	/// <summary>
+	/// Fills the VIP tile from the first VIP entry of the server "Subscriptions" data. The tile's
+	/// purchase flow hides the store, so closing its confirmation shows the store again.
+	/// </summary>
+	private void LoadSubscriptions()
+	{
+		JSONObject subscriptionsObject = app.serverJsonManager.GetJSONObject("Subscriptions", null);
+
+		for (int i = 0; i < subscriptionsObject.keys.Count; i++)
+		{
+			ShopData.SubscriptionShopItem item = ShopData.SubscriptionShopItem.LoadSubscriptionItem(subscriptionsObject.keys[i]);
+
+			if (item.ValueResource == DBData.SubscriptionTypes.VIP)
+			{
+				VIPItemHUD.Setup(item, () => gameObject.Activate(), null);
+				break;
+			}
+		}
 	}
 
 	private void ActivateStarterPack()

@@ -250,7 +250,7 @@ public partial class TreasuresController : InGamePlayNotifiable
 
 	private void CheckFunds()
 	{
-		if (app.gameStatus < GameStatus.GAMEPLAY_SCREEN) return;
+		if (app.gameStatus < GameStatus.GAMEPLAY_DEFAULT) return;
 		double _chestIndexValue = app.model.TreasuresModel.ChestIndexValue + app.model.TreasuresModel.IndexIncreasePerIsland * app.model.IslandsModel.PlayerIsland.IslandNumber;
 		if (app.model.TreasuresModel.MoneySpent >= _chestIndexValue)
 		{
@@ -329,6 +329,17 @@ public partial class TreasuresController : InGamePlayNotifiable
 		KeyMovementBehaviour go = Instantiate(app.inGameObjectReferences.key, app.hudManager.treasureHUDHandler.keyClaimButton);
 		go.transform.localPosition = Vector3.zero;
 		keysRoutine.Add(go.StartCoroutine());
+	}
+
+	/// <summary>
+	/// Spawns the claim effect on the key claim button, where the keys start their flight; it is
+	/// removed after 3 seconds.
+	/// </summary>
+	private void InstantiateKeyCollectFX()
+	{
+		GameObject fx = Instantiate(app.hudManager.treasureHUDHandler.claimKeyFX, app.hudManager.treasureHUDHandler.keyClaimButton);
+		fx.transform.localPosition = Vector3.zero;
+		Destroy(fx, 3f);
 	}
 
 	private void CollectKey()

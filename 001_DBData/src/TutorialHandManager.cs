@@ -76,7 +76,7 @@ public partial class TutorialHandManager : MVCElement
         _currentHandAction();
         // The shared step counter advances only while the main tutorial is still running; the
         // separate tutorials leave it alone.
-        if (app.gameStatus < GameStatus.TutorialOver)
+        if (app.gameStatus < GameStatus.GAMEPLAY_DEFAULT)
         {
             tutorialManager.tutorialSteps++;
             tutorialManager.GetNextHandAction();
@@ -220,6 +220,24 @@ public partial class TutorialHandManager : MVCElement
                 tutorialManager.overlayWithMask.Activate();
                 handSpine.gameObject.Activate();
             },  0.01f);
+    }
+
+    /// <summary>
+    /// Buys the first building of the tutorial's buy sequence, as its build popup button would, and
+    /// takes it off the list. The purchase closes the build popup, so the hand then points at the
+    /// build button, whose tap reopens the popup on the next building (BuyFromListHandAction).
+    /// After the last one the tutorial moves on to the gem build.
+    /// </summary>
+    void BuyBuildingFromSequence()
+    {
+        BuildPopUpItem item = tutorialManager.buildingBuySequence[0];
+        tutorialManager.buildingBuySequence.RemoveAt(0);
+        item.TryToUpgrade();
+
+        if (tutorialManager.buildingBuySequence.Count > 0)
+            SetTap(app.hudManager.screenNavigationHandler.constructionHUDManager.buttonRect.position, BuyFromListHandAction);
+        else
+            tutorialManager.BuildSequenceEnded();
     }
 
     void BuyFromListHandAction()

@@ -7,7 +7,7 @@ public class TutorialInteractionManager : InteractionManager
     /// </summary>
     public override void EnableGestures()
     {
-        if (app.gameStatus > GameStatus.TUTORIAL)
+        if (app.gameStatus > GameStatus.TUTORIAL_REVENGE)
         {
             base.EnableGestures();
         }

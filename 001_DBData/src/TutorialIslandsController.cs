@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using WelneRo;
 using System;
 using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
@@ -61,7 +60,7 @@ public class TutorialIslandsController : IslandsController
             if(socialInfos.Count <= 0)
                 socialInfos.Add(new DBData.SocialUser(string.Empty, DBData.SocialInfo.FromBot()));
 
-            if(app.gameStatus < GameStatus.TUTORIAL_STEAL)
+            if(app.gameStatus < GameStatus.TUTORIAL_SLICE_STEAL)
             {
                 // Generate Island
                 ActiveIsland island = new ActiveIsland();
@@ -136,9 +135,9 @@ public class TutorialIslandsController : IslandsController
         // Queued steps run in order; each number is the delay that goes with its step.
         MethodSequencer methodSequencer = new MethodSequencer();
 
-        // Before REVENGE_1 the social list is prepared for the tutorial; from then on its normal
+        // Before TUTORIAL_REVENGE the social list is prepared for the tutorial; from then on its normal
         // information is restored.
-        if (app.gameStatus < GameStatus.REVENGE_1)
+        if (app.gameStatus < GameStatus.TUTORIAL_REVENGE)
             methodSequencer.AddToQueue(app.hudManager.popUpsHandler.attackSocialList.PrepareForTutorial, 0);
         else
             methodSequencer.AddToQueue(app.hudManager.popUpsHandler.attackSocialList.ResetPanelInformationAfterTutorial, 0);

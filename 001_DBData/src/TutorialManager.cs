@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using DBDataStructure;
-using DBEnumerators;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -74,9 +72,9 @@ public partial class TutorialManager : MVCElement
 
     void MVCStart()
     {
-        // Only statuses strictly between INIT and GAMEPLAY_DEFAULT count as mid-tutorial and
+        // Only statuses strictly between NOT_STARTED and GAMEPLAY_DEFAULT count as mid-tutorial and
         // resume the flow.
-        if (app.gameStatus > GameStatus.INIT && app.gameStatus < GameStatus.GAMEPLAY_DEFAULT)
+        if (app.gameStatus > GameStatus.NOT_STARTED && app.gameStatus < GameStatus.GAMEPLAY_DEFAULT)
             RedirectTutorialFlow();
     }
 
@@ -501,6 +499,24 @@ public partial class TutorialManager : MVCElement
         }).tutorialMessageHUD.OpenTutorialMessage(localizedKeys, animationKeys, callBackAction);
     }
 
+    //TUTORIAL START
+    //Shows the construction view hidden by the intro, Hoots's first lines, then the hand on the
+    //build button; its tap runs TA_OpenToBuyBuilding, which the hand already holds
+    void TA_Start()
+    {
+        var constructionHUD = app.hudManager.screenNavigationHandler.constructionHUDManager;
+
+        // FirstShowRoulette (TA_GoToRoulette) leaves from this screen.
+        app.hudManager.screenNavigationHandler.currentBottomGameScreen = BottomGameScreens.Construction;
+        constructionHUD.gameObjectReference.Activate();
+        constructionHUD.ShowHUDAndButton(true, "EaseOutSine");
+
+        ShowMessagePopup(character.Hoots, new string[]{"tutorial_start_hoots_1a",
+                                                        "tutorial_start_hoots_1b",
+                                                        "tutorial_start_hoots_1c",
+                                                        "tutorial_start_hoots_1d"}, OpenPopUp);
+    }
+
     //TUTORIAL ACTION 00
     //T11.0 - Parte 1 - Abre o Build Popup
     void TA_OpenToBuyBuilding()
@@ -528,6 +544,19 @@ public partial class TutorialManager : MVCElement
 
         overlayWithMask.Activate();
         tutorialHandManager.SetHandSpineAnimation("tap", 0);
+    }
+
+    //TUTORIAL ACTION 01
+    //Buys Le Maze tower, the building HighlightBuildingToBuy points at. Once the builders are done
+    //(2.5 s) the hand asks for a swipe right, which runs TA_GoToRoulette
+    void TA_BuyFirstBuilding()
+    {
+        overlayWithMask.Deactivate();
+        app.hudManager.popUpsHandler.buildPopUp.categoryThreeItems[0].TryToUpgrade();
+
+        this.ExecuteDelayed(SetHandToSwipeRight, 2.5f);
+
+        SetGameStatus(GameStatus.TUTORIAL_SLICE_50K);
     }
 
     void PlaySoundEffect(string sfxName)

@@ -165,11 +165,11 @@ public class WorkersHUDHandler : MVCElement
             {
                 // The slider page index is used directly as the index into WorkersPerIslands.
                 int workersNumberOfIsland = app.model.IslandsIdleModel.WorkersPerIslands[i];
-                ms.AddToQueue<int, int>(idleWorkersHandler.OpenIdleWorkerPanel, i, workersNumberOfIsland, time: 0.5f);
+                ms.AddToQueue<int, int>(idleWorkersHandler.OpenIdleWorkerPanel, i, workersNumberOfIsland, delay: 0.5f);
             }
             else
             {
-                ms.AddToQueue<int, int>(idleWorkersHandler.OpenIdleWorkerPanel, i, -1, time: 0.5f);
+                ms.AddToQueue<int, int>(idleWorkersHandler.OpenIdleWorkerPanel, i, -1, delay: 0.5f);
             }
         }
 

@@ -194,7 +194,9 @@ namespace DBData
 
 		TRbSp,
 
-		TRbWin
+		TRbWin,
+
+		TotalSpins
 
 	};
 
@@ -238,7 +240,16 @@ namespace DBData
 
         AgentRoyaleCoupons,
 
-		Passport
+		Passport,
+
+		Gems, Keys, Shields, Spins, Exp,
+
+		CEasySteal, CPowerShot, CRepairAllBuildings, CRouletteUpgrade,
+
+		// Pet tokens: "P" + PetType + TokenType, the names ExtensionDBData.GetToken builds.
+		PPigBronze, PPigSilver, PPigGold, PWolfBronze, PWolfSilver, PWolfGold,
+		PDuckBronze, PDuckSilver, PDuckGold, PElephantBronze, PElephantSilver, PElephantGold,
+		PFoxBronze, PFoxSilver, PFoxGold, PParrotBronze, PParrotSilver, PParrotGold
 
 	}
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameSparks.Core;
 using GameSparks.Api.Messages;
-using DBPrices;
 
 namespace DBData {
   /* My Revenge */

@@ -1,0 +1,194 @@
+// Stand-in for Unity's UnityEngine.Resources, ResourceRequest, AssetBundle and AssetBundleCreateRequest.
+// There is no art here, so a load gives a blank placeholder of the asked type: for a GameObject or a component
+// a prefab-like object in no scene (with a RectTransform, and the component's serialized fields filled as a
+// scene's are), for a Sprite a blank one, for anything else a new blank instance. The same path gives the same
+// placeholder. An asset bundle loads only from a file that exists; its assets are such placeholders too.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public class ResourceRequest : AsyncOperation
+	{
+		internal Object m_asset;
+
+		public Object asset
+		{
+			get { return m_asset; }
+		}
+	}
+
+	public sealed class Resources
+	{
+		static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
+
+		internal static Object Placeholder(string name, Type type)
+		{
+			if (type == typeof(GameObject) || type == typeof(Object))
+			{
+				GameObject go = Engine.NewAsset(name);
+				go.AddComponent(typeof(RectTransform));
+				return go;
+			}
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				if (type.IsAbstract)
+					return null;
+				GameObject go = Engine.NewAsset(name);
+				go.AddComponent(typeof(RectTransform));
+				Component c = type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.AddComponent(type);
+				SceneFiller.FillPrefab(go);
+				return c;
+			}
+			if (type == typeof(Sprite))
+			{
+				Sprite sprite = Sprite.Create(new Texture2D(2, 2), new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
+				sprite.name = name;
+				return sprite;
+			}
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				ScriptableObject so = ScriptableObject.CreateInstance(type);
+				so.name = name;
+				return so;
+			}
+			if (type.IsAbstract)
+				return null;
+			Object o = (Object)SerializationRules.NewInstance(type);
+			o.name = name;
+			return o;
+		}
+
+		static string NameOf(string path)
+		{
+			int slash = path.LastIndexOf('/');
+			return slash < 0 ? path : path.Substring(slash + 1);
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return (T)Load(path, typeof(T));
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string key = systemTypeInstance.FullName + ":" + path;
+			Object found;
+			if (s_loaded.TryGetValue(key, out found) && found)
+				return found;
+			found = Placeholder(NameOf(path), systemTypeInstance);
+			s_loaded[key] = found;
+			return found;
+		}
+
+		// a folder's assets are not known here: none
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			return new T[0];
+		}
+
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object
+		{
+			ResourceRequest request = new ResourceRequest();
+			Engine.After(0f, () =>
+			{
+				request.m_asset = Load(path, typeof(T));
+				request.Finish();
+			});
+			return request;
+		}
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+			if (assetToUnload is GameObject || assetToUnload is Component)
+			{
+				Debug.LogError("UnloadAsset may only be used on individual assets and can not be used on GameObject's / Components / AssetBundles or GameManagers");
+				return;
+			}
+			foreach (KeyValuePair<string, Object> pair in new List<KeyValuePair<string, Object>>(s_loaded))
+				if (ReferenceEquals(pair.Value, assetToUnload))
+					s_loaded.Remove(pair.Key);
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			AsyncOperation operation = new AsyncOperation();
+			Engine.After(0f, operation.Finish);
+			return operation;
+		}
+	}
+
+	public class AssetBundleCreateRequest : AsyncOperation
+	{
+		internal AssetBundle m_bundle;
+
+		public AssetBundle assetBundle
+		{
+			get { return m_bundle; }
+		}
+	}
+
+	public class AssetBundle : Object
+	{
+		static readonly List<AssetBundle> s_bundles = new List<AssetBundle>();
+
+		readonly Dictionary<string, Object> m_assets = new Dictionary<string, Object>();
+
+		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles()
+		{
+			return s_bundles.ToArray();
+		}
+
+		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
+		{
+			AssetBundleCreateRequest request = new AssetBundleCreateRequest();
+			Engine.After(0f, () =>
+			{
+				if (File.Exists(path))
+				{
+					AssetBundle bundle = new AssetBundle();
+					bundle.name = Path.GetFileName(path);
+					s_bundles.Add(bundle);
+					request.m_bundle = bundle;
+				}
+				else
+					Debug.LogError("Unable to open archive file: " + path);
+				request.Finish();
+			});
+			return request;
+		}
+
+		public T LoadAsset<T>(string name) where T : Object
+		{
+			Object found;
+			if (!m_assets.TryGetValue(name, out found) || !found)
+			{
+				found = Resources.Placeholder(name, typeof(T));
+				m_assets[name] = found;
+			}
+			return found as T;
+		}
+
+		// the bundle's contents are not known here: none
+		public Object[] LoadAllAssets()
+		{
+			return new Object[0];
+		}
+
+		public T[] LoadAllAssets<T>() where T : Object
+		{
+			return new T[0];
+		}
+
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			s_bundles.Remove(this);
+			if (unloadAllLoadedObjects)
+				foreach (Object o in m_assets.Values)
+					Object.DestroyImmediate(o);
+			m_assets.Clear();
+			m_destroyed = true;
+		}
+	}
+}

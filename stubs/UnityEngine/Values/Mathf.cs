@@ -1,0 +1,116 @@
+// Stand-in for Unity's UnityEngine.Mathf: float maths as Unity defines it.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = PI / 180f;
+		public const float Epsilon = float.Epsilon;
+
+		public static float Abs(float f)
+		{
+			return Math.Abs(f);
+		}
+
+		public static int Abs(int value)
+		{
+			return Math.Abs(value);
+		}
+
+		public static float Min(float a, float b)
+		{
+			return a < b ? a : b;
+		}
+
+		public static int Min(int a, int b)
+		{
+			return a < b ? a : b;
+		}
+
+		public static float Max(float a, float b)
+		{
+			return a > b ? a : b;
+		}
+
+		public static int Max(int a, int b)
+		{
+			return a > b ? a : b;
+		}
+
+		public static float Pow(float f, float p)
+		{
+			return (float)Math.Pow(f, p);
+		}
+
+		public static float Sin(float f)
+		{
+			return (float)Math.Sin(f);
+		}
+
+		public static float Cos(float f)
+		{
+			return (float)Math.Cos(f);
+		}
+
+		// Unity rounds halves to the even number.
+		public static float Round(float f)
+		{
+			return (float)Math.Round(f);
+		}
+
+		public static float Floor(float f)
+		{
+			return (float)Math.Floor(f);
+		}
+
+		public static float Ceil(float f)
+		{
+			return (float)Math.Ceiling(f);
+		}
+
+		public static int FloorToInt(float f)
+		{
+			return (int)Math.Floor(f);
+		}
+
+		public static int CeilToInt(float f)
+		{
+			return (int)Math.Ceiling(f);
+		}
+
+		// Unity rounds halves to the even number.
+		public static int RoundToInt(float f)
+		{
+			return (int)Math.Round(f);
+		}
+
+		public static bool Approximately(float a, float b)
+		{
+			return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+		}
+
+		public static float Clamp(float value, float min, float max)
+		{
+			if (value < min)
+				return min;
+			return value > max ? max : value;
+		}
+
+		public static float Clamp01(float value)
+		{
+			return Clamp(value, 0f, 1f);
+		}
+
+		public static float Lerp(float a, float b, float t)
+		{
+			return a + (b - a) * Clamp01(t);
+		}
+
+		public static float InverseLerp(float a, float b, float value)
+		{
+			return a != b ? Clamp01((value - a) / (b - a)) : 0f;
+		}
+	}
+}

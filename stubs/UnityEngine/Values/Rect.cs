@@ -1,0 +1,76 @@
+// Stand-in for Unity's UnityEngine.Rect: a plain 2D rectangle (position and size).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Rect : IEquatable<Rect>
+	{
+		public float x;
+		public float y;
+		public float width;
+		public float height;
+
+		public Rect(float x, float y, float width, float height)
+		{
+			this.x = x;
+			this.y = y;
+			this.width = width;
+			this.height = height;
+		}
+
+		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
+
+		public Vector2 position
+		{
+			get { return new Vector2(x, y); }
+			set { x = value.x; y = value.y; }
+		}
+
+		public Vector2 size
+		{
+			get { return new Vector2(width, height); }
+			set { width = value.x; height = value.y; }
+		}
+
+		public float xMin { get { return Math.Min(x, x + width); } }
+		public float xMax { get { return Math.Max(x, x + width); } }
+		public float yMin { get { return Math.Min(y, y + height); } }
+		public float yMax { get { return Math.Max(y, y + height); } }
+
+		public bool Contains(Vector2 point)
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
+		public static bool operator ==(Rect a, Rect b)
+		{
+			return a.Equals(b);
+		}
+
+		public static bool operator !=(Rect a, Rect b)
+		{
+			return !a.Equals(b);
+		}
+
+		public bool Equals(Rect other)
+		{
+			return x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Rect && Equals((Rect)other);
+		}
+
+		public override int GetHashCode()
+		{
+			return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+		}
+	}
+}

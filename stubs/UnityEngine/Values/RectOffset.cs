@@ -1,0 +1,26 @@
+// Stand-in for Unity's UnityEngine.RectOffset: four plain edge offsets (left, right, top, bottom).
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public class RectOffset
+	{
+		public int left;
+		public int right;
+		public int top;
+		public int bottom;
+
+		public RectOffset()
+		{
+		}
+
+		public RectOffset(int left, int right, int top, int bottom)
+		{
+			this.left = left;
+			this.right = right;
+			this.top = top;
+			this.bottom = bottom;
+		}
+	}
+}
