@@ -1292,17 +1292,14 @@ public partial class IslandsController : InGamePlayNotifiable
             }
             else {
                 InventoryManager.instance.GetResource(UserResourcesKey.Cash, (cash) => {
-                    // This reuses _buildingPrice for the shortfall. The later call passes the same
-                    // variable as fullPrice, so after this line it holds the shortfall, not the
-                    // full repair cost.
-                    _buildingPrice -= Math.Floor(cash);
+                    double _priceDifference = _buildingPrice - Math.Floor(cash);
                     // The handler is added each time this path runs and this code never removes
                     // it.
                     app.hudManager.popUpsHandler.contextualOfferPopup.OnPopupClosedEvent += () => {
                         if (app.hudManager.popUpsHandler.buildPopUp.isActiveAndEnabled)
                             app.hudManager.interactionManager.DisableGestures();
                     };
-                    app.hudManager.popUpsHandler.contextualOfferPopup.Open(_buildingPrice, UserResourcesKey.Cash, this.addAction((int gemsPrice) => {
+                    app.hudManager.popUpsHandler.contextualOfferPopup.Open(_priceDifference, UserResourcesKey.Cash, this.addAction((int gemsPrice) => {
                         ExecuteRepairBuilding(cash, _buildingPrice, gemsPrice, buildingBase, buildPopUpItem);
                     }));
                 }, true);

@@ -108,7 +108,7 @@ namespace GameSparks.Core
 					s_userId = null;
 					if (SessionTerminatedMessage.Listener != null)
 					{
-						SessionTerminatedMessage.Listener(new SessionTerminatedMessage(message));
+						SessionTerminatedMessage.Listener(new SessionTerminatedMessage());
 					}
 				}
 				else if (ScriptMessage.Listener != null)

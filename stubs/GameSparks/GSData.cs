@@ -39,7 +39,7 @@ namespace GameSparks.Core
 			return data.ContainsKey(key);
 		}
 
-		public object GetObject(string key)
+		private object Value(string key)
 		{
 			object value;
 			return data.TryGetValue(key, out value) ? value : null;
@@ -47,7 +47,7 @@ namespace GameSparks.Core
 
 		public string GetString(string key)
 		{
-			return GetObject(key) as string;
+			return Value(key) as string;
 		}
 
 		public double? GetNumber(string key)
@@ -57,7 +57,7 @@ namespace GameSparks.Core
 
 		public double? GetDouble(string key)
 		{
-			object value = GetObject(key);
+			object value = Value(key);
 			return GSJson.IsNumber(value) ? Convert.ToDouble(value) : (double?)null;
 		}
 
@@ -81,18 +81,18 @@ namespace GameSparks.Core
 
 		public bool? GetBoolean(string key)
 		{
-			object value = GetObject(key);
+			object value = Value(key);
 			return value is bool ? (bool)value : (bool?)null;
 		}
 
 		public GSData GetGSData(string key)
 		{
-			return GSJson.AsGSData(GetObject(key));
+			return GSJson.AsGSData(Value(key));
 		}
 
 		public List<GSData> GetGSDataList(string key)
 		{
-			IList list = GetObject(key) as IList;
+			IList list = Value(key) as IList;
 			if (list == null)
 			{
 				return null;
@@ -107,7 +107,7 @@ namespace GameSparks.Core
 
 		public List<string> GetStringList(string key)
 		{
-			IList list = GetObject(key) as IList;
+			IList list = Value(key) as IList;
 			if (list == null)
 			{
 				return null;
@@ -122,7 +122,7 @@ namespace GameSparks.Core
 
 		public List<int> GetIntList(string key)
 		{
-			IList list = GetObject(key) as IList;
+			IList list = Value(key) as IList;
 			if (list == null)
 			{
 				return null;
@@ -147,14 +147,6 @@ namespace GameSparks.Core
 	[JsonConverter(typeof(GSDataJsonConverter))]
 	public class GSRequestData : GSData
 	{
-		public GSRequestData()
-		{
-		}
-
-		public GSRequestData(IDictionary<string, object> values) : base(values)
-		{
-		}
-
 		public GSRequestData AddString(string key, string value)
 		{
 			data[key] = value;
@@ -197,18 +189,6 @@ namespace GameSparks.Core
 			return this;
 		}
 
-		public GSRequestData AddNumberList(string key, List<long> value)
-		{
-			data[key] = value.ConvertAll(v => (object)v);
-			return this;
-		}
-
-		public GSRequestData AddNumberList(string key, List<double> value)
-		{
-			data[key] = value.ConvertAll(v => (object)v);
-			return this;
-		}
-
 		/// <summary>
 		/// Any value: a number, a string, a boolean, GSData, a list or an array. An enum goes out as its
 		/// name, as text.
@@ -223,7 +203,7 @@ namespace GameSparks.Core
 	/// <summary>
 	/// JSON helpers shared by the SDK stand-in: JSON text to GSData values and back.
 	/// </summary>
-	public static class GSJson
+	internal static class GSJson
 	{
 		public static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
 		{
@@ -299,7 +279,7 @@ namespace GameSparks.Core
 	/// <summary>
 	/// Writes GSData as the JSON object of its values.
 	/// </summary>
-	public class GSDataJsonConverter : JsonConverter
+	internal class GSDataJsonConverter : JsonConverter
 	{
 		public override bool CanConvert(Type objectType)
 		{

@@ -11,7 +11,6 @@ namespace GameSparks.Core
 		where OUT : GSTypedResponse
 	{
 		protected readonly GSRequestData request = new GSRequestData();
-		private int m_maxResponseTimeInMillis;
 
 		protected GSTypedRequest(string requestClass)
 		{
@@ -31,14 +30,11 @@ namespace GameSparks.Core
 			get { return request.JSON; }
 		}
 
-		public int MaxResponseTimeInMillis
-		{
-			get { return m_maxResponseTimeInMillis; }
-		}
-
+		/// <summary>
+		/// The in-process server always answers (on the next frame), so no request times out.
+		/// </summary>
 		public IN SetMaxResponseTimeInMillis(int millis)
 		{
-			m_maxResponseTimeInMillis = millis;
 			return (IN)this;
 		}
 
@@ -62,16 +58,6 @@ namespace GameSparks.Core
 		public GSTypedResponse(GSData response)
 		{
 			this.response = response ?? new GSData();
-		}
-
-		public GSData BaseData
-		{
-			get { return response; }
-		}
-
-		public string JSONString
-		{
-			get { return response.JSON; }
 		}
 
 		public GSData Errors

@@ -19,16 +19,6 @@ namespace GameSparks.Api.Messages
 			m_message = message;
 		}
 
-		public GSData BaseData
-		{
-			get { return m_message; }
-		}
-
-		public string ExtCode
-		{
-			get { return m_message.GetString("extCode"); }
-		}
-
 		public GSData Data
 		{
 			get { return m_message.GetGSData("data"); }
@@ -42,16 +32,8 @@ namespace GameSparks.Api.Messages
 	{
 		public static Action<SessionTerminatedMessage> Listener;
 
-		private readonly GSData m_message;
-
-		public SessionTerminatedMessage(GSData message)
+		public SessionTerminatedMessage()
 		{
-			m_message = message;
-		}
-
-		public GSData BaseData
-		{
-			get { return m_message; }
 		}
 	}
 }

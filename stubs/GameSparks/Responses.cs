@@ -63,11 +63,6 @@ namespace GameSparks.Api.Responses
 			{
 				get { return m_data.GetString("id"); }
 			}
-
-			public string DisplayName
-			{
-				get { return m_data.GetString("displayName"); }
-			}
 		}
 	}
 
@@ -76,22 +71,12 @@ namespace GameSparks.Api.Responses
 		public PushRegistrationResponse(GSData response) : base(response)
 		{
 		}
-
-		public string RegistrationId
-		{
-			get { return response.GetString("registrationId"); }
-		}
 	}
 
 	public class LeaderboardDataResponse : GSTypedResponse
 	{
 		public LeaderboardDataResponse(GSData response) : base(response)
 		{
-		}
-
-		public string LeaderboardShortCode
-		{
-			get { return response.GetString("leaderboardShortCode"); }
 		}
 
 		public GSEnumerable<_LeaderboardData> Data
@@ -123,19 +108,9 @@ namespace GameSparks.Api.Responses
 				m_data = data;
 			}
 
-			public GSData BaseData
-			{
-				get { return m_data; }
-			}
-
 			public string UserId
 			{
 				get { return m_data.GetString("userId"); }
-			}
-
-			public string UserName
-			{
-				get { return m_data.GetString("userName"); }
 			}
 
 			public long? Rank

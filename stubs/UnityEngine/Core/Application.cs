@@ -126,15 +126,21 @@ namespace UnityEngine
 			}
 		}
 
-		// the game's own files shipped with the build: none here, so nothing is found under it
+		// the files shipped inside the app: a StreamingAssets folder beside the program (none is shipped)
 		public static string streamingAssetsPath
 		{
-			get { return Path.Combine(persistentDataPath, "StreamingAssets"); }
+			get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
 		}
 
 		public static void OpenURL(string url)
 		{
 			Debug.Log("Application.OpenURL: " + url);
+		}
+
+		internal static void ClearHandlers()
+		{
+			logMessageReceived = null;
+			logMessageReceivedThreaded = null;
 		}
 
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)

@@ -1,6 +1,7 @@
 // Stand-in for Unity's coroutine machinery: Coroutine, YieldInstruction and the yield instructions the game uses
-// (WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction,
-// WaitUntil, WaitWhile), run by the frames of the Engine stand-in.
+// (WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate; CustomYieldInstruction, the base of WWW), run by the
+// frames of the Engine stand-in. A nested IEnumerator or Coroutine is waited for; a routine ends with its object's
+// deactivation or destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;

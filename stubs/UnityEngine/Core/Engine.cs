@@ -70,8 +70,8 @@ namespace UnityEngine
 		static SceneData s_placement;
 		static bool s_inStep;
 
-		// Set by the game-server stand-in: answers WWW and UnityWebRequest (url, posted bytes or null);
-		// null, or no handler, means offline.
+		// Set by the game-server stand-in: answers WWW (url, posted bytes or null); a null answer, or no
+		// handler, means offline.
 		public static Func<string, byte[], WebAnswer> WebHandler;
 
 		// Every exception that a frame (or a message, coroutine or scene build) caught and logged.
@@ -164,7 +164,8 @@ namespace UnityEngine
 		}
 
 		// for tests: destroys every object (sending nothing), unloads the scenes, sets the time back to 0 and
-		// forgets pending work; the registered scenes and the WebHandler stay
+		// forgets pending work and the handlers of Unity's static events (sceneLoaded, logMessageReceived);
+		// the registered scenes and the WebHandler stay
 		public static void Reset()
 		{
 			foreach (GameObject go in s_objects)
@@ -185,6 +186,8 @@ namespace UnityEngine
 			Exceptions.Clear();
 			Time.Reset();
 			Random.InitState(0);
+			SceneManager.ClearHandlers();
+			Application.ClearHandlers();
 			NewWorld();
 		}
 

@@ -15,10 +15,6 @@ namespace UnityEngine
 		bool m_activeSelf = true;
 		string m_tag = "Untagged";
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;

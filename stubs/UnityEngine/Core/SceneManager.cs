@@ -114,6 +114,11 @@ namespace UnityEngine.SceneManagement
 			return operation;
 		}
 
+		internal static void ClearHandlers()
+		{
+			sceneLoaded = null;
+		}
+
 		internal static void RaiseLoaded(Scene scene, LoadSceneMode mode)
 		{
 			Action<Scene, LoadSceneMode> handler = sceneLoaded;

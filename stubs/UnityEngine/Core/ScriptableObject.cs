@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.ScriptableObject: a data object outside any scene; CreateInstance sends it
-// Awake and OnEnable as Unity does.
+// Awake and OnEnable as Unity does. Also the RequireComponent attribute, which AddComponent honours.
 using System;
 
 namespace UnityEngine

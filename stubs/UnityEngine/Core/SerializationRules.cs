@@ -95,13 +95,14 @@ namespace UnityEngine
 			return fields;
 		}
 
-		// every instance field below the engine's bases (for the state of the stand-ins' own components)
+		// every instance field below the engine's bases but [NonSerialized] ones (the state of the stand-ins'
+		// own components, which Unity keeps in its native part)
 		internal static List<FieldInfo> AllFields(Type type)
 		{
 			List<FieldInfo> fields = new List<FieldInfo>();
 			for (Type t = type; t != null && !IsEngineBase(t); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(Flags))
-					if (!f.IsStatic && !f.IsLiteral)
+					if (!f.IsStatic && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false))
 						fields.Add(f);
 			return fields;
 		}
