@@ -12,5 +12,6 @@ public class AnimationEventsHandler : MVCElement
 
     public void SendNotification(string notification)
     {
+        app.InGamePlayNotify(notification);
     }
 }

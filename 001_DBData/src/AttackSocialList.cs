@@ -194,7 +194,7 @@ public class AttackSocialList : MVCElement
 
 			// Rows with buildings move to the top; each later one moves above the earlier, so they
 			// end up in reverse server order.
-			if(!attackSocialHUD.isIslandEmpty)
+			if(revenges[i].HasBuildings)
 			{
 				attackSocialHUD.gameObject.transform.SetSiblingIndex(0);
 			}

@@ -211,7 +211,7 @@ public class CardUtils
         do
         {
             type = ChooseCardSubType(rarity, alreadyChecked);
-            card = TryToGetCard(rarity, type);
+            if (!string.IsNullOrEmpty(type)) card = TryToGetCard(rarity, type);
 
             alreadyChecked.Add(type);
         } while (card == null && !string.IsNullOrEmpty(type));

@@ -363,7 +363,8 @@ public class CashKingHUDHandler : NavigableHUD
 
     /// <summary>
     /// Rules out one more wrong rival by moving the game status one step (plain to ONEOFF, ONEOFF
-    /// to TWOOFF); CheckForEasyStealUse applies the status to the islands.
+    /// to TWOOFF) once the server has taken the power-up; CheckForEasyStealUse applies a stored
+    /// status to the islands when the steal screen opens.
     /// </summary>
     public void EliminateWrongIsland(int gemsPrice) {
         List<CashKingIsland> _wrongCashKingIslands = GetWrongIslands();
@@ -400,8 +401,18 @@ public class CashKingHUDHandler : NavigableHUD
             }
 
             // The power-up resource is charged only when gemsPrice is zero or less; a positive gem
-            // price consumes none of it here.
+            // price consumes none of it here. On success the status moves on and the first wrong
+            // rival left is ruled out; either way the guess buttons come back and the power-up
+            // stays offered until two are gone.
             InventoryManager.instance.ConsumeResourcesSetStatus(new UserResources { { UserResourcesKey.CEasySteal, (gemsPrice > 0 ? 0 : 1) } }, _gameStatus, (_success, consumedResources) => {
+                if (_success)
+                {
+                    app.gameStatus = _gameStatus;
+                    _wrongCashKingIslands[0].wasCaughtOnEasySteal = true;
+                    _wrongCashKingIslands[0].DeactivateOnEasySteal();
+                }
+                SetCashKingActions();
+                app.hudManager.powerUpHud.Use(UserResourcesKey.CEasySteal, GetEliminatedNumber() < 2);
             });
         }
     }
@@ -439,9 +450,8 @@ public class CashKingHUDHandler : NavigableHUD
         }
         InventoryManager.instance.GetResource(UserResourcesKey.CEasySteal, (easySteal) =>
         {
-            // The power-up is offered unless two rivals are already gone, but this checks only the
-            // first TWOOFF status, not the numbered ones.
-            app.hudManager.powerUpHud.Show(UserResourcesKey.CEasySteal, app.gameStatus != GameStatus.GAMEPLAY_STEAL_TWOOFF);
+            // The power-up is offered unless two rivals are already gone.
+            app.hudManager.powerUpHud.Show(UserResourcesKey.CEasySteal, GetEliminatedNumber() < 2);
         }, true);
     }
     private int GetEliminatedNumber() {

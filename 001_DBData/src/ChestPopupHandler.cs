@@ -279,7 +279,7 @@ public partial class ChestPopupHandler : MVCElement
             SetHUDTextsAndInfos();
             ActivateRemaingPopUpItems();
 
-            StartCurrentChestMovement("OnArriveAfterSwap");
+            StartCurrentChestMovement(nameof(OnChestArriveToFirstPosition));
         });
 
     }
@@ -456,7 +456,7 @@ public partial class ChestPopupHandler : MVCElement
 
         }, true, true);
 
-        FirebaseAnalytics.LogEvent("Open_Chest_" + GetCurrentChest());
+        FirebaseAnalytics.LogEvent("Open_Chest_" + GetCurrentChest().chestType);
         app.controller.questController.EventProgress(QuestType.OpenAction, QuestSources.Any, "Any", 1);
         app.controller.questController.EventProgress(QuestType.OpenAction, QuestSources.Any, GetCurrentChest().chestType.ToString() + "Chest", 1);
         app.controller.questController.EventProgress(QuestType.SpendResource, QuestSources.Chest, DBData.UserResourcesKey.Keys.ToString(), keysPrice);
@@ -908,6 +908,14 @@ public partial class ChestPopupHandler : MVCElement
         });
 
         cardView.transform.localScale = Vector3.zero;
+    }
+
+    /// <summary>
+    /// Called by name when the earn icon's rise ends (GetChestUtils.MoveEarnIcon).
+    /// </summary>
+    private void DisableSpinEarnIcon()
+    {
+        earnImage.SetActive(false);
     }
 
     /// <summary>
@@ -1464,8 +1472,8 @@ public partial class ChestPopupHandler : MVCElement
             SoundManager.instance.PlaySoundEffect("Play_DiscardChest");
 
             // The "chests full" text is formatted with the localized name, whose key is
-            // "treasure_chest" plus the chest's ToString().
-            chestDiscardText.text = string.Format(Localization.Instance.GetText("treasure_chestsFull"), Localization.Instance.GetText("treasure_chest" + GetCurrentChest().ToString()));
+            // "treasure_chest" plus the chest's type.
+            chestDiscardText.text = string.Format(Localization.Instance.GetText("treasure_chestsFull"), Localization.Instance.GetText("treasure_chest" + GetCurrentChest().chestType.ToString()));
         }
         else
         {
@@ -1502,7 +1510,7 @@ public partial class ChestPopupHandler : MVCElement
         chestSpine.gameObject.Deactivate();
 
         app.hudManager.sceneFXManager.PlayFXOnce("BreakChest" + GetCurrentChest().chestType, chestSpine.transform.position, 3);
-        chestSpine.AnimationState.End -= EndBreakChest;
+        track.Complete -= EndBreakChest;
 
         UserDB.DiscardRegularChest(GetCurrentChest().chestType, (t) =>
         {

@@ -30,12 +30,11 @@ public class FontChanger : MonoBehaviour
         {
             m_text = GetComponent<Text>();
         }
+        var fontFamily = Localization.Instance.GetFont(fontKey);
+        
+        m_text.font = fontFamily.font;
         if (!ignoreSize)
         {
-            var fontFamily = Localization.Instance.GetFont(fontKey);
-            
-            m_text.font = fontFamily.font;
-            
             m_text.fontSize = fontFamily.fontSize;
         }
     }

@@ -610,7 +610,8 @@ public class FriendListHUDHandler : MVCElement
             // Disable send button
             foreach (FriendGiftHUDHandler handler in m_friendsHUDList)
             {
-                handler.EnergySent();
+                if (handler.canSendEnergy)
+                    handler.EnergySent();
             }
         }
     }

@@ -36,7 +36,7 @@ public abstract class InGamePlayNotifiable : MVCElement
 		    OnInGamePlayNotification( "start.one", ( UnityEngine.Object )this );
 
 		if( app.Start2 )
-			OnInGamePlayNotification( "start.one", ( UnityEngine.Object )this );
+			OnInGamePlayNotification( "start.two", ( UnityEngine.Object )this );
 
 		if( app.StartCompleted)
 			MVCStart();

@@ -1706,6 +1706,9 @@ public partial class IslandsController : InGamePlayNotifiable
 
     void SubtractIslandShield(Island island)
     {
+        // A hit taken by a building's protection time leaves the island's shields as they are.
+        if (island.Shields > 0)
+            island.Shields--;
     }
 
     #endregion

@@ -274,7 +274,7 @@ public class IslandsIdleController : InGamePlayNotifiable
                 wltParams2.Add("Purchases_Total", app.model.UserModel.Analytics.PurchasesTotal.ToString());
                 wltParams2.Add("Wallet_Shields", userResources[UserResourcesKey.Shields].ToString());
                 wltParams2.Add("Island_Progression", (100f * IslandUtils.PlayerIslandCompletedPercentage()).ToString());
-                wltParams2.Add("Resource", UserResourcesKey.Keys.ToString());
+                wltParams2.Add("Resource", UserResourcesKey.Cash.ToString());
                 wltParams2.Add("Resource_Value", price.ToString());
                 wltParams2.Add("Item", "null");
                 wltParams2.Add("Resource_Purchased", analyticsWorkerKey);
@@ -391,7 +391,7 @@ public class IslandsIdleController : InGamePlayNotifiable
 
             foreach (CompletedIsland completedIsland in completedIslands)
             {
-                app.model.IslandsIdleModel.WorkersPerIslands.Insert(completedIsland.Id, completedIsland.Workers);
+                app.model.IslandsIdleModel.WorkersPerIslands[completedIsland.Id] = completedIsland.Workers;
             }
 
             app.InGamePlayNotify("update.value.from.server.island.idle", null, data);

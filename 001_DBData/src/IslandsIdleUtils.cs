@@ -43,8 +43,8 @@ public static class IslandsIdleUtils
 	{
 		int totalGoldIncreasedRate = 0;
 
-		if (islandNumber > app.model.IslandsIdleModel.WorkersPerIslands.Count + offset) {
-			app.model.IslandsIdleModel.IncreaseWorkerRates.Add (0);
+		if (islandNumber >= app.model.IslandsIdleModel.WorkersPerIslands.Count + offset) {
+			app.model.IslandsIdleModel.WorkersPerIslands.Add (0);
 		}
 
 		for (int i = 0; i < app.model.IslandsIdleModel.WorkersPerIslands [islandNumber] + offset; i++) {			

@@ -33,7 +33,10 @@ public class LeaderboardPromotionHUDHandler : MVCElement
         SoundManager.instance.TransitionAudioSnapshots("Generic Overlay", SoundManager.instance.shortSnapshotTransitionTime);
 
         if (m_alreadySetup)
+        {
+            onClose();
             return;
+        }
         m_alreadySetup = true;
 
         LeaderboardPromotionHUDHandler promotionHUD = Instantiate(MVCApplication.instance.hudManager.popUpsHandler.leaderboardPromotionPopupPrefab, MVCApplication.instance.hudManager.popUpsHandler.transform, false);

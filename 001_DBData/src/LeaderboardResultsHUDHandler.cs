@@ -236,8 +236,7 @@ public class LeaderboardResultsHUDHandler : MVCElement
         LeaderboardManager.RewardLeaderboardResult(m_leaderboardRoom.LeaderboardName, (room, serverTime) =>
         {
             app.serverTime = ExtensionDBData.DateTimeFromMilliseconds(serverTime);
-            // An empty room Id skips the purchase. In that case Close runs only when an onClose
-            // callback was given.
+            // An empty room Id skips the purchase and only closes.
             if (!string.IsNullOrEmpty(room.Id))
             {
                 app.controller.shopController.BuyProduct(ShopData.ItemKind.REWARD, rewardItem.Id, _=>
@@ -248,7 +247,7 @@ public class LeaderboardResultsHUDHandler : MVCElement
                 });
                 });
             }
-            else if (m_onClose != null)
+            else
             {
                 Close();
             }

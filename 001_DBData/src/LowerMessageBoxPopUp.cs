@@ -51,17 +51,17 @@ public class LowerMessageBoxPopUp : MVCElement
 	}
 
 	/// <summary>
-	/// Only acts when the box is hidden; if it is already showing, the text and the button are left
-	/// as they are.
+	/// When the box is already showing, the text and the button's onClose are replaced at once.
 	/// </summary>
 	public void SetToShow(string txt, Action onClose = null) 
 	{
+		messageTxt.text = txt;
 		if(!gameObject.activeInHierarchy) {
-			messageTxt.text = txt;
-
 			uiMovementAnimator.StartUIMovement(UIAnimationType.EnterScreen,()=> {
 				SetToShowMessage( onClose);
 			});
+		} else {
+			SetToShowMessage(onClose);
 		}
 	}
 

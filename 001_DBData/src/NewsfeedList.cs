@@ -285,6 +285,10 @@ public class NewsfeedList : MVCElement
         {
             obj.SetActive(false);
         }
+        foreach (GameObject obj in m_feedPool)
+        {
+            obj.SetActive(false);
+        }
         m_newsList.Clear();
         m_feedList.Clear();
     }

@@ -78,12 +78,12 @@ public class OffSeasonItem : MVCElement
             m_promotionGroup.Deactivate();
         }
 
-        // DivisionRank is used without a clamp here, unlike NoDivisionGroup, so it must be a valid
-        // index into leaderboardDivisions.
-        DivisionGroupItem item = MVCApplication.instance.inGameObjectReferences.leaderboardDivisions[lbConfig.DivisionRank].divisionPrefab.GetComponent<DivisionGroupItem>();
+        // A negative DivisionRank is clamped to 0, as NoDivisionGroup does.
+        int index = Mathf.Max(lbConfig.DivisionRank, 0);
+        DivisionGroupItem item = MVCApplication.instance.inGameObjectReferences.leaderboardDivisions[index].divisionPrefab.GetComponent<DivisionGroupItem>();
         m_divisionName.outlineColor = item.NameOutline;
         m_divisionName.colorGradient = item.NameGradient;
-        m_divisionName.text = Localization.Instance.GetText("leaderboard_division_" + lbConfig.DivisionRank);
+        m_divisionName.text = Localization.Instance.GetText("leaderboard_division_" + index);
 
         m_timer.LocalizationKey = "leaderboard_beginsIn";
         // When the off-season ends the cached leaderboard room is dropped before the friends

@@ -11,8 +11,8 @@ public class PersistencesInstantiator : MonoBehaviour {
 
     // Use this for initialization
     void Awake() {
-		// The soundManager prefab is assigned here but never created.
 		CreateObject<SaveAndLoadPreferences>(saveAndLoad);
+		CreateObject<SoundManager>(soundManager);
 		CreateObject<MVCApplication>(application);
     }
 

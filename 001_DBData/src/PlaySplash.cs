@@ -18,12 +18,12 @@ public class PlaySplash : MonoBehaviour {
 
 		yield return Handheld.PlayFullScreenMovie ("LogoVerticalFull.mp4", Color.black, FullScreenMovieControlMode.Hidden, FullScreenMovieScalingMode.AspectFill);
 
-        // With activation held back, isDone stays false, so this wait does not end by itself.
+        // The movie has ended: the Loading scene may activate now, and isDone follows.
+        async.allowSceneActivation = true;
         while (!async.isDone)
         {
             yield return null;
         }
-        async.allowSceneActivation = true;
         SceneManager.UnloadSceneAsync("Splash");
 	}
 }

@@ -148,12 +148,12 @@ public class QuestController : MVCElement {
         DateTime reloadTime = DBUtils.DateTimeFromMilliseconds(app.model.UserModel.UserQuests.PetQuestList[petType].ReloadTimer);
         TimeSpan t = reloadTime - DateTime.UtcNow;
         // A new quest is drawn only after the reload time has passed and the slot is empty.
-        // Otherwise this check runs again after the remaining seconds. The delay is zero or
-        // negative once the time has passed, so an occupied slot is checked again right away.
+        // An empty slot is checked again after the remaining seconds; an occupied slot is not
+        // checked again (ClaimQuest starts the check when it empties the slot).
         if (t.TotalSeconds <= 0 && String.IsNullOrEmpty(app.model.UserModel.UserQuests.PetQuestList[petType].Id)) {
             ShuffleNewPetQuest(petType, false);
         }
-        else {
+        else if (String.IsNullOrEmpty(app.model.UserModel.UserQuests.PetQuestList[petType].Id)) {
             ExtensionMethods.ExecuteDelayed(this, CheckQuestTimer, petType, (float) t.TotalSeconds);
         }
     }
@@ -165,10 +165,6 @@ public class QuestController : MVCElement {
     /// <param name="adsSkipped">If set to <c>true</c> ads skipped</param>
     /// <param name="newPetQuestCB">New pet quest callback</param>
     public void ShuffleNewPetQuest(PetType petType, bool adsSkipped, Action newPetQuestCB = null) {
-        // Random.Range with int arguments excludes the upper bound and starts at 1, so the quest
-        // at index 0 of AllQuests is never drawn. With 10 quests the draw is 1..9.
-        int randQuest = UnityEngine.Random.Range(1, app.model.QuestsModel.AllQuests.Count);
-
         // The pet's existing quest is removed from QuestList before the replacement is drawn.
         // SetNewPetQuest adds the new one only after the server responds, so the pet has no quest
         // in the list until then.
@@ -177,20 +173,17 @@ public class QuestController : MVCElement {
             app.model.QuestsModel.QuestList.RemoveAt(index);
         }
 
-        IQuest newQuest = GetNewQuest(app.model.QuestsModel.AllQuests.Keys.ElementAt(randQuest));
-
         List<string> lastQuests = GetLastQuests();
         List<PetQuest> questsList = app.model.UserModel.UserQuests.PetQuestList.Values.ToList();
 
-        // Retries until the quest is not among the last three saved, not already held by any pet,
-        // and unlocked by the current island. If every candidate fails one of these checks, the
-        // loop does not end.
-        while (lastQuests.Contains(newQuest.Id) ||
-               questsList.Find(q => q.Id == newQuest.Id) != null ||
-               newQuest.UnlockIsland > app.model.IslandsModel.CurrentIslandNumber) {
-            randQuest = UnityEngine.Random.Range(1, app.model.QuestsModel.AllQuests.Count);
-            newQuest = GetNewQuest(app.model.QuestsModel.AllQuests.Keys.ElementAt(randQuest));
-        }
+        // The quest is drawn, every one alike, from those that are not among the last three saved,
+        // not already held by any pet, and unlocked by the current island; with none left the
+        // draw throws.
+        List<string> candidates = app.model.QuestsModel.AllQuests.Keys.Where(key =>
+            !lastQuests.Contains(key) &&
+            questsList.Find(q => q.Id == key) == null &&
+            GetNewQuest(key).UnlockIsland <= app.model.IslandsModel.CurrentIslandNumber).ToList();
+        IQuest newQuest = GetNewQuest(candidates[UnityEngine.Random.Range(0, candidates.Count)]);
 
         SetNewPetQuest(petType, newQuest, adsSkipped, newPetQuestCB);
     }
@@ -351,8 +344,8 @@ public class QuestController : MVCElement {
     /// <param name="progressList"></param>
     public void EventProgress(List<QuestProgress> progressList) {
         for (int i = 0; i < app.model.QuestsModel.QuestList.Count; i++) {
-            // The outer bound is checked again here because the matches below increment i inside
-            // this loop.
+            // A quest takes at most one event of the list: after a match the event loop stops and
+            // the next quest is tested against every event.
             for (int j = 0; j < progressList.Count && i < app.model.QuestsModel.QuestList.Count; j++) {
                 IQuest currentQuest = app.model.QuestsModel.QuestList[i];
                 if ((currentQuest.QuestState == QuestStates.Progress) &&
@@ -362,12 +355,7 @@ public class QuestController : MVCElement {
                         if (progressList[j].questSource == QuestSources.Any &&
                             progressList[j].questSubType == AnyPetQuest.Any.ToString()) {
                             currentQuest.IncrementProgress(progressList[j].quantity);
-                            // After a match the quest index is advanced as well as the event
-                            // index. The next event is then tested against the following quest, so
-                            // each quest takes at most one event per pass and the quests that come
-                            // after are matched from a later event.
-                            i++;
-                            continue;
+                            break;
                         }
                     }
                     else {
@@ -383,8 +371,7 @@ public class QuestController : MVCElement {
                                     // for them.
                                     if (currentQuest.GetPetType() == app.model.UserModel.activePet) {
                                         currentQuest.IncrementProgress(progressList[j].quantity);
-                                        i++;
-                                        continue;
+                                        break;
                                     }
                                     handledByPet = true;
                                 }
@@ -397,8 +384,7 @@ public class QuestController : MVCElement {
                                 currentQuest.Subtype == AnyPetQuest.Any.ToString()) {
                                 if (!currentQuest.IsGeneralQuest()) {
                                     currentQuest.IncrementProgress(progressList[j].quantity);
-                                    i++;
-                                    continue;
+                                    break;
                                 }
                             }
                         }
@@ -455,9 +441,10 @@ public class QuestController : MVCElement {
 
             UserDB.SetPetQuest(petType, petQuest, false, userQuests => {
                 canClaim = true;
-                claimedCB();
                 app.model.UserModel.UserQuests = userQuests;
                 app.model.QuestsModel.QuestList.Remove(questToRemove);
+                // The caller refills the slot from the models, so they are replaced first.
+                claimedCB();
                 // This starts the cooldown check for the now-empty slot.
                 CheckQuestTimer(petType);
             }, null);

@@ -29,15 +29,15 @@ public class RateUsHUDHandler : MVCElement
 
         m_stars.SetActive(showStars);
 
-        FlowManager.SetScreen(FlowManager.screen.RateUs);
-
-        // A stored ask flag skips the popup, but the screen has already been set above.
+        // A stored ask flag skips the popup before its screen is set.
         if (PlayerPrefs.GetInt(rateUsAskedKey, 0) != 0)
         {
             if (closeCB != null)
                 closeCB();
             return;
         }
+
+        FlowManager.SetScreen(FlowManager.screen.RateUs);
 
         // Touches stay off until Close turns them back on.
         app.hudManager.interactionManager.DisableAllTouches();

@@ -31,7 +31,7 @@ public class ResourceEffect : MonoBehaviour {
         
         iTween.ScaleTo(gameObject, new Vector3(1.0f, 1.0f, 1.0f), timer);
         // The rise takes half of timer while scaling takes all of it, so with timer 1 the effect
-        // stops rising after 0.5 s and keeps growing for another 0.5 s.
+        // stops rising after 0.5 s, when DisableSpinEarnIcon hides it.
         iTween.MoveTo(gameObject, iTween.Hash("position", localPosition, "islocal", true, "time", timer / 2,
 			"easeType", iTween.EaseType.easeInSine, "oncompletetarget", gameObject, "oncomplete", "DisableSpinEarnIcon"));
 	}
@@ -64,6 +64,14 @@ public class ResourceEffect : MonoBehaviour {
         iTween.ScaleTo(gameObject, new Vector3(1.0f, 1.0f, 1.0f), timer);
         iTween.MoveTo(gameObject, iTween.Hash("position", localPosition, "islocal", true, "time", timer / 2,
             "easeType", iTween.EaseType.easeInSine, "oncompletetarget", gameObject, "oncomplete", "DisableSpinEarnIcon"));
+	}
+
+	/// <summary>
+	/// Called by name when the rise ends; OnDisable then removes the effect.
+	/// </summary>
+	void DisableSpinEarnIcon()
+	{
+		gameObject.SetActive (false);
 	}
 
 	/// <summary>

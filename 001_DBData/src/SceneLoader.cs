@@ -63,5 +63,6 @@ public class SceneLoader : MVCElement {
 	/// </summary>
 	private void DelayedLoadScene()
 	{
+		app.scenesManager.LoadScene(this.sceneToLoad, true);
 	}
 }

@@ -56,7 +56,9 @@ public class ScreenNotchManager : MonoBehaviour
         }
 
         yield return StartCoroutine(DetectNotch());
-        ApplyNotch(rect, top);
+        // A device missing from the list keeps the rect's own size.
+        if (m_notchDetected)
+            ApplyNotch(rect, top);
     }
 
     private IEnumerator DetectNotch()

@@ -138,7 +138,6 @@ public class SocialManager : MVCElement
                 });
                 m_socialInfo = sInfo;
                 MVCApplication.instance.model.UserModel.SocialInfo = m_socialInfo;
-                socialInfoCB(m_socialInfo);
             });
         }
     }
@@ -966,7 +965,7 @@ public class SocialManager : MVCElement
     /// </summary>
     public static void GetUsersInfo(List<string> idList, List<string> fieldsList, System.Action<Dictionary<string, GSData>> usersInfoCB)
     {
-        if (idList.Count < 0)
+        if (idList.Count == 0)
         {
             usersInfoCB(new Dictionary<string, GSData>());
         }
@@ -1110,18 +1109,24 @@ public class SocialManager : MVCElement
                             return;
                         }
                     }
-                    if (answerCB != null)
-                        answerCB();
+                    SendInviteAnswer(id, hasAccepted, isFromCode, isReferral, answerCB);
                 }), null, false);
             }
             else
             {
                 if (answerCB != null)
                     answerCB();
-                
-                return;
             }
+            return;
         }
+        SendInviteAnswer(id, hasAccepted, isFromCode, isReferral, answerCB);
+    }
+
+    /// <summary>
+    /// The rest of AnswerInviteRequest, once a code invite has been checked against the friends.
+    /// </summary>
+    private void SendInviteAnswer(string id, bool hasAccepted, bool isFromCode, bool isReferral, System.Action answerCB)
+    {
         if(isReferral)
         {
             if(app.model.UserModel.InviteInfo.Referee != null 

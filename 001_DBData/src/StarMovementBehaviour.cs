@@ -143,7 +143,7 @@ public class StarMovementBehaviour : MVCElement
 			
 			yPos = FastEasing(_oneSecondTimer, _currentPosition.y, _finalPosition.y - _currentPosition.y, 1);
 			// Mathf.Lerp clamps its factor, so at t = 1 this gives the x of the starHud object.
-			xPos = Mathf.Lerp(_oneSecondTimer, _islandFloor.transform.position.x, _oneSecondTimer);
+			xPos = Mathf.Lerp(_currentPosition.x, _islandFloor.transform.position.x, _oneSecondTimer);
 			
 			transform.position = new Vector3(xPos, yPos, transform.position.z);
 			

@@ -75,6 +75,7 @@ public partial class StoreHUDHandler : MVCElement
 	string PP_LAST_DAILY_NOTIFICATION = "StoreHUDHandler_LastDailyNotification";
 
 	private List<BundleItemView> m_promotionItems = new List<BundleItemView>();
+	private List<TieredBundleItemView> m_tieredItems = new List<TieredBundleItemView>();
 	private Stack<Action> m_onClose = new Stack<Action>();
 
 	public InventoryManager m_inventoryManager
@@ -475,6 +476,26 @@ public partial class StoreHUDHandler : MVCElement
 				}
 			});
 		}, true);
+
+		// Each tiered offer shows the player's current tier, so its view is built again on every
+		// open: a purchase moves the tier.
+		for (int i = 0; i < m_tieredItems.Count; i++)
+		{
+			Destroy(m_tieredItems[i].gameObject);
+		}
+		m_tieredItems.Clear();
+
+		for (int i = 0; i < tieredItemsObject.keys.Count; i++)
+		{
+			ShopData.TieredItem tieredItem = ShopData.TieredItem.Load(tieredItemsObject.keys[i]);
+			app.controller.shopController.GetCurrentTierItem(tieredItem.Id, delegate (string bundleId)
+			{
+				TieredBundleItemView tieredItemView = Instantiate(IAITieredBundlePrefab, m_bundleParent, false);
+				tieredItemView.Setup(tieredItem, ShopData.BundleItem.Load(bundleId));
+				m_tieredItems.Add(tieredItemView);
+				ActivateDailyOffer();
+			});
+		}
 	}
 
 	/// <summary>

@@ -21,6 +21,7 @@ public class TieredBundleItemView : BundleItemView
 			{
 				if (success)
 				{
+					app.hudManager.storeConfirmationHUDHandler.SetupToShowFX(BundleItem);
 					app.controller.shopController.MoveIndex(m_tieredItem.Id, (DBData.ItemPurchased purchased) =>
 					{
 						UserDB.SetItemPurchased(m_tieredItem.Id, purchased, (DBData.PurchasesInfo purchaseInfo) => { app.model.UserModel.PurchasesInfo = purchaseInfo; }, null);

@@ -372,6 +372,8 @@ public partial class TreasuresController : InGamePlayNotifiable
 			keysRoutine[i] = null;
 		}
 		keysRoutine.Clear();
+		// A key's flight runs on the key itself, so only the key can stop it.
+		foreach (KeyMovementBehaviour key in app.hudManager.treasureHUDHandler.keyClaimButton.GetComponentsInChildren<KeyMovementBehaviour>()) key.StopAllCoroutines();
 	}
 
 	private void OnApplicationFocus(bool focused)

@@ -297,7 +297,7 @@ public class TreasuresHUDHandler : MVCElement
 		if (app.model.TreasuresModel.KeysAvailable == app.model.TreasuresModel.MaxKeysToClaimBase)
         {
             keysReadyFX.Deactivate();
-			SoundManager.instance.StopLoopingFX("Treasure_Rest");
+			SoundManager.instance.StopLoopingFX("Treasure_RestingAnimation");
 			SoundManager.instance.StopLoopingFX("Play_Turtle_Sleeping");
 			// "End_Rest" plays once, then "Working" loops. The working sound waits 1.567 s so it
 			// starts with the loop.

@@ -14,9 +14,14 @@ public class TutorialInteractionManager : InteractionManager
     }
 
     /// <summary>
-    /// Left empty, so the back button has no effect while this manager is in use.
+    /// The back button stays off until the game status is past the tutorial; this manager stays in
+    /// use for the rest of that session.
     /// </summary>
     public override void BackButton()
     {
+        if (app.gameStatus > GameStatus.TUTORIAL_REVENGE)
+        {
+            base.BackButton();
+        }
     }
 }

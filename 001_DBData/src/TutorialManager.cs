@@ -584,9 +584,7 @@ public partial class TutorialManager : MVCElement
                 Firebase.Analytics.FirebaseAnalytics.LogEvent("TutorialStepShield");
                 AppsFlyer.trackRichEvent("TutorialStepShield", new Dictionary<string, string>());
                 break;
-            // This case matches GAMEPLAY_STEAL, not the TUTORIAL_SLICE_STEAL set by
-            // SetSliceToSteal.
-            case GameStatus.GAMEPLAY_STEAL:
+            case GameStatus.TUTORIAL_SLICE_STEAL:
                 Firebase.Analytics.FirebaseAnalytics.LogEvent("TutorialStepSteal");
                 AppsFlyer.trackRichEvent("TutorialStepSteal", new Dictionary<string, string>());
                 break;

@@ -678,7 +678,9 @@ public class UserDB
 
     public static void SetImmunity(string type, Action<PlayerStatus> playerStatusCB, Action<string> errorCB = null)
     {
-        GamesparksPlugin.Instance.SendRequest("SetImmunity", (response) => 
+        var data = new GameSparks.Core.GSRequestData();
+        data.Add("type", type);
+        GamesparksPlugin.Instance.SendJsonTODB("SetImmunity", data, (response) => 
         {
             playerStatusCB(PlayerStatus.FromJson(response.GetJson("PlayerStatus")));
         }, errorCB);

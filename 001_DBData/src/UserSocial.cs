@@ -148,9 +148,9 @@ public class UserSocial
     {
         GamesparksPlugin.Instance.SendRequest("VerifyReferral", response =>
         {
+            MVCApplication.instance.model.UserModel.InviteInfo.Referee.HasSent = true;
             if (verifyCB != null)
             {
-                MVCApplication.instance.model.UserModel.InviteInfo.Referee.HasSent = true;
                 verifyCB();
             }
         }, error => { });

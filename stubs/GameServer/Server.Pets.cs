@@ -51,13 +51,20 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Stores the pet's quest; a quest skipped by an ad counts the ad watched.
+		/// Stores the pet's quest; a quest skipped by an ad counts the ad watched. An empty quest sent with a
+		/// ReloadTimer (a claimed mission) starts the configuration's "MissionCooldown" (s): its ReloadTimer
+		/// becomes the time (ms) when the cooldown ends.
 		/// </summary>
 		private JObject SetPetQuest(Call call)
 		{
 			JObject json = call.Json;
 			JObject quests = J.Obj(call.Player, "UserQuests");
-			J.Obj(quests, "PetQuestList")[J.Str(json, "PetType") ?? string.Empty] = json["PetQuest"] != null ? json["PetQuest"].DeepClone() : new JObject();
+			JObject quest = json["PetQuest"] is JObject ? (JObject)json["PetQuest"].DeepClone() : new JObject();
+			if (string.IsNullOrEmpty(J.Str(quest, "Id")) && J.Num(quest, "ReloadTimer") > 0)
+			{
+				quest["ReloadTimer"] = J.Number(Now + J.Num(m_config, "MissionCooldown") * 1000);
+			}
+			J.Obj(quests, "PetQuestList")[J.Str(json, "PetType") ?? string.Empty] = quest;
 			if (J.Bool(json, "AdsSkipped"))
 			{
 				J.Add(quests, "AdsAmountWatched", 1);

@@ -19,13 +19,18 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Stores the chests won (ChestSlots), the cash spent towards the next one and the index in the drop cycle.
+		/// Adds the chests just won (ChestSlots) after the stored ones, and stores the cash spent towards the next
+		/// one and the index in the drop cycle.
 		/// </summary>
 		private JObject UpdateRegularChests(Call call)
 		{
 			JObject json = call.Json;
 			JObject treasures = J.Obj(call.Player, "Treasures");
-			treasures["ChestSlots"] = json["ChestSlots"] != null ? json["ChestSlots"].DeepClone() : new JArray();
+			JArray slots = J.Arr(treasures, "ChestSlots");
+			foreach (string chest in StringList(json["ChestSlots"]))
+			{
+				slots.Add(chest);
+			}
 			treasures["MoneySpent"] = J.Number(J.Num(json, "MoneySpent"));
 			treasures["IndexProgress"] = J.Number(J.Num(json, "IndexProgress"));
 			return Parts(call.Player, "Treasures");
@@ -48,7 +53,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Puts the chest at position NewChest (the one just won, after the slots) into slot OldChest.
+		/// Exchanges the chest at position NewChest (the one just won, after the slots) with the one in slot
+		/// OldChest, which becomes the chest in hand.
 		/// </summary>
 		private JObject SwapRegularChest(Call call)
 		{
@@ -60,8 +66,9 @@ namespace GameServer
 			{
 				throw new ServerError("ChestSlots", "NOT_FOUND");
 			}
+			JToken kept = slots[slot];
 			slots[slot] = slots[won].DeepClone();
-			slots.RemoveAt(won);
+			slots[won] = kept.DeepClone();
 			return Parts(call.Player, "Treasures");
 		}
 

@@ -1508,7 +1508,7 @@ namespace DBData
                 }
                 if (JMng._JMng.HasField("SocialInfo", jsonObject))
                 {
-                    referee.SocialInfo = SocialInfo.FromJson(JMng._JMng.GetJSONObject("SocialInfo", jsonObject).str);
+                    referee.SocialInfo = SocialInfo.FromJson(JMng._JMng.GetJSONObject("SocialInfo", jsonObject).ToString());
                 }
             }
 
