@@ -7,9 +7,10 @@ namespace Host
 {
 	/// <summary>
 	/// Starts the game as the phone does (the Splash scene first) and runs its frames. Where the boot waits
-	/// for a tap that a new player makes to get into the game, it plays the player's part: the guest
-	/// sign-in on the account panel, the intro's pages and a name in the name popup. It stops when the game
-	/// waits for the player otherwise (the tutorial's first message, the wheel screen) or at the frame limit.
+	/// for a tap that a player makes to get into the game, it plays the player's part: the guest sign-in on
+	/// the account panel, the intro's pages, a name in the name popup, closing the newsfeed that the
+	/// startup shows. It stops when the game waits for the player otherwise (the tutorial's first message,
+	/// the wheel screen) or at the frame limit.
 	/// </summary>
 	public static class Boot
 	{
@@ -41,6 +42,8 @@ namespace Host
 					Tap(GameObject.Find("btnNext"));
 				else if (waiting == "name popup" && giveName)
 					GiveName();
+				else if (waiting == "newsfeed")
+					Act(MVCApplication.instance.hudManager.popUpsHandler.newsfeedPopup.Close);
 				else if (waiting != null)
 				{
 					Reached = waiting;
@@ -66,9 +69,14 @@ namespace Host
 				return null;
 			if (app.hudManager.popUpsHandler.changeDisplayNamePopup.gameObject.activeInHierarchy)
 				return "name popup";
+			if (IsOpen(app.hudManager.popUpsHandler.newsfeedPopup))
+				return "newsfeed";
 			TutorialMessageHUD message = UnityEngine.Object.FindObjectOfType<TutorialMessageHUD>();
 			if (message)
 				return "tutorial message";
+			List<string> open = OpenPopups();
+			if (open.Count > 0)
+				return "popup " + open[0];
 			if (app.StartCompleted && !app.StartupRunning && !app.HasQueue && FlowManager.CurrentScreen == "Roulette")
 				return "wheel screen";
 			return null;
@@ -101,6 +109,34 @@ namespace Host
 			}
 		}
 
+		// a popup is open when its object is on (and its panel, for those that show a panel inside)
+		public static bool IsOpen(MonoBehaviour popup)
+		{
+			string panel;
+			if (!popup.gameObject.activeInHierarchy)
+				return false;
+			if (!SceneBuilders.PopupPanels.TryGetValue(popup.GetType(), out panel))
+				return true;
+			GameObject inside = (GameObject)popup.GetType().GetField(panel, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+			return inside.activeInHierarchy;
+		}
+
+		// the main scene's popups that are open
+		public static List<string> OpenPopups()
+		{
+			List<string> open = new List<string>();
+			MVCApplication app = MVCApplication.instance;
+			if (!app || !(app.curScene is MVCMainScene))
+				return open;
+			foreach (System.Reflection.FieldInfo field in typeof(PopUpsHandler).GetFields())
+			{
+				MonoBehaviour popup = field.GetValue(app.hudManager.popUpsHandler) as MonoBehaviour;
+				if (popup && !field.Name.EndsWith("Prefab") && field.FieldType.Assembly == typeof(PopUpsHandler).Assembly && IsOpen(popup))
+					open.Add(field.Name);
+			}
+			return open;
+		}
+
 		// the screen that FlowManager holds and the popups that are open
 		public static string Screen()
 		{
@@ -113,17 +149,7 @@ namespace Host
 			{
 				screen = "(none)";
 			}
-			List<string> open = new List<string>();
-			MVCApplication app = MVCApplication.instance;
-			if (app && app.curScene && app.curScene.hudManager)
-			{
-				foreach (System.Reflection.FieldInfo field in typeof(PopUpsHandler).GetFields())
-				{
-					MonoBehaviour popup = field.GetValue(app.curScene.hudManager.popUpsHandler) as MonoBehaviour;
-					if (popup && popup.gameObject.activeInHierarchy && !field.Name.EndsWith("Prefab") && field.FieldType.Assembly == typeof(PopUpsHandler).Assembly)
-						open.Add(field.Name);
-				}
-			}
+			List<string> open = OpenPopups();
 			return screen + (open.Count > 0 ? " (open: " + string.Join(", ", open) + ")" : "");
 		}
 	}

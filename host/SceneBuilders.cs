@@ -149,7 +149,14 @@ namespace Host
 			foreach (string slice in new string[] { "Gold1", "Gold2", "Gold3", "Gold4", "Gold5", "Gold6", "Attack", "Steal", "Shield", "MoreSpins" })
 				roulette.rouletteSlicesSetup.Add(new SliceData { sliceName = slice });
 			roulette.rouletteSlice = Prefab<SliceComponent>("rouletteSlice");
-			roulette.rouletteMovementPresets = new List<RoulettePreset> { ScriptableObject.CreateInstance<RoulettePreset>() };
+			RoulettePreset preset = ScriptableObject.CreateInstance<RoulettePreset>();
+			preset.accelerationCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+			preset.accelerationSpins = 2f;
+			preset.accelerationTimeToFullSpeed = 1f;
+			preset.decelerationCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+			preset.decelerationSpins = 2f;
+			preset.decelerationTimeToComplete = 2f;
+			roulette.rouletteMovementPresets = new List<RoulettePreset> { preset };
 
 			// the tutorial starts switched off
 			main.tutorialManager = Child(root, "TutorialManager");
@@ -209,6 +216,16 @@ namespace Host
 			PopUpsHandler popups = hud.popUpsHandler = Add<PopUpsHandler>(hud.gameObject, "PopUps");
 			ClosedPopups(popups);
 			popups.petQuestsPopup.m_panelButton = Add<Button>(popups.petQuestsPopup.gameObject, "panelButton").gameObject;
+			// the newsfeed's two tabs and its list items
+			foreach (string tab in new string[] { "m_feedToggleButton", "m_newsToggleButton" })
+			{
+				Button button = Add<Button>(popups.newsfeedPopup.gameObject, tab);
+				button.gameObject.AddComponent<Animator>();
+				Set(popups.newsfeedPopup, tab, button);
+			}
+			Set(popups.newsfeedPopup, "m_listItemPrefab", Prefab<NewsHUDHandler>("newsItem"));
+			Set(popups.newsfeedPopup, "m_feedItemPrefab", Prefab<FeedHUDHandler>("feedItem"));
+			popups.petListPopup.m_petLisItemPrefab = Prefab<PetListItem>("petListItem");
 
 			// the scene's particle effects that the game plays by name
 			hud.sceneFXManager = Add<FXManager>(hud.gameObject, "SceneFX");
@@ -221,6 +238,7 @@ namespace Host
 			upper.stars = Label(upper.gameObject, "stars", "0");
 
 			ScreenNavigationHandler navigation = hud.screenNavigationHandler = Add<ScreenNavigationHandler>(hud.gameObject, "ScreenNavigation");
+			navigation.mainOverlay = Add<Button>(navigation.gameObject, "mainOverlay").gameObject;
 			navigation.rouletteHUDHandler = Add<RouletteHUDHandler>(navigation.gameObject, "RouletteHUD");
 			navigation.rouletteHUDHandler.objectButton = Add<Button>(navigation.rouletteHUDHandler.gameObject, "objectButton").gameObject;
 			navigation.mainOptionsHUDHandler = Add<MainOptionsHUDHandler>(navigation.gameObject, "MainOptions");
@@ -231,8 +249,14 @@ namespace Host
 				navigation.mainOptionsHUDHandler.genericNotificationIcons.Add(Child(navigation.mainOptionsHUDHandler.gameObject, "notificationIcon" + i));
 		}
 
-		// every popup of the game starts closed (its object inactive); the two that the game instantiates
-		// are prefabs
+		// the popups that stay on and show a panel inside: the panel's field
+		public static readonly Dictionary<System.Type, string> PopupPanels = new Dictionary<System.Type, string>
+		{
+			{ typeof(NewsfeedList), "m_root" }, { typeof(SocialPopup), "m_root" }, { typeof(QuestHUDManager), "m_questPanel" }
+		};
+
+		// every popup of the game starts closed: its object is off, but for the three that stay on and
+		// switch a panel inside; the two that the game instantiates are prefabs
 		static void ClosedPopups(PopUpsHandler popups)
 		{
 			foreach (FieldInfo field in typeof(PopUpsHandler).GetFields())
@@ -245,12 +269,25 @@ namespace Host
 					continue;
 				}
 				GameObject popup = Child(popups.gameObject, field.Name);
-				field.SetValue(popups, popup.AddComponent(field.FieldType));
-				popup.SetActive(false);
+				Component component = popup.AddComponent(field.FieldType);
+				field.SetValue(popups, component);
+				string panel;
+				if (PopupPanels.TryGetValue(field.FieldType, out panel))
+				{
+					GameObject inside = Child(popup, panel);
+					inside.SetActive(false);
+					Set(component, panel, inside);
+				}
+				else
+					popup.SetActive(false);
 			}
 		}
 
-		// ---- helpers
+		// a serialized private field, as the scene file sets it
+		static void Set(Component component, string field, object value)
+		{
+			component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+		}
 
 		// a script slot that the scene file leaves empty: the engine stand-in would make a new working object
 		// for an empty one, so it gets a component on a switched-off object, which runs nothing

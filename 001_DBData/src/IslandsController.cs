@@ -1338,7 +1338,7 @@ public partial class IslandsController : InGamePlayNotifiable
         }
 
         buildingBase.UpdateCurrentSprite();
-        InventoryManager.instance.UpdateLocalResource(UserResourcesKey.Cash, -price);
+        InventoryManager.instance.UpdateLocalResource(UserResourcesKey.Cash, -price, false);
 
         UserDB.PurchaseIslandBuilding(buildingBase.Island.IslandNumber, (int)buildingBase.CurrentActiveBuilding.BuildingType, price, fullPrice, (userResources, treasures, activeIsland, divisionPromoted) => {
             var _floatAnalytics = new Dictionary<string, double>();
@@ -1581,7 +1581,7 @@ public partial class IslandsController : InGamePlayNotifiable
         }
 
         buildingBase.UpdateCurrentSprite();
-        InventoryManager.instance.UpdateLocalResource(UserResourcesKey.Cash, -price);
+        InventoryManager.instance.UpdateLocalResource(UserResourcesKey.Cash, -price, false);
 
         UserDB.PurchaseIslandBuilding(buildingBase.Island.IslandNumber, (int)buildingBase.CurrentActiveBuilding.BuildingType, price, fullPrice, (userResources, treasures, activeIsland, divisionPromoted) => {
             LeaderboardManager.DumpLeaderboardRoom("Global");

@@ -497,7 +497,7 @@ public class RouletteView : MVCElement
             spins.text = (Math.Min(app.model.RouletteModel.SpinsLeft, app.model.RouletteModel.rouletteMaxSpins)) + "/" + app.model.RouletteModel.rouletteMaxSpins;
             app.view.rouletteView.UpdateRouletteTimer((float)app.model.RouletteModel.secondsPassed);
             UpdateSpinCounterValue();
-        }));
+        }), true);
     }
 
     public void UpdateSpinsHUDByTime(int spinsToFill)

@@ -1,5 +1,6 @@
 // Stand-in for the Firebase SDK's Firebase.Storage (FirebaseStorage, StorageReference,
-// StorageProgress, DownloadState, StorageException): this storage holds no files, so every
+// StorageProgress, DownloadState, StorageException): this storage holds only the blank asset
+// bundles of data/bundles (looked up by the file name that ends the address); any other
 // download fails on a later frame with "object not found" and writes nothing.
 using System;
 using System.Threading;
@@ -72,6 +73,9 @@ namespace Firebase.Storage
 
 		public StorageTask GetFileAsync(string destinationFilePath, IProgress<DownloadState> progressHandler = null, CancellationToken cancelToken = default(CancellationToken))
 		{
+			string stored = System.IO.Path.Combine(AppContext.BaseDirectory, "data", "bundles", m_url.Substring(m_url.LastIndexOf('/') + 1));
+			if (System.IO.File.Exists(stored))
+				return new StorageTask(delegate () { System.IO.File.Copy(stored, destinationFilePath, true); });
 			Debug.Log("Firebase Storage: GetFileAsync " + m_url + " to " + destinationFilePath + ": no such file");
 			return new StorageTask(NotFound());
 		}

@@ -13,7 +13,11 @@ namespace Firebase.Storage
 	{
 		readonly FrameContinuations m_continuations = new FrameContinuations();
 
-		internal StorageTask(Exception error) : base(delegate () { throw error; })
+		internal StorageTask(Exception error) : this(delegate () { throw error; })
+		{
+		}
+
+		internal StorageTask(Action work) : base(work)
 		{
 			Engine.After(0, delegate ()
 			{

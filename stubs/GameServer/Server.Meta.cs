@@ -100,11 +100,14 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The asset bundles' versions: this server holds no asset bundles.
+		/// The asset bundles' versions: the blank bundles of data/bundles, version 1, for this build's version.
 		/// </summary>
 		private JObject GetBundlesVersion(Call call)
 		{
-			return new JObject { { "json", new JObject { { "bundles", new JObject() }, { "versions", new JArray() } } } };
+			JObject bundles = new JObject();
+			foreach (string file in Directory.GetFiles(Path.Combine(m_dataFolder, "bundles")))
+				bundles[Path.GetFileName(file)] = new JObject { { "version", 1 }, { "preload", false } };
+			return new JObject { { "json", new JObject { { "bundles", new JObject { { "art", bundles } } }, { "versions", new JArray(Application.version) } } } };
 		}
 
 		// ---- web addresses

@@ -135,6 +135,9 @@ namespace UnityEngine
 
 		readonly Dictionary<string, Object> m_assets = new Dictionary<string, Object>();
 
+		// No art: a bundle file here lists its blank assets, one "Type name" a line.
+		string[] m_listed = new string[0];
+
 		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles()
 		{
 			return s_bundles.ToArray();
@@ -149,6 +152,7 @@ namespace UnityEngine
 				{
 					AssetBundle bundle = new AssetBundle();
 					bundle.name = Path.GetFileName(path);
+					bundle.m_listed = File.ReadAllLines(path);
 					s_bundles.Add(bundle);
 					request.m_bundle = bundle;
 				}
@@ -161,24 +165,39 @@ namespace UnityEngine
 
 		public T LoadAsset<T>(string name) where T : Object
 		{
-			Object found;
-			if (!m_assets.TryGetValue(name, out found) || !found)
-			{
-				found = Resources.Placeholder(name, typeof(T));
-				m_assets[name] = found;
-			}
-			return found as T;
+			return Array.Find(LoadAllAssets<T>(), asset => asset.name == name);
 		}
 
-		// the bundle's contents are not known here: none
 		public Object[] LoadAllAssets()
 		{
-			return new Object[0];
+			return LoadAllAssets<Object>();
 		}
 
 		public T[] LoadAllAssets<T>() where T : Object
 		{
-			return new T[0];
+			List<T> assets = new List<T>();
+			foreach (string line in m_listed)
+			{
+				string[] entry = line.Split(new[] { ' ' }, 2);
+				Type type = entry.Length == 2 ? FindType(entry[0]) : null;
+				if (type != null && typeof(T).IsAssignableFrom(type))
+				{
+					Object found;
+					if (!m_assets.TryGetValue(entry[1], out found) || !found)
+						m_assets[entry[1]] = found = Resources.Placeholder(entry[1], type);
+					assets.Add((T)found);
+				}
+			}
+			return assets.ToArray();
+		}
+
+		static Type FindType(string name)
+		{
+			foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (Type type in assembly.GetTypes())
+					if (type.Name == name && typeof(Object).IsAssignableFrom(type))
+						return type;
+			return null;
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)
