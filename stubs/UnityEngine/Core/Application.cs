@@ -100,7 +100,7 @@ namespace UnityEngine
 
 		public static string identifier
 		{
-			get { return "com.syrevex.games.kingboom"; }
+			get { return "com.example.game"; }
 		}
 
 		public static SystemLanguage systemLanguage
@@ -119,7 +119,7 @@ namespace UnityEngine
 			{
 				string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 				if (string.IsNullOrEmpty(path))
-					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".kingboom");
+					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data");
 				path = Path.GetFullPath(path);
 				Directory.CreateDirectory(path);
 				return path;
