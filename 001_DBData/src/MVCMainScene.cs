@@ -434,8 +434,7 @@ public class MVCMainScene : MVCScene
     }
 
     /// <summary>
-    /// Must match the branches of CheckChests; only overflow cases queue the step, since the
-    /// fitting case needs no popup.
+    /// Must match the branches of CheckChests: overflowing slots or any old chest queue the step.
     /// </summary>
     private bool NeedsToCheckChests()
     {
@@ -452,12 +451,8 @@ public class MVCMainScene : MVCScene
 
         if (oldChests.Count > 0)
         {
-            int chestSlotsToFill = GetChestUtils.GetMaxAmountChest() - application.model.TreasuresModel.ChestSlots.Count;
-
-            if (oldChests.Count > chestSlotsToFill)
-                return true;
-            else
-                return false;
+            // CheckChests moves the old chests that fit into the free slots and shows the rest.
+            return true;
         }
         else
             return false;

@@ -36,6 +36,8 @@ public class NewsHUDHandler : MonoBehaviour {
 
     public void FillData (INews news) {
 		m_userPicutre.GetUserPicture(news.SenderSocialInfo, news.IsVIP);
+        // Rows are reused, so the icon that referral and accepted rows hide is shown again first.
+        m_imageIcon.gameObject.Activate();
         // Under one hour the time is shown in minutes, e.g. 59 minutes shows "59", 61 minutes
         // shows "1" hour.
         int hours = (int)(DateTime.UtcNow - news.Date).TotalHours;
@@ -81,8 +83,7 @@ public class NewsHUDHandler : MonoBehaviour {
         {
             var referral = news as ReferralNews;
             m_msg.text = string.Format(Localization.Instance.GetText("news_friendReferral"), referral.SenderSocialInfo.DisplayName.EncodeGS());
-            // Referral and accepted rows hide the icon; this item does not turn it back on for
-            // other kinds.
+            // Referral and accepted rows hide the icon.
             m_imageIcon.gameObject.Deactivate();
         }
         else if(news is AcceptedNews)

@@ -33,7 +33,8 @@ public class QuestController : MVCElement {
     /// <param name="_userQuestsObj">_user quests object</param>
     public void PreloadQuests(UserQuests _userQuestsObj) {
         // The quest list is rebuilt from scratch. Pets whose saved id is no longer in Pet_Quests
-        // get a freshly drawn quest, which is added asynchronously.
+        // get a freshly drawn quest, which is added asynchronously. An empty slot is left to
+        // CheckQuestsTimers, which draws its quest once its cooldown has passed.
         app.model.QuestsModel.QuestList = new List<IQuest>();
         Dictionary<PetType, PetQuest> userPetQuests = _userQuestsObj.PetQuestList;
         app.model.QuestsModel.AllQuests = app.serverJsonManager.GetDicionaryOfJSONObject("Pet_Quests");
@@ -44,8 +45,7 @@ public class QuestController : MVCElement {
             if (app.model.QuestsModel.AllQuests.ContainsKey(userPetQuests[p].Id)) {
                 app.model.QuestsModel.QuestList.Add(GetNewQuest(userPetQuests[p].Id));
             }
-            else {
-                //Is empty
+            else if (!String.IsNullOrEmpty(userPetQuests[p].Id)) {
                 ShuffleNewPetQuest(p, false);
             }
         }

@@ -1189,7 +1189,8 @@ public partial class TutorialManager : MVCElement
 
     /// <summary>
     /// Swaps the IslandsController in sceneControllers for the TutorialIslandsController on this
-    /// object. If none is found the index is -1 and RemoveAt throws.
+    /// object. If none is found the index is -1 and RemoveAt throws. Enabled with this object, the
+    /// tutorial controller has already registered itself, and is added only once.
     /// </summary>
     public void OverrideIslandController()
     {
@@ -1197,7 +1198,8 @@ public partial class TutorialManager : MVCElement
         app.controller.sceneControllers.RemoveAt(islandControllerIndex);
 
         var islandController = GetComponent<TutorialIslandsController>();
-        app.controller.sceneControllers.Add(islandController);
+        if (!app.controller.sceneControllers.Contains(islandController))
+            app.controller.sceneControllers.Add(islandController);
         app.controller.IslandController = islandController;
     }
 

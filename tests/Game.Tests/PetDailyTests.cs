@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameServer;
 using Host;
 using Newtonsoft.Json.Linq;
@@ -18,6 +19,27 @@ namespace Game.Tests
 		public PetDailyTests()
 		{
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
+			CachePetBundles(m_folder);
+		}
+
+		// The pets' art as a returning player's phone holds it, downloaded: the asset bundles that the pet room
+		// and the missions panel load (a bundle file of the stand-ins lists its blank assets, "Type name" a line).
+		static void CachePetBundles(string folder)
+		{
+			Directory.CreateDirectory(folder);
+			List<string> pets = new List<string>(), chests = new List<string>(), emoji = new List<string>(), cards = new List<string>();
+			foreach (PetType pet in Enum.GetValues(typeof(PetType)))
+			{
+				pets.Add("SkeletonDataAsset " + pet + "_SkeletonData");
+				chests.Add("SkeletonDataAsset " + pet + "Chest_SkeletonData");
+				emoji.Add("SkeletonDataAsset " + pet + "Emoji_SkeletonData");
+				cards.Add("Texture2D PetCard_" + pet);
+				cards.Add("Texture2D PetCard_" + pet + "_Locked");
+			}
+			File.WriteAllLines(Path.Combine(folder, "pets"), pets);
+			File.WriteAllLines(Path.Combine(folder, "petchests"), chests);
+			File.WriteAllLines(Path.Combine(folder, "petemoji"), emoji);
+			File.WriteAllLines(Path.Combine(folder, "cardimages"), cards);
 		}
 
 		public void Dispose()
@@ -29,8 +51,7 @@ namespace Game.Tests
 		}
 
 		// Boots the game; once the guest has signed in, its stored record is made a returning player's (island 1,
-		// tutorials seen, the Pig unlocked) and changed by `change`, then the main scene loads that record. The
-		// boot runs to the wheel screen, or while it stops short of it, until the scene's data has loaded.
+		// tutorials seen, the Pig unlocked) and changed by `change`, then the boot runs to the wheel screen.
 		static MVCApplication BootReturning(Action<JObject> change)
 		{
 			Boot.Start();
@@ -42,16 +63,50 @@ namespace Game.Tests
 			record["ActiveIsland"]["Id"] = 1;
 			record["Pets"]["Pig"]["Level"] = 1;
 			change(record);
-			int loadedFor = 0;
-			for (int i = 0; i < Boot.FrameLimit && loadedFor < 300; i++)
-			{
-				if (Boot.Run(1, true))
-					break;
-				if (MVCApplication.instance && MVCApplication.instance.Start2)
-					loadedFor++;
-			}
-			Assert.True(MVCApplication.instance.Start2, "the main scene's data did not load: " + Boot.Reached);
+			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			Assert.Equal("wheel screen", Boot.Reached);
+			SceneContent(MVCApplication.instance);
 			return MVCApplication.instance;
+		}
+
+		// What the scene file and its prefabs hold and the host's scene does not: the rows of the scene's
+		// references that show each resource (a sprite and a title material), the missions popup's two prefabs
+		// (a mission slot and the progress badge, each with the Animator that the game asks its object for), the
+		// sound mixer's snapshot for the chest popup and the daily rewards' tile.
+		static void SceneContent(MVCApplication app)
+		{
+			Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+			List<ResourceImgColor> rows = new List<ResourceImgColor>();
+			foreach (DBData.UserResourcesKey key in Enum.GetValues(typeof(DBData.UserResourcesKey)))
+				rows.Add(new ResourceImgColor { resource = key, sprite = sprite, titleMaterial = new Material(Shader.Find("UI/Default")) });
+			app.inGameObjectReferences.resourcesReferences = rows.ToArray();
+
+			QuestHUDManager missions = app.hudManager.popUpsHandler.petQuestsPopup;
+			foreach (string field in new string[] { "m_questItemPrefab", "m_progressPrefab" })
+			{
+				Type type = field == "m_questItemPrefab" ? typeof(PetQuestItem) : typeof(MissionProgressItem);
+				GameObject prefab = ((Component)Resources.Load("PetDailyTests/" + field, type)).gameObject;
+				if (!prefab.GetComponent<Animator>())
+					prefab.AddComponent<Animator>();
+				typeof(QuestHUDManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(missions, prefab);
+			}
+
+			SoundManager.instance.availableSnapshots.Add(SoundManager.instance.audioMixer.FindSnapshot("Chest Pop Up"));
+
+			// the daily rewards' tile, with its two item slots (an image and a count each)
+			DailyRewardItemView tile = Resources.Load<DailyRewardItemView>("PetDailyTests/dailyTile");
+			for (int i = tile.itemImages.Count; i < 2; i++)
+			{
+				tile.itemImages.Add(Resources.Load<UnityEngine.UI.Image>("PetDailyTests/dailyTileImage" + i));
+				tile.itemValuesText.Add(Resources.Load<TMPro.TextMeshProUGUI>("PetDailyTests/dailyTileCount" + i));
+			}
+			app.hudManager.dailyRewardHUDHandler.dailyItemPrefab1 = app.hudManager.dailyRewardHUDHandler.dailyItemPrefab2 = tile.gameObject;
+		}
+
+		// a part of a mission slot (a serialized field of its prefab)
+		static object Part(PetQuestItem slot, string field)
+		{
+			return typeof(PetQuestItem).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
 		}
 
 		static JObject Stored
@@ -64,9 +119,10 @@ namespace Game.Tests
 			return app.model.UserModel.pets.Find(p => p.PetType == type);
 		}
 
-		static JObject Quest(string id, int progression)
+		// a pet's mission slot as the record stores it: the quest's id (empty: no quest), easy, nothing done yet
+		static JObject Quest(string id)
 		{
-			return new JObject { { "Id", id }, { "Difficulty", 0 }, { "Progression", progression }, { "ReloadTimer", 0 } };
+			return new JObject { { "Id", id }, { "Difficulty", 0 }, { "Progression", 0 }, { "ReloadTimer", 0 } };
 		}
 
 		static double Now
@@ -86,16 +142,22 @@ namespace Game.Tests
 			});
 			PetHUDHandler room = app.hudManager.popUpsHandler.petPopup;
 
-			// the Wolf's card in the pet list, then its Select button
-			room.OpenPanel(Pet(app, PetType.Wolf));
+			// the pet list (its cards in the server's order: Pig, Wolf...), the Wolf's card, then its Select button
+			PetListHUDHandler list = app.hudManager.popUpsHandler.petListPopup;
+			list.Open();
+			Assert.True(Engine.RunUntil(() => list.m_pnlContent.activeSelf, 60));
+			list.m_scrollRect.content.GetComponentsInChildren<PetListItem>()[1].OpenPanel();
+			Assert.True(Engine.RunUntil(() => room.gameObject.activeSelf, 10));
 			room.SelectPet();
 			Assert.True(Engine.RunUntil(() => (string)Stored["PlayerStatus"]["ActivePet"] == "Wolf", 30));
 			Engine.Run(5);
 			Assert.Equal(PetType.Wolf, app.model.UserModel.activePet);
 
-			// the Pig's card, then Level Up: level 3 costs 20 bronze and 5 silver Pig tokens and gives a star
+			// back to the list, the Pig's card, then Level Up: level 3 costs 20 bronze and 5 silver Pig tokens and
+			// gives a star
 			double stars = (double)Stored["UserResources"]["Exp"];
-			room.OpenPanel(Pet(app, PetType.Pig));
+			room.Close();
+			list.m_scrollRect.content.GetComponentsInChildren<PetListItem>()[0].OpenPanel();
 			room.LevelUpPet();
 			Assert.True(Engine.RunUntil(() => Pet(app, PetType.Pig).Level == 3, 30));
 			Assert.Equal(3, (int)Stored["Pets"]["Pig"]["Level"]);
@@ -108,7 +170,8 @@ namespace Game.Tests
 		public void AMissionReachesItsGoalAndItsClaimPaysAPetChest()
 		{
 			MVCApplication app = BootReturning(record =>
-				record["UserQuests"]["PetQuestList"] = new JObject { { "Pig", Quest("quest_spin_wheel", 0) } });
+				record["UserQuests"]["PetQuestList"] = new JObject { { "Pig", Quest("quest_spin_wheel") } });
+			QuestHUDManager missions = app.hudManager.popUpsHandler.petQuestsPopup;
 			IQuest mission = app.model.QuestsModel.QuestList.Find(q => q.Id == "quest_spin_wheel");
 			Assert.Equal(PetType.Pig, mission.GetPetType());
 
@@ -119,21 +182,45 @@ namespace Game.Tests
 			Assert.Equal(5, (int)Stored["UserQuests"]["PetQuestList"]["Pig"]["Progression"]);
 
 			// the missions panel, then the Pig's Claim button
-			QuestHUDManager missions = app.hudManager.popUpsHandler.petQuestsPopup;
 			missions.Open();
 			PetQuestItem pigSlot = missions.GetComponentsInChildren<PetQuestItem>(true)[0];
+			Assert.True(Engine.RunUntil(() => pigSlot.isActiveAndEnabled, 90));
 			pigSlot.ClaimChest();
 			Assert.True(Engine.RunUntil(() => app.model.UserModel.UserQuests.PetQuestList[PetType.Pig].Id == "", 30));
 
-			// the slot is empty and cooling down for the configuration's MissionCooldown (3600 s)
+			// the slot is empty and cooling down for the configuration's MissionCooldown (3600 s), and shows so
 			Assert.DoesNotContain(mission, app.model.QuestsModel.QuestList);
 			JObject slot = (JObject)Stored["UserQuests"]["PetQuestList"]["Pig"];
 			Assert.Equal("", (string)slot["Id"]);
 			Assert.InRange((double)slot["ReloadTimer"], Now + 3590000, Now + 3600000);
+			Assert.True(Engine.RunUntil(() => ((TMPro.TextMeshProUGUI)Part(pigSlot, "m_timerText")).text == "0:59:59", 30));
+			Assert.True(((GameObject)Part(pigSlot, "m_coolDownObject")).activeSelf);
+			Assert.False(((GameObject)Part(pigSlot, "m_buttonClaim")).activeSelf);
 			// the chest popup holds the Pig's chest of its level 1 (the first of its chest levels)
 			PetChest chest = Assert.IsType<PetChest>(app.hudManager.popUpsHandler.chestPopUp.GetCurrentChest());
 			Assert.Equal(PetType.Pig, chest.petType);
 			Assert.Equal(0, chest.level);
+		}
+
+		[Fact]
+		public void AnEmptyMissionSlotGetsOneMissionOnlyOnceItsCooldownHasPassed()
+		{
+			MVCApplication app = BootReturning(record =>
+			{
+				record["Pets"]["Wolf"]["Level"] = 1;
+				JObject pig = Quest(""), wolf = Quest("");
+				pig["ReloadTimer"] = Now - 1000;
+				wolf["ReloadTimer"] = Now + 600000;
+				record["UserQuests"]["PetQuestList"] = new JObject { { "Pig", pig }, { "Wolf", wolf } };
+			});
+
+			// the Pig's cooldown had passed: one mission drawn for it; the Wolf's has ten minutes to go
+			Assert.True(Engine.RunUntil(() => app.model.QuestsModel.QuestList.Count > 0, 30));
+			Engine.Run(30);
+			IQuest mission = Assert.Single(app.model.QuestsModel.QuestList);
+			Assert.Equal((string)Stored["UserQuests"]["PetQuestList"]["Pig"]["Id"], mission.Id);
+			Assert.Equal(PetType.Pig, mission.GetPetType());
+			Assert.Equal("", (string)Stored["UserQuests"]["PetQuestList"]["Wolf"]["Id"]);
 		}
 
 		[Fact]
@@ -151,11 +238,16 @@ namespace Game.Tests
 			DailyController daily = app.controller.dailyController;
 			Assert.True(daily.CanClaim());
 
-			// day 3's tile, then its Claim button, then the confirmation popup's close
-			daily.SendClaimDaily("daily_3");
-			Assert.True(Engine.RunUntil(() => (int)Stored["Rewards"]["Daily"]["CurrentStreak"] == 3, 30));
+			// the daily rewards' tiles, day 3's Claim button, then the confirmation popup's close
+			StoreConfirmationHUDHandler confirmation = app.hudManager.storeConfirmationHUDHandler;
+			app.hudManager.dailyRewardHUDHandler.StartDailyRewards(true);
+			DailyRewardItemView[] tiles = app.hudManager.dailyRewardHUDHandler.prefabsContainer.GetComponentsInChildren<DailyRewardItemView>();
+			Assert.Equal(7, tiles.Length);
+			tiles[2].ClaimTodayReward();
+			Assert.True(Engine.RunUntil(() => FlowManager.CurrentScreen == "StoreConfirmation", 30));
+			Assert.Equal(3, (int)Stored["Rewards"]["Daily"]["CurrentStreak"]);
 			Assert.Equal(3, (int)Stored["UserResources"]["Keys"]);
-			app.hudManager.storeConfirmationHUDHandler.Close();
+			confirmation.Close();
 
 			DBData.DailyRewards streak = app.model.UserModel.Rewards.DailyRewards;
 			Assert.Equal(3, streak.CurrentStreak);
@@ -170,14 +262,16 @@ namespace Game.Tests
 			MVCApplication app = BootReturning(record => record["UserResources"]["Spins"] = 3);
 			RewardVideoView mascot = app.view.rewardVideoView;
 
-			// the mascot comes down with an offer once a video has loaded and the offer's cooldown has passed
+			// down to the wheel, where the mascot comes down with an offer once a video has loaded and the offer's
+			// cooldown has passed
+			app.hudManager.screenNavigationHandler.GoToLowerScreensByButton();
 			Assert.True(Engine.RunUntil(() => mascot.bunnySpine.gameObject.activeSelf, 2500));
 			ResourcesAdsInfo offer = AdsUtils.GetCurrentResource();
 			double before = (double)Stored["UserResources"][offer.type.ToString()];
 
-			// its button, the video to the end, then the reward popup's Claim button
+			// its button and the video to the end (one more watched of this offer), then the reward popup's Claim
 			mascot.WatchVideoAction();
-			Assert.True(Engine.RunUntil(() => mascot.btnClaim.interactable, 30));
+			Assert.True(Engine.RunUntil(() => offer.videosPerRefreshWatched == 1, 30));
 			mascot.btnClaim.onClick.Invoke();
 			Assert.True(Engine.RunUntil(() => (double)Stored["UserResources"][offer.type.ToString()] == before + offer.valuePerVideo, 30));
 			Assert.Equal(1, (int)Stored["AdsInfo"][offer.type.ToString()]["WatchedTimes"]);
@@ -191,12 +285,12 @@ namespace Game.Tests
 				record["Pets"]["Wolf"]["Level"] = 1;
 				record["UserQuests"]["PetQuestList"] = new JObject
 				{
-					{ "Pig", Quest("quest_build_house", 0) }, { "Wolf", Quest("quest_build_statue", 0) },
+					{ "Pig", Quest("quest_build_house") }, { "Wolf", Quest("quest_build_statue") },
 				};
 			});
 			QuestController quests = app.controller.questController;
 			HashSet<string> drawn = new HashSet<string>();
-			for (int draw = 0; draw < 30; draw++)
+			for (int draw = 0; draw < 100; draw++)
 			{
 				List<string> excluded = quests.GetLastQuests();
 				foreach (DBData.PetQuest held in app.model.UserModel.UserQuests.PetQuestList.Values)
@@ -214,6 +308,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EachMissionTakesItsEventFromAListOfEvents()
+		{
+			MVCApplication app = BootReturning(record =>
+			{
+				record["Pets"]["Wolf"]["Level"] = 1;
+				record["UserQuests"]["PetQuestList"] = new JObject
+				{
+					{ "Pig", Quest("quest_build_house") }, { "Wolf", Quest("quest_build_statue") },
+				};
+			});
+
+			// events reported together, as a hit of an attack reports its building's (the easy goals are 1)
+			app.controller.questController.EventProgress(new List<QuestProgress>
+			{
+				new QuestProgress(QuestType.BuildAction, QuestSources.Any, "Statue", 1),
+				new QuestProgress(QuestType.BuildAction, QuestSources.Any, "House", 1),
+			});
+			Assert.True(Engine.RunUntil(() => app.model.QuestsModel.QuestList.TrueForAll(q => q.QuestState == QuestStates.Completed), 30));
+			Assert.Equal(1, (int)Stored["UserQuests"]["PetQuestList"]["Pig"]["Progression"]);
+			Assert.Equal(1, (int)Stored["UserQuests"]["PetQuestList"]["Wolf"]["Progression"]);
+		}
+
+		[Fact]
 		public void TheDailyStreakStartsOverAfterTheLastDayAndWaitsTwentyHours()
 		{
 			MVCApplication app = BootReturning(record =>
@@ -226,14 +343,15 @@ namespace Game.Tests
 			});
 			DailyController daily = app.controller.dailyController;
 			DBData.DailyRewards streak = app.model.UserModel.Rewards.DailyRewards;
-			// 19 hours after the last claim: not yet
+			// 19 hours after the last claim: not yet; an hour later it can be claimed
 			Assert.False(daily.CanClaim());
 			streak.RedeemDate = streak.RedeemDate.AddHours(-1);
 			Assert.True(daily.CanClaim());
 
-			// the seventh and last day
-			daily.SendClaimDaily("daily_7");
-			Assert.True(Engine.RunUntil(() => (int)Stored["Rewards"]["Daily"]["TotalStreak"] == 14, 30));
+			// the seventh and last day's tile
+			app.hudManager.dailyRewardHUDHandler.StartDailyRewards(true);
+			app.hudManager.dailyRewardHUDHandler.prefabsContainer.GetComponentsInChildren<DailyRewardItemView>()[6].ClaimTodayReward();
+			Assert.True(Engine.RunUntil(() => FlowManager.CurrentScreen == "StoreConfirmation", 30));
 			app.hudManager.storeConfirmationHUDHandler.Close();
 
 			Assert.Equal(0, streak.CurrentStreak);

@@ -1,7 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using Xunit;
+using Assets.SimpleAndroidNotifications;
+using GameServer;
+using Host;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
 
 namespace Game.Tests
 {
@@ -9,22 +17,433 @@ namespace Game.Tests
 	public class TutorialSettingsTests : IDisposable
 	{
 		readonly string m_folder = Path.Combine(Path.GetTempPath(), "job17-" + Guid.NewGuid().ToString("N"));
+		readonly ITestOutputHelper m_output;
+		readonly List<string> m_played = new List<string>();
 
-		public TutorialSettingsTests()
+		public TutorialSettingsTests(ITestOutputHelper output)
 		{
+			m_output = output;
+			NotificationManager.Scheduled.Clear();
+			ForgetEarlierStarts();
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
 			Engine.Reset();
 		}
 
 		public void Dispose()
 		{
+			File.Delete(PortugueseTexts);
 			Engine.Reset();
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 			if (Directory.Exists(m_folder))
 				Directory.Delete(m_folder, true);
 		}
 
+		// a second language that the server answers (data/ holds English only): the texts these tests read
+		const int Portuguese = 28;
+
+		static string PortugueseTexts
+		{
+			get { return Path.Combine(AppContext.BaseDirectory, "data", "localization", Portuguese + ".json"); }
+		}
+
+		static void AddPortuguese()
+		{
+			JObject texts = new JObject { { "SpinsTitleNotification", "Giros cheios" }, { "KeysTitleNotification", "Chaves prontas" } };
+			JObject portuguese = new JObject { { "_id", Portuguese }, { "Name", "Portuguese" }, { "IsAvailable", true } };
+			JObject english = new JObject { { "_id", 10 }, { "Name", "English" }, { "IsAvailable", true } };
+			JObject file = new JObject { { "result", new JArray(english, portuguese) }, { "language", new JObject(portuguese) { { "Texts", texts } } } };
+			File.WriteAllText(PortugueseTexts, file.ToString());
+		}
+
+		// a start in a new process: Engine.Reset sends no OnDisable, so the wheel views of earlier starts in this
+		// process would stay subscribed to the wheel's static events, and each would spend a spin
+		static void ForgetEarlierStarts()
+		{
+			foreach (System.Reflection.FieldInfo field in typeof(Roulette).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+					field.SetValue(null, null);
+		}
+
+		static MVCApplication App
+		{
+			get { return MVCApplication.instance; }
+		}
+
+		static int StoredStatus()
+		{
+			return (int)Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID)["PlayerStatus"]["GameStatus"];
+		}
+
+		// a new player booted as the program does, up to the tutorial's first message
+		static void NewPlayerAtTheTutorial()
+		{
+			Boot.Start();
+			WheelResultEffects();
+			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			Assert.Equal("tutorial message", Boot.Reached);
+		}
+
+		// a player who has finished the tutorial, booted a second time as the program does, up to the wheel;
+		// edit changes the stored record before that second start
+		static void ReturningPlayerAtTheWheel(Action<JObject> edit = null)
+		{
+			NewPlayerAtTheTutorial();
+			JObject saved = JObject.Parse(File.ReadAllText(Server.SavePath));
+			JObject record = (JObject)saved["Players"][GamesparksPlugin.Instance.UserID];
+			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
+			if (edit != null)
+				edit(record);
+			File.WriteAllText(Server.SavePath, saved.ToString());
+
+			ForgetEarlierStarts();
+			Boot.Start();
+			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			Assert.Equal("wheel screen", Boot.Reached);
+			// what the boot itself logged is other areas' (the stand-in's bundles hold no art); the tests check
+			// that their own paths log nothing
+			Engine.Exceptions.Clear();
+		}
+
+		// the settings popup, closed, as the main scene's HUD holds it with its toggles and language picker wired
+		// to their handlers (the host's scene has none)
+		static SettingsHUDHandler SettingsPopup()
+		{
+			GameObject popup = Child(App.hudManager.popUpsHandler.gameObject, "settingsPopup");
+			popup.SetActive(false);
+			SettingsHUDHandler settings = popup.AddComponent<SettingsHUDHandler>();
+			settings.m_picture = Child(popup, "picture").AddComponent<UserPictureHUD>();
+			settings.m_picture.userPicture = Child(settings.m_picture.gameObject, "image").AddComponent<Image>();
+			settings.m_userName = Child(popup, "userName").AddComponent<TMPro.TextMeshProUGUI>();
+			settings.m_uid = Child(popup, "uid").AddComponent<TMPro.TextMeshProUGUI>();
+			settings.m_versionNumber = Child(popup, "version").AddComponent<TMPro.TextMeshProUGUI>();
+			settings.m_sfxToggle = Child(popup, "sfx").AddComponent<Toggle>();
+			settings.m_musicToggle = Child(popup, "music").AddComponent<Toggle>();
+			settings.m_sfxToggle.onValueChanged.AddListener(on => settings.SetupSound());
+			settings.m_musicToggle.onValueChanged.AddListener(on => settings.SetupMusic());
+			GameObject language = Child(popup, "language");
+			language.SetActive(false);
+			settings.m_selectableText = language.AddComponent<UISelectableText>();
+			settings.m_selectableText.m_text = Child(language, "text").AddComponent<TMPro.TextMeshProUGUI>();
+			settings.m_selectableText.m_nextButton = Child(language, "next").AddComponent<Button>();
+			settings.m_selectableText.m_prevButton = Child(language, "previous").AddComponent<Button>();
+			settings.m_selectableText.OnChangeEvent += text => settings.SetupLanguage();
+			language.SetActive(true);
+			return settings;
+		}
+
+		// the wheel's result effects, which the server's configuration names for each tier of a win (the effect
+		// that ends the win and frees the wheel): data/config.json has none yet
+		static readonly string[] ResultEffects = { "CashSmall", "CashMedium", "CashBig", "SpinsSmall" };
+
+		static void WheelResultEffects()
+		{
+			JObject config = Server.Instance.Config;
+			config["CashResultTiers"]["Small"]["ResultFX"] = "CashSmall";
+			config["CashResultTiers"]["Medium"]["ResultFX"] = "CashMedium";
+			config["CashResultTiers"]["Big"]["ResultFX"] = "CashBig";
+			config["SpinsResultTiers"]["Small"]["ResultFX"] = "SpinsSmall";
+		}
+
+		// the effects that a spin plays on the wheel and the deck, as the scene holds them (the host's scene has none;
+		// its one FXManager fills both slots)
+		static void WheelEffects()
+		{
+			Effects(App.view.rouletteView.rouletteFX, false, "SpinWheel", "EarnSpins");
+			Effects(App.view.rouletteView.rouletteFX, false, ResultEffects);
+			Effects(App.view.deckView.deckFX, false, "SpinButtonPress");
+		}
+
+		// effects that play on the scene (instantiated: made from a prefab under an anchor)
+		static void Effects(FXManager manager, bool instantiated, params string[] names)
+		{
+			List<FX> effects = new List<FX>(manager.fxList ?? new FX[0]);
+			foreach (string name in names)
+			{
+				GameObject container = Child(manager.gameObject, name);
+				if (instantiated)
+				{
+					Child(container, "anchor");
+					effects.Add(new FX { fxName = name, particleObjPrefab = new GameObject(name), fxContainer = container, fxParent = "anchor", fxParticleSystems = new List<ParticleSystem>() });
+				}
+				else
+				{
+					container.AddComponent<ParticleSystem>();
+					effects.Add(new FX { fxName = name, particleOnScene = container, fxParticleSystems = new List<ParticleSystem>() });
+				}
+			}
+			manager.fxList = effects.ToArray();
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.AddComponent<RectTransform>();
+			child.transform.SetParent(parent.transform, false);
+			return child;
+		}
+
+		// what the tutorial's first steps show and the host's scene does not hold: the build popup's buildings,
+		// the building's effects and ribbon, the wheel's effects and its timer's colour for each world, the
+		// attack target's picture on the top bar
+		static void TutorialContent()
+		{
+			BuildPopupItems();
+			ConstructionHUDHandler construction = App.hudManager.screenNavigationHandler.constructionHUDManager;
+			Effects(construction.playerIslandFXManager, true, "BuildOverlay", "BuildingComplete", "FindChestFX");
+			construction.ribbonAndBuilderSpine.gameObject.AddComponent<Canvas>();
+			WheelEffects();
+			App.view.rouletteView.rouletteTimerBGColors.colorsPerWorld = new List<Color> { Color.white, Color.white, Color.white, Color.white, Color.white };
+			SocialHUDHandler target = App.hudManager.upperHUDHandler.attackSelectionPanel.AddComponent<SocialHUDHandler>();
+			target.userPicture = Child(target.gameObject, "picture").AddComponent<UserPictureHUD>();
+			target.userPicture.userPicture = target.userPicture.gameObject.AddComponent<Image>();
+		}
+
+		// the build popup's five rows of five buildings (each with its cost and check mark), as the scene holds
+		// them (the host's scene has none)
+		static void BuildPopupItems()
+		{
+			BuildPopUpHandler popup = App.hudManager.popUpsHandler.buildPopUp;
+			List<BuildPopUpItem>[] rows = { popup.categoryOneItems, popup.categoryTwoItems, popup.categoryThreeItems, popup.categoryFourItems, popup.categoryFiveItems };
+			for (int row = 0; row < rows.Length; row++)
+			{
+				GameObject group = Child(popup.gameObject, "group" + row);
+				popup.groupItems.Add(group.transform);
+				for (int level = 0; level < 5; level++)
+				{
+					GameObject item = Child(group, "item" + row + level);
+					item.AddComponent<Image>();
+					item.AddComponent<Button>();
+					Child(item, "cost").AddComponent<TMPro.TextMeshProUGUI>();
+					Child(item, "imgCheck").AddComponent<Image>();
+					rows[row].Add(item.AddComponent<BuildPopUpItem>());
+				}
+			}
+		}
+
+		// the player's part in the tutorial: a tap on the message or on the hand, or the swipe that the hand
+		// shows (as InteractionManager reports a swipe to its listeners), where the tutorial waits for one
+		void PlayTutorialStep()
+		{
+			TutorialMessageHUD message = UnityEngine.Object.FindObjectOfType<TutorialMessageHUD>();
+			if (message && message.GetComponent<Button>().interactable)
+			{
+				if (m_played.Count == 0 || m_played[m_played.Count - 1] != "message: " + message.messageTextCompoment.text)
+					m_played.Add("message: " + message.messageTextCompoment.text);
+				Touch(message.CheckForTextOver);
+				return;
+			}
+			TutorialHandManager hand = UnityEngine.Object.FindObjectOfType<TutorialHandManager>();
+			if (hand && hand.handSpine.gameObject.activeInHierarchy && hand._button.gameObject.activeInHierarchy && hand._button.triggers.Count > 0)
+			{
+				string animation = hand.handSpine.AnimationState.GetCurrent(0).Animation.Name;
+				m_played.Add("hand: " + animation + " " + hand._currentHandAction.Method.Name);
+				if (animation == "swipe_right" || animation == "swipe_left")
+					Touch(() => App.hudManager.interactionManager.OnSwipeEvent(animation == "swipe_right" ? Direction.Right : Direction.Left));
+				else
+					Touch(() => hand._button.OnPointerDown(new PointerEventData(null)));
+			}
+		}
+
+		// a touch, as the event system sends it: what it throws is logged and the frames go on
+		static void Touch(Action action)
+		{
+			try
+			{
+				action();
+			}
+			catch (Exception e)
+			{
+				Engine.Exceptions.Add(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace);
+			}
+		}
+
+		// plays the tutorial until the condition holds; what was played shows in the test's output
+		void Play(Func<bool> until, int maxFrames)
+		{
+			for (int frame = 0; frame < maxFrames && !until(); frame++)
+			{
+				PlayTutorialStep();
+				Engine.Step();
+			}
+			foreach (string played in m_played)
+				m_output.WriteLine(played);
+			foreach (string exception in Engine.Exceptions)
+				m_output.WriteLine(exception);
+		}
+
+		// ---- the jobs
+
+		[Fact]
+		public void TheTutorialRunsFromItsStartThroughTheFirstSpinsToTheAttack()
+		{
+			NewPlayerAtTheTutorial();
+			Assert.Equal((int)GameStatus.TUTORIAL_START, StoredStatus());
+			TutorialContent();
+
+			// Hoots' lines, the first building, a swipe to the wheel and four spins that the tutorial sets up:
+			// the last one lands on Attack and the attack begins
+			string attackPrompt = "message: " + Localization.Instance.GetText("tutorial_attack_hoots_1a");
+			Play(() => m_played.Contains(attackPrompt), 3000);
+			Assert.Contains(attackPrompt, m_played);
+			Assert.Equal(new[] { "TA_OpenToBuyBuilding", "TA_BuyFirstBuilding", "TA_GoToRoulette", "TA_FirstSpinWheel", "TA_SpinWheel2k", "TA_SpinWheel100k", "TA_SpinWheelToAttack" },
+				m_played.FindAll(step => step.StartsWith("hand: ")).ConvertAll(step => step.Substring(step.LastIndexOf(' ') + 1)));
+			Assert.Equal("Attack", App.model.RouletteModel.rouletteReference.currentSliceComponent.GetSliceName());
+			Assert.Equal(BottomGameScreens.Attack, App.hudManager.screenNavigationHandler.currentBottomGameScreen);
+			// the tutorial's islands controller stands in for the game's one, once
+			Assert.Single(App.controller.sceneControllers.FindAll(controller => controller is IslandsController));
+			Assert.IsType<TutorialIslandsController>(App.controller.IslandController);
+
+			// what the server keeps: the step, Le Maze tower (the third row's first building) and the spins left
+			JObject record = Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID);
+			Assert.Equal((int)GameStatus.TUTORIAL_SLICE_FIRST_ATTACK, StoredStatus());
+			int leMaze = (int)App.model.IslandsModel.PlayerIsland.BuildingBases[2].Buildings[0].BuildingType;
+			Assert.Equal(0, (int)record["ActiveIsland"]["Buildings"][leMaze]);
+			Assert.Equal(3, (int)record["UserResources"]["Spins"]);
+		}
+
+		[Fact]
+		public void TheBackButtonClosesTheOpenPopup()
+		{
+			ReturningPlayerAtTheWheel();
+			SettingsHUDHandler settings = SettingsPopup();
+			settings.Open();
+			Engine.Run(5);
+			Assert.Equal("Settings", FlowManager.CurrentScreen);
+
+			// the device's back key, as InteractionManager reads it
+			App.hudManager.interactionManager.BackButton();
+			Engine.Run(5);
+			Assert.False(settings.gameObject.activeInHierarchy);
+			Assert.Equal("Roulette", FlowManager.CurrentScreen);
+
+			// the rate-us popup, once answered, opens no more and leaves the screens as they are
+			PlayerPrefs.SetInt("RateUs_Asked", 1);
+			bool closed = false;
+			App.hudManager.popUpsHandler.rateUsPopup.Open(() => closed = true);
+			Assert.True(closed);
+			Assert.False(App.hudManager.popUpsHandler.rateUsPopup.gameObject.activeInHierarchy);
+			Assert.Equal("Roulette", FlowManager.CurrentOpenedScreen);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void MutedMusicStaysMutedOnTheNextStart()
+		{
+			ReturningPlayerAtTheWheel();
+			SettingsHUDHandler settings = SettingsPopup();
+			settings.Open();
+			Assert.True(settings.m_musicToggle.isOn);
+
+			// the music toggle switched off, then the settings closed
+			settings.m_musicToggle.isOn = false;
+			settings.Close();
+			Assert.True(SoundManager.instance.isMusicMute);
+			Assert.False(SoundManager.instance.isSFXMute);
+
+			Boot.Start();
+			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			Assert.True(SoundManager.instance.isMusicMute);
+			Assert.False(SoundManager.instance.isSFXMute);
+			settings = SettingsPopup();
+			settings.Open();
+			Assert.False(settings.m_musicToggle.isOn);
+			Assert.True(settings.m_sfxToggle.isOn);
+		}
+
+		[Fact]
+		public void AFullWheelSchedulesItsNotificationOnceASpinIsSpent()
+		{
+			int full = 0;
+			ReturningPlayerAtTheWheel(record =>
+			{
+				full = App.model.RouletteModel.rouletteMaxSpins;
+				record["UserResources"]["Spins"] = full;
+				record["PlayerStatus"]["NextSpinEarned"] = 0;
+			});
+			Assert.False(NotificationManager.Scheduled.ContainsKey((int)NotificationTypes.Spins));
+
+			// a spin, as the spin button starts it
+			WheelEffects();
+			App.view.rouletteView.SpinRoulette(false);
+			Assert.True(Engine.RunUntil(() => NotificationManager.Scheduled.ContainsKey((int)NotificationTypes.Spins), 300));
+			Assert.Equal(full - 1, (int)Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID)["UserResources"]["Spins"]);
+
+			// the spent spin comes back with the wave that starts now, an hour from now
+			dynamic notification = NotificationManager.Scheduled[(int)NotificationTypes.Spins];
+			Assert.InRange(((TimeSpan)notification.Delay).TotalMinutes, 59, 61);
+			Assert.Equal(Localization.Instance.GetText("SpinsTitleNotification"), (string)notification.Title);
+			Assert.Equal(Localization.Instance.GetText("SpinsTextNotification"), (string)notification.Message);
+		}
+
+		[Fact]
+		public void ALanguageSwitchRelabelsTheLocalizedTexts()
+		{
+			ReturningPlayerAtTheWheel();
+			FontFamily title = new FontFamily(FontFamily.fontKey.Title) { fontSize = 40 };
+			Localization.Instance.fonts = new List<FontFamily> { new FontFamily(FontFamily.fontKey.Default) { fontSize = 30 }, title };
+
+			// a label keyed by its own text, one keyed in its component, and one that only takes the font
+			Text label = Child(App.hudManager.gameObject, "label").AddComponent<Text>();
+			label.text = "SpinsTitleNotification";
+			label.gameObject.AddComponent<Localize>().fontKey = FontFamily.fontKey.Title;
+			TMPro.TextMeshProUGUI tmpLabel = Child(App.hudManager.gameObject, "tmpLabel").AddComponent<TMPro.TextMeshProUGUI>();
+			tmpLabel.gameObject.AddComponent<Localize_TMPro>().m_key = "KeysTitleNotification";
+			Text fixedSize = Child(App.hudManager.gameObject, "fixedSize").AddComponent<Text>();
+			fixedSize.fontSize = 12;
+			FontChanger fontOnly = fixedSize.gameObject.AddComponent<FontChanger>();
+			fontOnly.fontKey = FontFamily.fontKey.Title;
+			fontOnly.ignoreSize = true;
+			Engine.Run(2);
+			Assert.Equal("Spins refilled", label.text);
+			Assert.Equal(title.font, label.font);
+			Assert.Equal(40, label.fontSize);
+			Assert.Equal("Keys ready", tmpLabel.text);
+			Assert.Equal(title.font, fixedSize.font);
+			Assert.Equal(12, fixedSize.fontSize);
+
+			AddPortuguese();
+			Localization.Instance.SwitchLanguage(Portuguese);
+			Assert.True(Engine.RunUntil(() => Localization.Instance.GetCurrentLanguage._id == Portuguese, 100));
+			Engine.Run(2);
+			Assert.Equal("Giros cheios", label.text);
+			Assert.Equal("Chaves prontas", tmpLabel.text);
+			Assert.Equal(Portuguese, PlayerPrefs.GetInt(Settings.PP_LanguageKey));
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		// ---- the rules
+
+		[Fact]
+		public void ASavedTutorialStepResumesThereWithThatStepsResources()
+		{
+			// a player who left during the third scripted spin
+			NewPlayerAtTheTutorial();
+			JObject saved = JObject.Parse(File.ReadAllText(Server.SavePath));
+			saved["Players"][GamesparksPlugin.Instance.UserID]["PlayerStatus"]["GameStatus"] = (int)GameStatus.TUTORIAL_SLICE_100K;
+			File.WriteAllText(Server.SavePath, saved.ToString());
+			ForgetEarlierStarts();
+			Boot.Start();
+			WheelResultEffects();
+			TutorialHandManager hand = null;
+			for (int frame = 0; frame < Boot.FrameLimit && !(hand && hand._currentHandAction != null && hand._button.triggers.Count > 0); frame++)
+			{
+				Boot.Run(1, true);
+				hand = UnityEngine.Object.FindObjectOfType<TutorialHandManager>();
+			}
+
+			// the hand waits on the spin button for that spin, with that step's spins and cash
+			Assert.Equal("TA_SpinWheel100k", hand._currentHandAction.Method.Name);
+			JObject record = Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID);
+			Assert.True(Engine.RunUntil(() => (int)record["UserResources"]["Spins"] == 5, 100));
+			Assert.Equal(102000, (double)record["UserResources"]["Cash"]);
+
+			// its spin saves the next step, and the attack comes after it
+			WheelEffects();
+			Play(() => StoredStatus() == (int)GameStatus.TUTORIAL_SLICE_FIRST_ATTACK && hand._button.gameObject.activeInHierarchy, 600);
+			Assert.Equal((int)GameStatus.TUTORIAL_SLICE_FIRST_ATTACK, StoredStatus());
+			Assert.Equal("Gold6", App.model.RouletteModel.rouletteReference.currentSliceComponent.GetSliceName());
+			Assert.Equal("TA_SpinWheelToAttack", hand._currentHandAction.Method.Name);
+		}
 
 		[Fact]
 		public void FlowManagerStacksTheOpenScreensAndGoesBackOnlyFromTheTopOne()

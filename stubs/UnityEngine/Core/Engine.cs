@@ -188,6 +188,7 @@ namespace UnityEngine
 			Random.InitState(0);
 			SceneManager.ClearHandlers();
 			Application.ClearHandlers();
+			AssetBundle.UnloadAll();
 			NewWorld();
 		}
 

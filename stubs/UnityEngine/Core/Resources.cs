@@ -138,6 +138,11 @@ namespace UnityEngine
 		// No art: a bundle file here lists its blank assets, one "Type name" a line.
 		string[] m_listed = new string[0];
 
+		internal static void UnloadAll()
+		{
+			s_bundles.Clear();
+		}
+
 		public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles()
 		{
 			return s_bundles.ToArray();

@@ -1,0 +1,327 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using DBData;
+using GameServer;
+using Host;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+	// Issue 12: building and upgrading the island, completing it, the idle workers and the piggy bank, each
+	// through the main scene as the host starts it for a returning player.
+	public class IslandTests : IDisposable
+	{
+		readonly string m_folder = Path.Combine(Path.GetTempPath(), "island-" + Guid.NewGuid().ToString("N"));
+		readonly ITestOutputHelper m_output;
+
+		public IslandTests(ITestOutputHelper output)
+		{
+			m_output = output;
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
+		}
+
+		// the exceptions that the frames logged go to the test's output
+		public void Dispose()
+		{
+			foreach (string exception in Engine.Exceptions)
+				m_output.WriteLine(exception);
+			Engine.Reset();
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+			if (Directory.Exists(m_folder))
+				Directory.Delete(m_folder, true);
+		}
+
+		static MVCApplication App
+		{
+			get { return MVCApplication.instance; }
+		}
+
+		static JObject Record
+		{
+			get { return Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID); }
+		}
+
+		static JObject Config
+		{
+			get { return Server.Instance.Config; }
+		}
+
+		// A new player's first start makes the account; the stored record is then set as the test needs
+		// (the tutorial done, the active island and the test's own values) and the second start reaches the
+		// wheel screen.
+		static void StartReturningPlayer(int islandNumber, int[] levels, Action<JObject> setRecord)
+		{
+			Boot.Start();
+			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			string playerId = GamesparksPlugin.Instance.UserID;
+
+			JObject saved = JObject.Parse(File.ReadAllText(Server.SavePath));
+			JObject record = (JObject)saved["Players"][playerId];
+			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
+			record["ActiveIsland"]["Id"] = islandNumber;
+			record["ActiveIsland"]["Buildings"] = new JArray(levels);
+			setRecord(record);
+			File.WriteAllText(Server.SavePath, saved.ToString());
+
+			Boot.Start();
+			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			Assert.Equal("wheel screen", Boot.Reached);
+			AddSceneContent(islandNumber);
+		}
+
+		// What the scene and the world's asset bundle hold for these jobs and the host does not build: the
+		// island's number (the world's island prefab carries it; the blank bundles hold no island), the
+		// island's effects that a build, a chest and a completion play, the complete ribbon's canvas and the
+		// workers screen's five workers.
+		static void AddSceneContent(int islandNumber)
+		{
+			App.model.IslandsModel.PlayerIsland.IslandNumber = islandNumber;
+
+			FXManager effects = App.hudManager.screenNavigationHandler.constructionHUDManager.playerIslandFXManager;
+			List<FX> list = new List<FX>(effects.fxList);
+			foreach (string name in new[] { "BuildOverlay", "BuildingComplete", "FindChestFX", "IslandComplete", "Fireworks" })
+			{
+				GameObject container = new GameObject(name + "Container");
+				Child(container, "anchor");
+				list.Add(new FX { fxName = name, particleObjPrefab = new GameObject(name), fxContainer = container, fxParent = "anchor", fxParticleSystems = new List<ParticleSystem>() });
+			}
+			effects.fxList = list.ToArray();
+			// the complete ribbon is drawn on its own canvas
+			App.hudManager.screenNavigationHandler.constructionHUDManager.ribbonAndBuilderSpine.gameObject.AddComponent<Canvas>();
+
+			IdleWorkersHUDHandler workers = App.hudManager.screenNavigationHandler.workersHUDHandler.idleWorkersHandler;
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject worker = new GameObject("worker" + i);
+				worker.SetActive(false);
+				worker.transform.SetParent(workers.workersPanel.transform, false);
+				IdleWorker idleWorker = worker.AddComponent<IdleWorker>();
+				idleWorker.workerSpine = worker.AddComponent<Spine.Unity.SkeletonGraphic>();
+				idleWorker.coinFxObj = Child(worker, "coinFx").AddComponent<ParticleSystem>();
+				Child(worker, "Fx_WorkerSpawn").AddComponent<ParticleSystem>();
+				workers.workers.Add(idleWorker);
+			}
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.SetParent(parent.transform, false);
+			return child;
+		}
+
+		// the completed islands below the active one, with their workers
+		static void SetCompletedIslands(JObject record, params int[] workers)
+		{
+			JObject completed = new JObject();
+			for (int i = 0; i < workers.Length; i++)
+				completed[i.ToString()] = new JObject { { "Id", i }, { "Workers", workers[i] }, { "FriendsWorkers", new JArray() } };
+			record["CompletedIsland"] = completed;
+		}
+
+		static double Price(int island, int building, int level)
+		{
+			return (double)Config["Island_BuildCosts"][island][building][level];
+		}
+
+		static double Cash()
+		{
+			return (double)Record["UserResources"]["Cash"];
+		}
+
+		// the client's copy of the player's cash
+		static double LocalCash()
+		{
+			double cash = -1;
+			InventoryManager.instance.GetResource(UserResourcesKey.Cash, (Action<double>)(value => cash = value), true);
+			return cash;
+		}
+
+		// the build popup's item for a building base's next level, as the popup's button calls it
+		static BuildPopUpItem BuildItem(BuildingBase buildingBase)
+		{
+			GameObject itemObject = new GameObject("buildItem");
+			itemObject.transform.SetParent(App.hudManager.popUpsHandler.buildPopUp.transform, false);
+			itemObject.AddComponent<UnityEngine.UI.Image>();
+			itemObject.AddComponent<UnityEngine.UI.Button>();
+			BuildPopUpItem item = itemObject.AddComponent<BuildPopUpItem>();
+			item.buildingBaseReference = buildingBase;
+			return item;
+		}
+
+		// Raises the fifth building to its top level from the build popup and runs frames until the
+		// island-complete sequence's first half has ended: the advance button shown (it starts hidden, as the
+		// scene holds it) and the touches back on.
+		static void CompleteTheIsland()
+		{
+			GameObject advanceButton = App.hudManager.screenNavigationHandler.constructionHUDManager.advanceButton;
+			advanceButton.SetActive(false);
+			bool? blocked = null;
+			InteractionManager.OnTouchBlock watch = value => blocked = value;
+			InteractionManager.OnTouchBlockEvent += watch;
+			try
+			{
+				BuildItem(App.model.IslandsModel.PlayerIsland.BuildingBases[4]).TryToUpgrade();
+				Assert.True(Engine.RunUntil(() => advanceButton.activeSelf && blocked == false, 300));
+			}
+			finally
+			{
+				InteractionManager.OnTouchBlockEvent -= watch;
+			}
+		}
+
+		[Fact]
+		public void AnUpgradeSpendsItsPriceAndRaisesTheBuilding()
+		{
+			StartReturningPlayer(1, new[] { 2, -1, -1, -1, -1 }, record => record["UserResources"]["Cash"] = 1000000);
+			BuildingBase first = App.model.IslandsModel.PlayerIsland.BuildingBases[0];
+			double price = Price(1, 0, 3);
+
+			BuildItem(first).TryToUpgrade();
+
+			// spent at once on the client, then by the server
+			Assert.Equal(1000000 - price, LocalCash());
+			Assert.True(Engine.RunUntil(() => (int)Record["ActiveIsland"]["Buildings"][0] == 3, 300));
+			Assert.Equal(3, first.CurrentActiveBuildingNumber);
+			Assert.Equal(1000000 - price, Cash());
+			Assert.Equal(1000000 - price, LocalCash());
+		}
+
+		[Fact]
+		public void CompletingTheFifthBuildingStartsTheIslandCompleteSequence()
+		{
+			StartReturningPlayer(0, new[] { 4, 4, 4, 4, 3 }, record => record["UserResources"]["Cash"] = 1000000);
+
+			CompleteTheIsland();
+
+			Assert.True(App.hudManager.interactionManager.BlockBackButton);
+			Assert.True(App.model.IslandsModel.PlayerIsland.IsCompleted);
+			Assert.Equal(GameStatus.ISLAND_COMPLETE, App.gameStatus);
+			Assert.Equal(new[] { 4, 4, 4, 4, 4 }, Record["ActiveIsland"]["Buildings"].ToObject<int[]>());
+		}
+
+		[Fact]
+		public void TheIslandsChestLeadsToTheNextIslandWithItsSpins()
+		{
+			StartReturningPlayer(0, new[] { 4, 4, 4, 4, 3 }, record => record["UserResources"]["Cash"] = 1000000);
+			Island island = App.model.IslandsModel.PlayerIsland;
+			CompleteTheIsland();
+			double spins = (double)Record["UserResources"]["Spins"];
+
+			// the island's chest opened, then its popup closed
+			App.InGamePlayNotify("go.next.island");
+			Assert.True(Engine.RunUntil(() => (double)Record["UserResources"]["Spins"] == spins + 20, 300));
+			Assert.Equal(1, (int)Record["ActiveIsland"]["Id"]);
+			App.InGamePlayNotify("check.island.complete");
+
+			// the sequence's second half moves the player's island on to the next, empty one
+			Assert.True(Engine.RunUntil(() => island.IslandNumber == 1 && island.BuildingBases.TrueForAll(b => b.CurrentActiveBuildingNumber == -1), 300));
+			// and the wheel counts the spins
+			Assert.True(Engine.RunUntil(() => App.model.RouletteModel.SpinsLeft == spins + 20, 600));
+		}
+
+		[Fact]
+		public void AWorkerBoughtRaisesTheIslandsWorkers()
+		{
+			StartReturningPlayer(2, new[] { -1, -1, -1, -1, -1 }, record => {
+				SetCompletedIslands(record, 0, 0);
+				record["UserResources"]["Cash"] = 1000000;
+			});
+			IslandsIdleModel idle = App.model.IslandsIdleModel;
+			double price = idle.GetWorkerPrice(1, 0);
+
+			// the workers screen shows island 1, where the buy panel's button buys
+			App.hudManager.screenNavigationHandler.workersHUDHandler.idleScrollManager.horizontalScroll._currentPage = 1;
+			App.hudManager.screenNavigationHandler.workersHUDHandler.idleWorkersHandler.buyWorkersHUDHandler.ClickBuyWorkerAction();
+
+			Assert.Equal(1, idle.WorkersPerIslands[1]);
+			Assert.True(Engine.RunUntil(() => (int)Record["CompletedIsland"]["1"]["Workers"] == 1, 300));
+			Assert.Equal(1000000 - price, Cash());
+		}
+
+		[Fact]
+		public void ThePiggyBankPaysItsAmount()
+		{
+			StartReturningPlayer(2, new[] { -1, -1, -1, -1, -1 }, record => {
+				SetCompletedIslands(record, 0, 0);
+				record["UserResources"]["Cash"] = 1000;
+				record["WorkersBank"] = new JObject { { "Amount", 50000 }, { "LastInteraction", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() } };
+			});
+
+			// the claim button
+			App.hudManager.screenNavigationHandler.workersHUDHandler.RescuePiggyBank();
+
+			Assert.True(Engine.RunUntil(() => (double)Record["WorkersBank"]["Amount"] == 0, 300));
+			Assert.Equal(51000, Cash());
+			Assert.Equal(0, App.model.IslandsIdleModel.PiggyBankAmount);
+		}
+
+		[Fact]
+		public void ARepairShortOfCashIsMadeUpInGemsForTheShortfallOnly()
+		{
+			StartReturningPlayer(1, new[] { 2, -1, -1, -1, -1 }, record => {
+				record["ActiveIsland"]["Damaged"][0] = true;
+				record["UserResources"]["Cash"] = 1000;
+				record["UserResources"]["Gems"] = 1000;
+			});
+			BuildingBase first = App.model.IslandsModel.PlayerIsland.BuildingBases[0];
+			double repair = Math.Floor(Price(1, 0, 2) * 0.5);
+			JObject coins = (JObject)Config["IAI"]["kingboom_g_coins_1"];
+			int gems = (int)Math.Ceiling((double)coins["price"] / (double)coins["value"] * (repair - 1000));
+			double spentBefore = App.model.TreasuresModel.MoneySpentCache;
+
+			// the building's repair button, then the offer's confirm button
+			first.RepairBuilding();
+			ContextualOfferHUD offer = App.hudManager.popUpsHandler.contextualOfferPopup;
+			Assert.True(Engine.RunUntil(() => offer.gameObject.activeSelf, 300));
+			offer.Purchse();
+
+			Assert.True(Engine.RunUntil(() => !(bool)Record["ActiveIsland"]["Damaged"][0], 300));
+			Assert.False(first.IsDamaged);
+			Assert.Equal(0, Cash());
+			Assert.Equal(1000 - gems, (double)Record["UserResources"]["Gems"]);
+			// the chests count the repair's full price
+			Assert.Equal(spentBefore + repair, App.model.TreasuresModel.MoneySpentCache);
+		}
+
+		[Fact]
+		public void EachLevelCostsItsConfiguredPrice()
+		{
+			StartReturningPlayer(1, new[] { 0, 1, 2, 3, 4 }, record => { });
+			List<BuildingBase> bases = App.model.IslandsModel.PlayerIsland.BuildingBases;
+
+			for (int building = 0; building < bases.Count; building++)
+				for (int level = 0; level < 5; level++)
+					Assert.Equal(Price(1, building, level), bases[building].Buildings[level].Price);
+		}
+
+		[Fact]
+		public void TheBankAccruesTheWorkersDailyRateUpToTheWallet()
+		{
+			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			StartReturningPlayer(2, new[] { -1, -1, -1, -1, -1 }, record => {
+				SetCompletedIslands(record, 0, 1);
+				record["WorkersBank"] = new JObject { { "Amount", 1000 }, { "LastInteraction", now - 12 * 3600 * 1000L } };
+			});
+			IslandsIdleModel idle = App.model.IslandsIdleModel;
+			// island 1's first worker: its initial rate and island 1's increase
+			double perDay = (int)Config["Idle_InitialWorkerRate"][0] + (int)Config["Idle_IncreaseWorkerRate"][0] * 1;
+
+			App.InGamePlayNotify("get.value.server.island.idle");
+			Assert.True(Engine.RunUntil(() => idle.PiggyBankAmount > 1000, 300));
+			Assert.InRange(idle.PiggyBankAmount, 1000 + perDay / 2, 1000 + perDay / 2 + 10);
+			Assert.Equal(new List<int> { 0, 1 }, idle.WorkersPerIslands);
+
+			// thirty days away: the bank stops at island 2's wallet size
+			Record["WorkersBank"]["LastInteraction"] = now - 30 * 86400 * 1000L;
+			App.InGamePlayNotify("get.value.server.island.idle");
+			double wallet = (int)Config["Idle_WalletSize"][2];
+			Assert.True(Engine.RunUntil(() => idle.PiggyBankAmount == wallet, 300));
+			Assert.Equal(new List<int> { 0, 1 }, idle.WorkersPerIslands);
+		}
+	}
+}
