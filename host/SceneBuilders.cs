@@ -79,7 +79,7 @@ namespace Host
 			if (sound.availableSnapshotsStrings.Count == 0)
 			{
 				sound.audioMixer = new AudioMixer();
-				sound.availableSnapshotsStrings.AddRange(new string[] { "Default", "Generic Overlay", "Menu", "My Islands", "My Islands Overlay", "Pet Pop Up", "Shop Screen", "Shop Screen Overlay", "Treasure Room" });
+				sound.availableSnapshotsStrings.AddRange(new string[] { "Default", "Generic Overlay", "Menu", "My Islands", "My Islands Overlay", "Pet Pop Up", "Shop Screen", "Shop Screen Overlay", "Treasure Room", "Chest Pop Up", "Open Chest Overlay", "Battle", "Steal" });
 			}
 			return sound.gameObject;
 		}
@@ -213,6 +213,7 @@ namespace Host
 
 		static void BuildHud(HUDManager hud)
 		{
+			hud.interactionManager = Add<InteractionManager>(hud.gameObject, "InteractionManager");
 			PopUpsHandler popups = hud.popUpsHandler = Add<PopUpsHandler>(hud.gameObject, "PopUps");
 			ClosedPopups(popups);
 			popups.petQuestsPopup.m_panelButton = Add<Button>(popups.petQuestsPopup.gameObject, "panelButton").gameObject;

@@ -78,7 +78,6 @@ namespace Game.Tests
 		static void NewPlayerAtTheTutorial()
 		{
 			Boot.Start();
-			WheelResultEffects();
 			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
 			Assert.Equal("tutorial message", Boot.Reached);
 		}
@@ -132,17 +131,8 @@ namespace Game.Tests
 		}
 
 		// the wheel's result effects, which the server's configuration names for each tier of a win (the effect
-		// that ends the win and frees the wheel): data/config.json has none yet
+		// that ends the win and frees the wheel)
 		static readonly string[] ResultEffects = { "CashSmall", "CashMedium", "CashBig", "SpinsSmall" };
-
-		static void WheelResultEffects()
-		{
-			JObject config = Server.Instance.Config;
-			config["CashResultTiers"]["Small"]["ResultFX"] = "CashSmall";
-			config["CashResultTiers"]["Medium"]["ResultFX"] = "CashMedium";
-			config["CashResultTiers"]["Big"]["ResultFX"] = "CashBig";
-			config["SpinsResultTiers"]["Small"]["ResultFX"] = "SpinsSmall";
-		}
 
 		// the effects that a spin plays on the wheel and the deck, as the scene holds them (the host's scene has none;
 		// its one FXManager fills both slots)
@@ -423,7 +413,6 @@ namespace Game.Tests
 			File.WriteAllText(Server.SavePath, saved.ToString());
 			ForgetEarlierStarts();
 			Boot.Start();
-			WheelResultEffects();
 			TutorialHandManager hand = null;
 			for (int frame = 0; frame < Boot.FrameLimit && !(hand && hand._currentHandAction != null && hand._button.triggers.Count > 0); frame++)
 			{
