@@ -179,14 +179,329 @@ namespace Host
 			new GameObject("SocialManager").AddComponent<SocialManager>();
 			new GameObject("AnalyticsPlugin").AddComponent<AnalyticsPlugin>();
 
+			SceneReferences(main);
+			AttackAndSteal(main);
+			IslandScreens(main.hudManager.screenNavigationHandler);
+			TreasureScreens(main.hudManager);
+			SocialScreens(main.hudManager, main.inGameObjectReferences);
+			StoreAndDaily(main.hudManager);
+			TutorialScreens(main);
+
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
 		}
 
+		static readonly Chest[] Chests = { Chest.Wood, Chest.Silver, Chest.Gold, Chest.Royal, Chest.Pet };
+
+		static Material TitleMaterial()
+		{
+			return new Material(Shader.Find("UI/Default"));
+		}
+
+		// the scene's references: what shows each resource, subscription, chest and card, the league divisions,
+		// and the chests' title materials
+		static void SceneReferences(MVCMainScene main)
+		{
+			Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+			InGameObjectReferences references = main.inGameObjectReferences = Add<InGameObjectReferences>(main.gameObject, "inGameObjectReferences");
+			List<ResourceImgColor> resources = new List<ResourceImgColor>();
+			foreach (DBData.UserResourcesKey key in System.Enum.GetValues(typeof(DBData.UserResourcesKey)))
+				resources.Add(new ResourceImgColor { resource = key, sprite = sprite, titleMaterial = TitleMaterial(), textColor = Color.white });
+			references.resourcesReferences = resources.ToArray();
+			List<SubscriptionImgColor> subscriptions = new List<SubscriptionImgColor>();
+			foreach (DBData.SubscriptionTypes type in System.Enum.GetValues(typeof(DBData.SubscriptionTypes)))
+				subscriptions.Add(new SubscriptionImgColor { subscription = type, sprite = sprite, titleMaterial = TitleMaterial() });
+			references.subscriptionsReferences = subscriptions.ToArray();
+
+			TreasuresModel treasures = main.model.TreasuresModel = Add<TreasuresModel>(main.model.gameObject, "treasuresModel");
+			List<ChestReference> chests = new List<ChestReference>();
+			foreach (Chest chest in Chests)
+			{
+				chests.Add(new ChestReference { ChestType = chest, DataAsset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>(), ChestSprite = sprite });
+				treasures.ChestMaterials_bot.Add(TitleMaterial());
+				treasures.ChestMaterials_top.Add(TitleMaterial());
+			}
+			references.chestReference = chests.ToArray();
+			references.EmptyChestSprite = sprite;
+			references.cardIcons = new Sprite[] { sprite, sprite, sprite, sprite, sprite, sprite };
+
+			// the league's five divisions, each with its crown
+			references.leaderboardDivisions = new List<LeaderboardDivision>();
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject division = Prefab<DivisionGroupItem>("division" + i);
+				if (!division.GetComponent<CountdownTimerRoutineText>())
+				{
+					division.AddComponent<CountdownTimerRoutineText>();
+					division.AddComponent<TextMeshProUGUI>();
+				}
+				references.leaderboardDivisions.Add(new LeaderboardDivision { divisionPrefab = division, crownSprite = Resources.Load<Sprite>("Host/crown" + i) });
+			}
+		}
+
+		// the attack and steal screens: the attack island (with its shield) and the first target's, the three
+		// steal islands with their cash king pickers, the attack list's row and tabs, the pet's bone follower and
+		// the top bar's attack target panel (with the target's picture)
+		static void AttackAndSteal(MVCMainScene main)
+		{
+			IslandsModel islands = main.model.IslandsModel;
+			islands.AttackIsland = BuildIsland(main.gameObject, "AttackIsland", true);
+			GameObject shield = Child(islands.AttackIsland.gameObject, "Shield");
+			shield.SetActive(false);
+			shield.AddComponent<Spine.Unity.SkeletonGraphic>();
+			shield.AddComponent<ShieldAnimations>();
+			islands.AttackIsland.ShieldGO = shield;
+			islands.FirstAttackIsland.island = BuildIsland(main.gameObject, "FirstAttackIsland", true);
+
+			ScreenNavigationHandler navigation = main.hudManager.screenNavigationHandler;
+			CashKingHUDHandler cashKingHUD = navigation.cashKingHUDHandler = Add<CashKingHUDHandler>(navigation.gameObject, "cashKingHUDHandler");
+			islands.StealIslands = new List<Island>();
+			cashKingHUD.cashKingIslands = new List<CashKingIsland>();
+			for (int i = 0; i < 3; i++)
+			{
+				Island steal = BuildIsland(main.gameObject, "StealIsland" + i, true);
+				CashKingIsland picker = Object.Instantiate(Prefab<CashKingIsland>("cashKingIsland").GetComponent<CashKingIsland>(), steal.transform);
+				picker.number = i;
+				// its button works once the game sets it up
+				picker.chooseButton.interactable = false;
+				islands.StealIslands.Add(steal);
+				cashKingHUD.cashKingIslands.Add(picker);
+			}
+
+			// the list of revenges and friends to attack instead: its rows' cannon and island each in a column of
+			// their own; the revenge tab opens the revenges
+			AttackSocialList list = main.hudManager.popUpsHandler.attackSocialList;
+			GameObject row = Prefab<AttackSocialHUDHandler>("attackListItem");
+			AttackSocialHUDHandler rowHandler = row.GetComponent<AttackSocialHUDHandler>();
+			if (rowHandler.cannonObject.transform.parent == row.transform)
+			{
+				Column(rowHandler.cannonObject);
+				Column(rowHandler.islandObject);
+			}
+			list.listItemPrefab = row;
+			list.revengeButton = Add<Button>(list.gameObject, "revengeButton");
+			list.revengeButton.onClick.AddListener(list.StartRevengeList);
+			list.revengeButton.gameObject.AddComponent<Animator>();
+			list.friendsButton = Add<Button>(list.gameObject, "friendsButton");
+			list.friendsButton.gameObject.AddComponent<Animator>();
+
+			// the pet follows the deck's bone, except while it swings at the stolen cash
+			main.view.petView = Add<PetView>(main.view.gameObject, "petView");
+			main.view.petView.petSpine = Add<Spine.Unity.SkeletonAnimation>(main.view.petView.gameObject, "petSpine");
+			main.view.petView.petSpine.gameObject.AddComponent<Spine.Unity.BoneFollower>();
+
+			UpperHUDHandler upper = main.hudManager.upperHUDHandler;
+			upper.attackSelectionPanel = Object.Instantiate(Prefab<UIMovementAnimator>("attackSelectionPanel"), upper.transform);
+			upper.attackSelectionPanel.name = "attackSelectionPanel";
+			SocialHUDHandler target = upper.attackSelectionPanel.AddComponent<SocialHUDHandler>();
+			target.userPicture = Add<UserPictureHUD>(target.gameObject, "picture");
+			target.userPicture.userPicture = target.userPicture.gameObject.AddComponent<Image>();
+		}
+
+		static void Column(GameObject item)
+		{
+			GameObject column = Child(item.transform.parent.gameObject, item.name + "Column");
+			item.transform.SetParent(column.transform, false);
+		}
+
+		// the island screens: the complete ribbon (drawn on its own canvas) and the workers screen's five workers
+		static void IslandScreens(ScreenNavigationHandler navigation)
+		{
+			ConstructionHUDHandler construction = navigation.constructionHUDManager = Add<ConstructionHUDHandler>(navigation.gameObject, "constructionHUDManager");
+			construction.ribbonAndBuilderSpine = Add<Spine.Unity.SkeletonGraphic>(construction.gameObject, "ribbonAndBuilderSpine");
+			construction.ribbonAndBuilderSpine.gameObject.AddComponent<Canvas>();
+
+			WorkersHUDHandler workersHUD = navigation.workersHUDHandler = Add<WorkersHUDHandler>(navigation.gameObject, "workersHUDHandler");
+			IdleWorkersHUDHandler workers = workersHUD.idleWorkersHandler = Add<IdleWorkersHUDHandler>(workersHUD.gameObject, "idleWorkersHandler");
+			workers.workersPanel = Child(workers.gameObject, "workersPanel");
+			workers.workers = new List<IdleWorker>();
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject worker = Child(workers.workersPanel, "worker" + i);
+				worker.SetActive(false);
+				IdleWorker idleWorker = worker.AddComponent<IdleWorker>();
+				idleWorker.workerSpine = worker.AddComponent<Spine.Unity.SkeletonGraphic>();
+				idleWorker.coinFxObj = Add<ParticleSystem>(worker, "coinFx");
+				Add<ParticleSystem>(worker, "Fx_WorkerSpawn");
+				workers.workers.Add(idleWorker);
+			}
+		}
+
+		// the treasure room (closed) with its four chest slots, its claim button, its labels each in a panel and
+		// its tutorial; the unlock popup's cards; the chest popup's four slots, its twelve mini cards, its earn icon (a text and an image) and its
+		// hidden offers
+		static void TreasureScreens(HUDManager hud)
+		{
+			TreasuresHUDHandler room = hud.treasureHUDHandler = Add<TreasuresHUDHandler>(hud.gameObject, "treasureHUDHandler");
+			List<ChestSlotView> roomSlots = new List<ChestSlotView>();
+			for (int i = 0; i < 4; i++)
+			{
+				ChestSlotView slot = Object.Instantiate(Prefab<ChestSlotView>("roomSlot").GetComponent<ChestSlotView>(), room.transform);
+				// the slot's chest skeleton holds the "openable" glow as its first child
+				Child(((Component)Get(slot, "m_chestSpine")).gameObject, "glow");
+				roomSlots.Add(slot);
+			}
+			Set(room, "chestSlotsView", roomSlots);
+			RectTransform claim = Add<Button>(room.gameObject, "keyClaimButton").GetComponent<RectTransform>();
+			Set(room, "keyClaimButton", claim);
+			foreach (string label in new string[] { "keyTimer", "nextKey", "keysFull" })
+				Set(room, label, Add<TextMeshProUGUI>(Child(room.gameObject, label + "Panel"), label));
+			room.gameObject.SetActive(false);
+			// the room's tutorial, a prefab that the game loads: its message box is a button
+			TreasureTutorialManager tutorial = Resources.Load<TreasureTutorialManager>("Tutorial/pnlTreasureTutorial");
+			if (!tutorial.treasureTutorialMessageHUD.GetComponent<Button>())
+				tutorial.treasureTutorialMessageHUD.gameObject.AddComponent<Button>();
+
+			// the unlock popup's prefab for cards: its card is the card prefab, which a layout group places
+			CardsUnlockedContent cardsUnlocked = hud.popUpsHandler.featureUnlockPopup.m_cardsUnlockedPrefab = Prefab<CardsUnlockedContent>("cardsUnlocked").GetComponent<CardsUnlockedContent>();
+			cardsUnlocked.m_cardPrefab = Prefab<CardView>("card").GetComponent<CardView>();
+			if (!cardsUnlocked.m_cardPrefab.GetComponent<LayoutElement>())
+				cardsUnlocked.m_cardPrefab.gameObject.AddComponent<LayoutElement>();
+
+			ChestPopupHandler popup = hud.popUpsHandler.chestPopUp;
+			popup.cardsAmount = Add<TextMeshProUGUI>(Child(popup.gameObject, "cardsAmountPanel"), "cardsAmount");
+			// the extra card's offer and the failed video's message start hidden
+			popup.extraCardObj = Child(popup.gameObject, "extraCardObj");
+			popup.extraCardObj.SetActive(false);
+			popup.popupFailAds = Child(popup.gameObject, "popupFailAds");
+			popup.popupFailAds.SetActive(false);
+			popup.chestSlotsPanel = Child(popup.gameObject, "chestSlotsPanel");
+			popup.chestSlot = new List<ChestSpriteSlotView>();
+			for (int i = 0; i < 4; i++)
+				popup.chestSlot.Add(Object.Instantiate(Prefab<ChestSpriteSlotView>("popupSlot").GetComponent<ChestSpriteSlotView>(), popup.chestSlotsPanel.transform));
+			popup.miniCardsHolder = Child(popup.gameObject, "miniCardsHolder");
+			for (int i = 0; i < 12; i++)
+				Add<Image>(popup.miniCardsHolder, "miniCard" + i);
+			popup.earnImage = Child(popup.gameObject, "earnImage");
+			Add<TextMeshProUGUI>(popup.earnImage, "earnText");
+			Add<Image>(popup.earnImage, "earnSprite");
+		}
+
+		// the social screens: the tabs' animators and toggle graphics, the rows that the lists instantiate and
+		// the upper messages' prefabs
+		static void SocialScreens(HUDManager hud, InGameObjectReferences references)
+		{
+			SocialPopup social = hud.popUpsHandler.socialPopup;
+			social.m_friendsToggleButton = Child(social.gameObject, "m_friendsToggleButton");
+			social.m_friendsToggleButton.AddComponent<Animator>();
+			social.m_rewardsToggleButton = Child(social.gameObject, "m_rewardsToggleButton");
+			social.m_rewardsToggleButton.AddComponent<Animator>();
+			social.m_friendList = Add<FriendListHUDHandler>(social.gameObject, "m_friendList");
+			FriendGiftHUDHandler giftRow = Prefab<FriendGiftHUDHandler>("friendGift").GetComponent<FriendGiftHUDHandler>();
+			if (!giftRow.spinButton.targetGraphic)
+				giftRow.spinButton.targetGraphic = giftRow.spinButton.gameObject.AddComponent<Image>();
+			social.m_friendList.m_friendItemPrefab = giftRow.gameObject;
+			social.m_spinEffectPrefab = Prefab<ResourceEffect>("spinEffect");
+			social.m_friendList.m_requestItemPrefab = Prefab<FriendRequestHUDHandler>("friendRequest");
+			social.m_friendList.m_rewardsItemPrefab = Prefab<FriendsRewardHUDHandler>("friendsReward");
+
+			FriendsLeaderboard leaderboard = hud.popUpsHandler.FriendsLeaderboardPopup;
+			leaderboard.m_leagueToggle = Add<Toggle>(leaderboard.gameObject, "m_leagueToggle");
+			leaderboard.m_friendToggle = Add<Toggle>(leaderboard.gameObject, "m_friendToggle");
+			leaderboard.m_globalToggle = Add<Toggle>(leaderboard.gameObject, "m_globalToggle");
+			foreach (Toggle toggle in new Toggle[] { leaderboard.m_leagueToggle, leaderboard.m_friendToggle, leaderboard.m_globalToggle })
+			{
+				toggle.gameObject.AddComponent<Animator>();
+				toggle.gameObject.AddComponent<SetToggleGraphicState>();
+			}
+			Set(leaderboard, "m_leaderboardItem", Prefab<FriendLeadeboardItem>("leaderboardItem"));
+
+			hud.upperMessageHUDHandler = Add<UpperMessagesHUD>(hud.gameObject, "upperMessageHUDHandler");
+			Set(hud.upperMessageHUDHandler, "m_prefabs", new List<UpperMessagePrefabs>
+			{
+				new UpperMessagePrefabs { m_type = UpperMessage.TypeEnum.Social, m_prefab = Prefab<FriendsMsgHUD>("friendsMessage") },
+			});
+		}
+
+		// the store's tabs animate; the missions popup's two prefabs (a mission slot and the progress badge, each
+		// with its Animator); the daily rewards' tile with its two item slots (an image and a count each)
+		static void StoreAndDaily(HUDManager hud)
+		{
+			StoreHUDHandler store = hud.popUpsHandler.storePopup;
+			foreach (string tab in new string[] { "m_dailyToggleButton", "m_itemsToggleButton", "m_gemsToggleButton" })
+			{
+				Button button = Add<Button>(store.gameObject, tab);
+				button.gameObject.AddComponent<Animator>();
+				Set(store, tab, button);
+			}
+
+			QuestHUDManager missions = hud.popUpsHandler.petQuestsPopup;
+			foreach (string field in new string[] { "m_questItemPrefab", "m_progressPrefab" })
+			{
+				GameObject prefab = Prefab(field == "m_questItemPrefab" ? typeof(PetQuestItem) : typeof(MissionProgressItem), field);
+				if (!prefab.GetComponent<Animator>())
+					prefab.AddComponent<Animator>();
+				Set(missions, field, prefab);
+			}
+
+			DailyRewardItemView tile = Prefab<DailyRewardItemView>("dailyTile").GetComponent<DailyRewardItemView>();
+			for (int i = tile.itemImages.Count; i < 2; i++)
+			{
+				tile.itemImages.Add(Resources.Load<Image>("Host/dailyTileImage" + i));
+				tile.itemValuesText.Add(Resources.Load<TextMeshProUGUI>("Host/dailyTileCount" + i));
+			}
+			hud.dailyRewardHUDHandler = Add<DailyRewardHUDHandler>(hud.gameObject, "dailyRewardHUDHandler");
+			hud.dailyRewardHUDHandler.dailyItemPrefab1 = hud.dailyRewardHUDHandler.dailyItemPrefab2 = tile.gameObject;
+		}
+
+		// what the tutorial's first steps show: the build popup's five rows of five buildings (each with its cost
+		// and check mark) and the wheel timer's colour for each world; and the settings popup (closed), with
+		// its toggles and language picker wired to their handlers
+		static void TutorialScreens(MVCMainScene main)
+		{
+			BuildPopUpHandler popup = main.hudManager.popUpsHandler.buildPopUp;
+			popup.groupItems = new List<Transform>();
+			List<BuildPopUpItem>[] rows = { popup.categoryOneItems = new List<BuildPopUpItem>(), popup.categoryTwoItems = new List<BuildPopUpItem>(), popup.categoryThreeItems = new List<BuildPopUpItem>(), popup.categoryFourItems = new List<BuildPopUpItem>(), popup.categoryFiveItems = new List<BuildPopUpItem>() };
+			for (int row = 0; row < rows.Length; row++)
+			{
+				GameObject group = Child(popup.gameObject, "group" + row);
+				popup.groupItems.Add(group.transform);
+				for (int level = 0; level < 5; level++)
+				{
+					GameObject item = Child(group, "item" + row + level);
+					item.AddComponent<Image>();
+					item.AddComponent<Button>();
+					Add<TextMeshProUGUI>(item, "cost");
+					Add<Image>(item, "imgCheck");
+					rows[row].Add(item.AddComponent<BuildPopUpItem>());
+				}
+			}
+
+			main.view.rouletteView.rouletteTimerBGColors = ScriptableObject.CreateInstance<RouletteTimerBGColors>();
+			main.view.rouletteView.rouletteTimerBGColors.colorsPerWorld = new List<Color> { Color.white, Color.white, Color.white, Color.white, Color.white };
+
+			GameObject settingsPopup = Child(main.hudManager.popUpsHandler.gameObject, "settingsPopup");
+			settingsPopup.SetActive(false);
+			SettingsHUDHandler settings = settingsPopup.AddComponent<SettingsHUDHandler>();
+			settings.m_picture = Add<UserPictureHUD>(settingsPopup, "picture");
+			settings.m_picture.userPicture = Add<Image>(settings.m_picture.gameObject, "image");
+			settings.m_userName = Add<TextMeshProUGUI>(settingsPopup, "userName");
+			settings.m_uid = Add<TextMeshProUGUI>(settingsPopup, "uid");
+			settings.m_versionNumber = Add<TextMeshProUGUI>(settingsPopup, "version");
+			settings.m_sfxToggle = Add<Toggle>(settingsPopup, "sfx");
+			settings.m_musicToggle = Add<Toggle>(settingsPopup, "music");
+			settings.m_sfxToggle.onValueChanged.AddListener(on => settings.SetupSound());
+			settings.m_musicToggle.onValueChanged.AddListener(on => settings.SetupMusic());
+			GameObject language = Child(settingsPopup, "language");
+			language.SetActive(false);
+			settings.m_selectableText = language.AddComponent<UISelectableText>();
+			settings.m_selectableText.m_text = Add<TextMeshProUGUI>(language, "text");
+			settings.m_selectableText.m_nextButton = Add<Button>(language, "next");
+			settings.m_selectableText.m_prevButton = Add<Button>(language, "previous");
+			settings.m_selectableText.OnChangeEvent += text => settings.SetupLanguage();
+			language.SetActive(true);
+		}
+
 		// an island: its base image and a building base (with its canvas and button) for each building type,
 		// each with the type's five buildings, one a level (with its destruction effect)
 		static Island BuildIsland(GameObject parent, string name)
+		{
+			return BuildIsland(parent, name, false);
+		}
+
+		// (a target's island: each building's button, hidden until the game shows it, shows the building's icon)
+		static Island BuildIsland(GameObject parent, string name, bool target)
 		{
 			Island island = Add<Island>(parent, name);
 			Add<Image>(island.gameObject, "IslandBase");
@@ -196,6 +511,12 @@ namespace Host
 				BuildingBase buildingBase = Add<BuildingBase>(island.gameObject, type + "Base");
 				buildingBase.gameObject.AddComponent<Canvas>();
 				buildingBase.ButtonPosition = Add<Button>(buildingBase.gameObject, "ButtonPosition").gameObject;
+				if (target)
+				{
+					buildingBase.ButtonPosition.SetActive(false);
+					buildingBase.ButtonPosition.AddComponent<Image>();
+					Object.Instantiate(Prefab<Image>("icon"), buildingBase.ButtonPosition.transform).name = "icon";
+				}
 				buildingBase.Island = island;
 				buildingBase.Buildings = new List<Building>();
 				for (int level = 0; level < 5; level++)
@@ -228,9 +549,30 @@ namespace Host
 			Set(popups.newsfeedPopup, "m_feedItemPrefab", Prefab<FeedHUDHandler>("feedItem"));
 			popups.petListPopup.m_petLisItemPrefab = Prefab<PetListItem>("petListItem");
 
-			// the scene's particle effects that the game plays by name
+			// the scene's particle effects that the game plays by name (the wheel's, the deck's and the island's
+			// effect managers are this one)
 			hud.sceneFXManager = Add<FXManager>(hud.gameObject, "SceneFX");
-			hud.sceneFXManager.fxList = new FX[] { new FX { fxName = "SpinFluidFX", particleOnScene = Child(hud.sceneFXManager.gameObject, "SpinFluidFX"), fxParticleSystems = new List<ParticleSystem>() } };
+			List<FX> effects = new List<FX>();
+			// on the scene: the spin's, the wheel's and the result effects that the server's configuration names
+			// for each tier of a win
+			foreach (string name in new string[] { "SpinFluidFX", "SpinWheel", "EarnSpins", "CashSmall", "CashMedium", "CashBig", "SpinsSmall", "SpinButtonPress" })
+			{
+				GameObject particles = Child(hud.sceneFXManager.gameObject, name);
+				particles.AddComponent<ParticleSystem>();
+				effects.Add(new FX { fxName = name, particleOnScene = particles, fxParticleSystems = new List<ParticleSystem>() });
+			}
+			// instantiated from a prefab under an anchor: the island's build, chest and completion effects
+			foreach (string name in new string[] { "BuildOverlay", "BuildingComplete", "FindChestFX", "IslandComplete", "Fireworks" })
+			{
+				GameObject container = Child(hud.sceneFXManager.gameObject, name);
+				Child(container, "anchor");
+				effects.Add(new FX { fxName = name, particleObjPrefab = Resources.Load<GameObject>("Host/" + name), fxContainer = container, fxParent = "anchor", fxParticleSystems = new List<ParticleSystem>() });
+			}
+			// the chests' break effects, played once
+			GameObject breaks = Child(hud.sceneFXManager.gameObject, "Breaks");
+			foreach (Chest chest in Chests)
+				effects.Add(new FX { fxName = "BreakChest" + chest, particleObjPrefab = Resources.Load<GameObject>("Host/BreakChest" + chest), isPlayOnce = true, fxContainer = hud.sceneFXManager.gameObject, fxParent = breaks.name, fxParticleSystems = new List<ParticleSystem>() });
+			hud.sceneFXManager.fxList = effects.ToArray();
 
 			// the top bar: its counters start at 0
 			UpperHUDHandler upper = hud.upperHUDHandler = Add<UpperHUDHandler>(hud.gameObject, "UpperHUD");
@@ -288,6 +630,11 @@ namespace Host
 		static void Set(Component component, string field, object value)
 		{
 			component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+		}
+
+		static object Get(Component component, string field)
+		{
+			return component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
 		}
 
 		// a script slot that the scene file leaves empty: the engine stand-in would make a new working object

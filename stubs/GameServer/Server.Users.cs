@@ -139,13 +139,14 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A wheel win: adds the value to the resource and spends the spins bet (the multiplier).
+		/// A wheel win: spends the spins bet (the multiplier) and adds the slice's value times the bet to the
+		/// resource, as the game shows it.
 		/// </summary>
 		private JObject IncrementUserDataWithSpin(Call call)
 		{
 			JObject json = call.Json;
 			Spend(call.Player, "Spins", J.Num(json, "multiplier"));
-			Increment(call.Player, J.Str(json, "resource") ?? string.Empty, J.Num(json, "value"));
+			Increment(call.Player, J.Str(json, "resource") ?? string.Empty, J.Num(json, "value") * J.Num(json, "multiplier"));
 			return Parts(call.Player, "UserResources", "PlayerStatus", "RouletteInfo");
 		}
 

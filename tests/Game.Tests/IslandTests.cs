@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using DBData;
 using GameServer;
-using Host;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -13,36 +11,10 @@ namespace Game.Tests
 {
 	// Issue 12: building and upgrading the island, completing it, the idle workers and the piggy bank, each
 	// through the main scene as the host starts it for a returning player.
-	public class IslandTests : IDisposable
+	public class IslandTests : MainScene
 	{
-		readonly string m_folder = Path.Combine(Path.GetTempPath(), "island-" + Guid.NewGuid().ToString("N"));
-		readonly ITestOutputHelper m_output;
-
-		public IslandTests(ITestOutputHelper output)
+		public IslandTests(ITestOutputHelper output) : base("island", output)
 		{
-			m_output = output;
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
-		}
-
-		// the exceptions that the frames logged go to the test's output
-		public void Dispose()
-		{
-			foreach (string exception in Engine.Exceptions)
-				m_output.WriteLine(exception);
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			if (Directory.Exists(m_folder))
-				Directory.Delete(m_folder, true);
-		}
-
-		static MVCApplication App
-		{
-			get { return MVCApplication.instance; }
-		}
-
-		static JObject Record
-		{
-			get { return Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID); }
 		}
 
 		static JObject Config
@@ -55,63 +27,21 @@ namespace Game.Tests
 		// wheel screen.
 		static void StartReturningPlayer(int islandNumber, int[] levels, Action<JObject> setRecord)
 		{
-			Boot.Start();
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			string playerId = GamesparksPlugin.Instance.UserID;
-
-			JObject saved = JObject.Parse(File.ReadAllText(Server.SavePath));
-			JObject record = (JObject)saved["Players"][playerId];
-			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
-			record["ActiveIsland"]["Id"] = islandNumber;
-			record["ActiveIsland"]["Buildings"] = new JArray(levels);
-			setRecord(record);
-			File.WriteAllText(Server.SavePath, saved.ToString());
-
-			Boot.Start();
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			Assert.Equal("wheel screen", Boot.Reached);
+			NewPlayer();
+			Continue((record, players) =>
+			{
+				record["ActiveIsland"]["Id"] = islandNumber;
+				record["ActiveIsland"]["Buildings"] = new JArray(levels);
+				setRecord(record);
+			});
 			AddSceneContent(islandNumber);
 		}
 
-		// What the scene and the world's asset bundle hold for these jobs and the host does not build: the
-		// island's number (the world's island prefab carries it; the blank bundles hold no island), the
-		// island's effects that a build, a chest and a completion play, the complete ribbon's canvas and the
-		// workers screen's five workers.
+		// What the world's asset bundle holds for these jobs: the island's number (the world's island prefab
+		// carries it; the blank bundles hold no island).
 		static void AddSceneContent(int islandNumber)
 		{
 			App.model.IslandsModel.PlayerIsland.IslandNumber = islandNumber;
-
-			FXManager effects = App.hudManager.screenNavigationHandler.constructionHUDManager.playerIslandFXManager;
-			List<FX> list = new List<FX>(effects.fxList);
-			foreach (string name in new[] { "BuildOverlay", "BuildingComplete", "FindChestFX", "IslandComplete", "Fireworks" })
-			{
-				GameObject container = new GameObject(name + "Container");
-				Child(container, "anchor");
-				list.Add(new FX { fxName = name, particleObjPrefab = new GameObject(name), fxContainer = container, fxParent = "anchor", fxParticleSystems = new List<ParticleSystem>() });
-			}
-			effects.fxList = list.ToArray();
-			// the complete ribbon is drawn on its own canvas
-			App.hudManager.screenNavigationHandler.constructionHUDManager.ribbonAndBuilderSpine.gameObject.AddComponent<Canvas>();
-
-			IdleWorkersHUDHandler workers = App.hudManager.screenNavigationHandler.workersHUDHandler.idleWorkersHandler;
-			for (int i = 0; i < 5; i++)
-			{
-				GameObject worker = new GameObject("worker" + i);
-				worker.SetActive(false);
-				worker.transform.SetParent(workers.workersPanel.transform, false);
-				IdleWorker idleWorker = worker.AddComponent<IdleWorker>();
-				idleWorker.workerSpine = worker.AddComponent<Spine.Unity.SkeletonGraphic>();
-				idleWorker.coinFxObj = Child(worker, "coinFx").AddComponent<ParticleSystem>();
-				Child(worker, "Fx_WorkerSpawn").AddComponent<ParticleSystem>();
-				workers.workers.Add(idleWorker);
-			}
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child;
 		}
 
 		// the completed islands below the active one, with their workers
@@ -130,15 +60,7 @@ namespace Game.Tests
 
 		static double Cash()
 		{
-			return (double)Record["UserResources"]["Cash"];
-		}
-
-		// the client's copy of the player's cash
-		static double LocalCash()
-		{
-			double cash = -1;
-			InventoryManager.instance.GetResource(UserResourcesKey.Cash, (Action<double>)(value => cash = value), true);
-			return cash;
+			return (double)Stored["UserResources"]["Cash"];
 		}
 
 		// the build popup's item for a building base's next level, as the popup's button calls it
@@ -184,11 +106,11 @@ namespace Game.Tests
 			BuildItem(first).TryToUpgrade();
 
 			// spent at once on the client, then by the server
-			Assert.Equal(1000000 - price, LocalCash());
-			Assert.True(Engine.RunUntil(() => (int)Record["ActiveIsland"]["Buildings"][0] == 3, 300));
+			Assert.Equal(1000000 - price, Held(UserResourcesKey.Cash));
+			Assert.True(Engine.RunUntil(() => (int)Stored["ActiveIsland"]["Buildings"][0] == 3, 300));
 			Assert.Equal(3, first.CurrentActiveBuildingNumber);
 			Assert.Equal(1000000 - price, Cash());
-			Assert.Equal(1000000 - price, LocalCash());
+			Assert.Equal(1000000 - price, Held(UserResourcesKey.Cash));
 		}
 
 		[Fact]
@@ -201,7 +123,7 @@ namespace Game.Tests
 			Assert.True(App.hudManager.interactionManager.BlockBackButton);
 			Assert.True(App.model.IslandsModel.PlayerIsland.IsCompleted);
 			Assert.Equal(GameStatus.ISLAND_COMPLETE, App.gameStatus);
-			Assert.Equal(new[] { 4, 4, 4, 4, 4 }, Record["ActiveIsland"]["Buildings"].ToObject<int[]>());
+			Assert.Equal(new[] { 4, 4, 4, 4, 4 }, Stored["ActiveIsland"]["Buildings"].ToObject<int[]>());
 		}
 
 		[Fact]
@@ -210,12 +132,12 @@ namespace Game.Tests
 			StartReturningPlayer(0, new[] { 4, 4, 4, 4, 3 }, record => record["UserResources"]["Cash"] = 1000000);
 			Island island = App.model.IslandsModel.PlayerIsland;
 			CompleteTheIsland();
-			double spins = (double)Record["UserResources"]["Spins"];
+			double spins = (double)Stored["UserResources"]["Spins"];
 
 			// the island's chest opened, then its popup closed
 			App.InGamePlayNotify("go.next.island");
-			Assert.True(Engine.RunUntil(() => (double)Record["UserResources"]["Spins"] == spins + 20, 300));
-			Assert.Equal(1, (int)Record["ActiveIsland"]["Id"]);
+			Assert.True(Engine.RunUntil(() => (double)Stored["UserResources"]["Spins"] == spins + 20, 300));
+			Assert.Equal(1, (int)Stored["ActiveIsland"]["Id"]);
 			App.InGamePlayNotify("check.island.complete");
 
 			// the sequence's second half moves the player's island on to the next, empty one
@@ -239,7 +161,7 @@ namespace Game.Tests
 			App.hudManager.screenNavigationHandler.workersHUDHandler.idleWorkersHandler.buyWorkersHUDHandler.ClickBuyWorkerAction();
 
 			Assert.Equal(1, idle.WorkersPerIslands[1]);
-			Assert.True(Engine.RunUntil(() => (int)Record["CompletedIsland"]["1"]["Workers"] == 1, 300));
+			Assert.True(Engine.RunUntil(() => (int)Stored["CompletedIsland"]["1"]["Workers"] == 1, 300));
 			Assert.Equal(1000000 - price, Cash());
 		}
 
@@ -255,7 +177,7 @@ namespace Game.Tests
 			// the claim button
 			App.hudManager.screenNavigationHandler.workersHUDHandler.RescuePiggyBank();
 
-			Assert.True(Engine.RunUntil(() => (double)Record["WorkersBank"]["Amount"] == 0, 300));
+			Assert.True(Engine.RunUntil(() => (double)Stored["WorkersBank"]["Amount"] == 0, 300));
 			Assert.Equal(51000, Cash());
 			Assert.Equal(0, App.model.IslandsIdleModel.PiggyBankAmount);
 		}
@@ -280,10 +202,10 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => offer.gameObject.activeSelf, 300));
 			offer.Purchse();
 
-			Assert.True(Engine.RunUntil(() => !(bool)Record["ActiveIsland"]["Damaged"][0], 300));
+			Assert.True(Engine.RunUntil(() => !(bool)Stored["ActiveIsland"]["Damaged"][0], 300));
 			Assert.False(first.IsDamaged);
 			Assert.Equal(0, Cash());
-			Assert.Equal(1000 - gems, (double)Record["UserResources"]["Gems"]);
+			Assert.Equal(1000 - gems, (double)Stored["UserResources"]["Gems"]);
 			// the chests count the repair's full price
 			Assert.Equal(spentBefore + repair, App.model.TreasuresModel.MoneySpentCache);
 		}
@@ -317,7 +239,7 @@ namespace Game.Tests
 			Assert.Equal(new List<int> { 0, 1 }, idle.WorkersPerIslands);
 
 			// thirty days away: the bank stops at island 2's wallet size
-			Record["WorkersBank"]["LastInteraction"] = now - 30 * 86400 * 1000L;
+			Stored["WorkersBank"]["LastInteraction"] = now - 30 * 86400 * 1000L;
 			App.InGamePlayNotify("get.value.server.island.idle");
 			double wallet = (int)Config["Idle_WalletSize"][2];
 			Assert.True(Engine.RunUntil(() => idle.PiggyBankAmount == wallet, 300));

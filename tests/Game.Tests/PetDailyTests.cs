@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using GameServer;
-using Host;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,13 +9,10 @@ namespace Game.Tests
 {
 	// Issue 14: pets, pet missions, the daily reward and rewarded videos, driven through the main scene as the
 	// host builds it, for a returning player on island 1 past the tutorials.
-	public class PetDailyTests : IDisposable
+	public class PetDailyTests : MainScene
 	{
-		readonly string m_folder = Path.Combine(Path.GetTempPath(), "petdaily-" + Guid.NewGuid().ToString("N"));
-
-		public PetDailyTests()
+		public PetDailyTests() : base("petdaily")
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
 			CachePetBundles(m_folder);
 		}
 
@@ -42,76 +36,16 @@ namespace Game.Tests
 			File.WriteAllLines(Path.Combine(folder, "cardimages"), cards);
 		}
 
-		public void Dispose()
-		{
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			if (Directory.Exists(m_folder))
-				Directory.Delete(m_folder, true);
-		}
-
-		// Boots the game; once the guest has signed in, its stored record is made a returning player's (island 1,
-		// tutorials seen, the Pig unlocked) and changed by `change`, then the boot runs to the wheel screen.
+		// a returning player past the tutorials (MainScene.Returning) on island 1, the Pig unlocked, the record
+		// changed by change
 		static MVCApplication BootReturning(Action<JObject> change)
 		{
-			Boot.Start();
-			for (int i = 0; i < 600 && string.IsNullOrEmpty(GamesparksPlugin.Instance.UserID); i++)
-				Boot.Run(1, true);
-			JObject record = Stored;
-			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
-			record["PlayerStatus"]["InGamePlayTutorials"] = new JArray(0, 1, 2, 3);
-			record["ActiveIsland"]["Id"] = 1;
-			record["Pets"]["Pig"]["Level"] = 1;
-			change(record);
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			Assert.Equal("wheel screen", Boot.Reached);
-			SceneContent(MVCApplication.instance);
-			return MVCApplication.instance;
-		}
-
-		// What the scene file and its prefabs hold and the host's scene does not: the rows of the scene's
-		// references that show each resource (a sprite and a title material), the missions popup's two prefabs
-		// (a mission slot and the progress badge, each with the Animator that the game asks its object for), the
-		// sound mixer's snapshot for the chest popup and the daily rewards' tile.
-		static void SceneContent(MVCApplication app)
-		{
-			Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
-			List<ResourceImgColor> rows = new List<ResourceImgColor>();
-			foreach (DBData.UserResourcesKey key in Enum.GetValues(typeof(DBData.UserResourcesKey)))
-				rows.Add(new ResourceImgColor { resource = key, sprite = sprite, titleMaterial = new Material(Shader.Find("UI/Default")) });
-			app.inGameObjectReferences.resourcesReferences = rows.ToArray();
-
-			QuestHUDManager missions = app.hudManager.popUpsHandler.petQuestsPopup;
-			foreach (string field in new string[] { "m_questItemPrefab", "m_progressPrefab" })
+			return Returning(record =>
 			{
-				Type type = field == "m_questItemPrefab" ? typeof(PetQuestItem) : typeof(MissionProgressItem);
-				GameObject prefab = ((Component)Resources.Load("PetDailyTests/" + field, type)).gameObject;
-				if (!prefab.GetComponent<Animator>())
-					prefab.AddComponent<Animator>();
-				typeof(QuestHUDManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(missions, prefab);
-			}
-
-			SoundManager.instance.availableSnapshots.Add(SoundManager.instance.audioMixer.FindSnapshot("Chest Pop Up"));
-
-			// the daily rewards' tile, with its two item slots (an image and a count each)
-			DailyRewardItemView tile = Resources.Load<DailyRewardItemView>("PetDailyTests/dailyTile");
-			for (int i = tile.itemImages.Count; i < 2; i++)
-			{
-				tile.itemImages.Add(Resources.Load<UnityEngine.UI.Image>("PetDailyTests/dailyTileImage" + i));
-				tile.itemValuesText.Add(Resources.Load<TMPro.TextMeshProUGUI>("PetDailyTests/dailyTileCount" + i));
-			}
-			app.hudManager.dailyRewardHUDHandler.dailyItemPrefab1 = app.hudManager.dailyRewardHUDHandler.dailyItemPrefab2 = tile.gameObject;
-		}
-
-		// a part of a mission slot (a serialized field of its prefab)
-		static object Part(PetQuestItem slot, string field)
-		{
-			return typeof(PetQuestItem).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot);
-		}
-
-		static JObject Stored
-		{
-			get { return Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID); }
+				record["ActiveIsland"]["Id"] = 1;
+				record["Pets"]["Pig"]["Level"] = 1;
+				change(record);
+			});
 		}
 
 		static DBData.Pet Pet(MVCApplication app, PetType type)
@@ -123,11 +57,6 @@ namespace Game.Tests
 		static JObject Quest(string id)
 		{
 			return new JObject { { "Id", id }, { "Difficulty", 0 }, { "Progression", 0 }, { "ReloadTimer", 0 } };
-		}
-
-		static double Now
-		{
-			get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
 		}
 
 		[Fact]
@@ -193,9 +122,9 @@ namespace Game.Tests
 			JObject slot = (JObject)Stored["UserQuests"]["PetQuestList"]["Pig"];
 			Assert.Equal("", (string)slot["Id"]);
 			Assert.InRange((double)slot["ReloadTimer"], Now + 3590000, Now + 3600000);
-			Assert.True(Engine.RunUntil(() => ((TMPro.TextMeshProUGUI)Part(pigSlot, "m_timerText")).text == "0:59:59", 30));
-			Assert.True(((GameObject)Part(pigSlot, "m_coolDownObject")).activeSelf);
-			Assert.False(((GameObject)Part(pigSlot, "m_buttonClaim")).activeSelf);
+			Assert.True(Engine.RunUntil(() => Get<TMPro.TextMeshProUGUI>(pigSlot, "m_timerText").text == "0:59:59", 30));
+			Assert.True(Get<GameObject>(pigSlot, "m_coolDownObject").activeSelf);
+			Assert.False(Get<GameObject>(pigSlot, "m_buttonClaim").activeSelf);
 			// the chest popup holds the Pig's chest of its level 1 (the first of its chest levels)
 			PetChest chest = Assert.IsType<PetChest>(app.hudManager.popUpsHandler.chestPopUp.GetCurrentChest());
 			Assert.Equal(PetType.Pig, chest.petType);

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using GameServer;
-using Host;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,137 +9,23 @@ namespace Game.Tests
 {
 	// Issue 16: friends, invites and referrals, the profile, the news feed and leagues, driven through the main
 	// scene as the host builds it, for a returning player past the tutorials, with the other players of data/.
-	public class SocialTests : IDisposable
+	public class SocialTests : MainScene
 	{
 		const string Rex = "5c1a00000000000000000001";
 		const string Luna = "5c1a00000000000000000002";
 		const string Mia = "5c1a00000000000000000003";
 
-		readonly string m_folder = Path.Combine(Path.GetTempPath(), "social-" + Guid.NewGuid().ToString("N"));
-
-		public SocialTests()
+		public SocialTests() : base("social")
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
 		}
 
-		public void Dispose()
-		{
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			if (Directory.Exists(m_folder))
-				Directory.Delete(m_folder, true);
-		}
-
-		// Boots the game; once the guest has signed in, its stored record is made a returning player's (past
-		// the tutorials) and changed by `change`, then the main scene loads that record and runs to the wheel.
+		// a returning player past the tutorials (MainScene.Returning); what the boot itself logged is the boot's
+		// business (BootTests), these tests look at their own steps
 		static MVCApplication BootReturning(Action<JObject> change)
 		{
-			ResetStaticCaches();
-			Boot.Start();
-			for (int i = 0; i < 600 && string.IsNullOrEmpty(GamesparksPlugin.Instance.UserID); i++)
-				Boot.Run(1, true);
-			JObject record = Stored;
-			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
-			record["PlayerStatus"]["InGamePlayTutorials"] = new JArray(0, 1, 2, 3);
-			change(record);
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			Assert.Equal("wheel screen", Boot.Reached);
-			GiveSceneContent(MVCApplication.instance);
-			// what the boot itself logged is the boot's business (BootTests); these tests look at their own steps
+			Returning(change);
 			Engine.Exceptions.Clear();
-			return MVCApplication.instance;
-		}
-
-		// The game's static caches outlive Engine.Reset in one test process; a new start of the game has them
-		// empty (the friends, the users' info, the league rooms, the promotion popup's guard).
-		static void ResetStaticCaches()
-		{
-			foreach (FieldInfo field in new[]
-			{
-				typeof(SocialManager).GetField("m_friends", BindingFlags.Static | BindingFlags.NonPublic),
-				typeof(SocialManager).GetField("m_usersInfo", BindingFlags.Static | BindingFlags.NonPublic),
-				typeof(LeaderboardManager).GetField("m_leaderboardRoom", BindingFlags.Static | BindingFlags.NonPublic),
-				typeof(LeaderboardManager).GetField("m_leaderboardConfig", BindingFlags.Static | BindingFlags.NonPublic),
-			})
-				field.SetValue(null, Activator.CreateInstance(field.FieldType));
-			typeof(LeaderboardPromotionHUDHandler).GetField("m_alreadySetup", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		}
-
-		// The scene's and the prefabs' content that these screens need and that the host's main scene does not
-		// build: the tabs' animators and toggle graphics, the row prefabs that the lists instantiate (a row
-		// object with its component, its fields filled), the upper messages' prefabs and the league divisions'.
-		static void GiveSceneContent(MVCApplication app)
-		{
-			PopUpsHandler popups = app.hudManager.popUpsHandler;
-			SocialPopup social = popups.socialPopup;
-			social.m_friendsToggleButton.AddComponent<Animator>();
-			social.m_rewardsToggleButton.AddComponent<Animator>();
-			FriendGiftHUDHandler giftRow = Row<FriendGiftHUDHandler>("friendGift").GetComponent<FriendGiftHUDHandler>();
-			giftRow.spinButton.targetGraphic = giftRow.spinButton.gameObject.AddComponent<UnityEngine.UI.Image>();
-			social.m_friendList.m_friendItemPrefab = giftRow.gameObject;
-			social.m_spinEffectPrefab = Row<ResourceEffect>("spinEffect");
-			social.m_friendList.m_requestItemPrefab = Row<FriendRequestHUDHandler>("friendRequest");
-			social.m_friendList.m_rewardsItemPrefab = Row<FriendsRewardHUDHandler>("friendsReward");
-
-			NewsfeedList news = popups.newsfeedPopup;
-			GetField<UnityEngine.UI.Button>(news, "m_feedToggleButton").gameObject.AddComponent<Animator>();
-			GetField<UnityEngine.UI.Button>(news, "m_newsToggleButton").gameObject.AddComponent<Animator>();
-			SetField(news, "m_listItemPrefab", Row<NewsHUDHandler>("newsItem"));
-			SetField(news, "m_feedItemPrefab", Row<FeedHUDHandler>("feedItem"));
-
-			FriendsLeaderboard leaderboard = popups.FriendsLeaderboardPopup;
-			foreach (UnityEngine.UI.Toggle toggle in new[] { leaderboard.m_leagueToggle, leaderboard.m_friendToggle, leaderboard.m_globalToggle })
-			{
-				toggle.gameObject.AddComponent<Animator>();
-				toggle.gameObject.AddComponent<SetToggleGraphicState>();
-			}
-			SetField(leaderboard, "m_leaderboardItem", Row<FriendLeadeboardItem>("leaderboardItem"));
-			app.inGameObjectReferences.leaderboardDivisions = new List<LeaderboardDivision>();
-			for (int i = 0; i < 5; i++)
-			{
-				GameObject division = Row<DivisionGroupItem>("division" + i);
-				division.AddComponent<CountdownTimerRoutineText>();
-				division.AddComponent<TMPro.TextMeshProUGUI>();
-				app.inGameObjectReferences.leaderboardDivisions.Add(new LeaderboardDivision { divisionPrefab = division, crownSprite = Resources.Load<Sprite>("Social/crown" + i) });
-			}
-
-			if (app.inGameObjectReferences.resourcesReferences.Length == 0)
-			{
-				List<ResourceImgColor> resources = new List<ResourceImgColor>();
-				foreach (DBData.UserResourcesKey key in Enum.GetValues(typeof(DBData.UserResourcesKey)))
-					resources.Add(new ResourceImgColor { resource = key, sprite = Resources.Load<Sprite>("Social/" + key), textColor = Color.white });
-				app.inGameObjectReferences.resourcesReferences = resources.ToArray();
-			}
-
-			SetField(app.hudManager.upperMessageHUDHandler, "m_prefabs", new List<UpperMessagePrefabs>
-			{
-				new UpperMessagePrefabs { m_type = UpperMessage.TypeEnum.Social, m_prefab = Row<FriendsMsgHUD>("friendsMessage") },
-			});
-		}
-
-		static GameObject Row<T>(string name) where T : Component
-		{
-			return ((Component)Resources.Load("Social/" + name, typeof(T))).gameObject;
-		}
-
-		static void SetField(object target, string name, object value)
-		{
-			target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-		}
-
-		static T GetField<T>(object target, string name)
-		{
-			return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-		}
-
-		static string Me
-		{
-			get { return GamesparksPlugin.Instance.UserID; }
-		}
-
-		static JObject Stored
-		{
-			get { return Server.Instance.GetPlayer(Me); }
+			return App;
 		}
 
 		static void Run(Func<bool> condition, string what)
@@ -217,7 +100,7 @@ namespace Game.Tests
 
 			Run(() => NewsRows().Count == 1, "the attack is not listed");
 			// "{0} attacked your {1}!" unless a shield took the hit
-			string message = GetField<TMPro.TextMeshProUGUI>(NewsRows()[0], "m_msg").text;
+			string message = Get<TMPro.TextMeshProUGUI>(NewsRows()[0], "m_msg").text;
 			Assert.StartsWith("Captain Rex ", message);
 			Assert.Equal("AttackNews", (string)Stored["News"][0]["type"]);
 		}
@@ -431,17 +314,17 @@ namespace Game.Tests
 
 		static string RankOf(FriendLeadeboardItem row)
 		{
-			return GetField<TMPro.TextMeshProUGUI>(row, "m_rankNumber").text;
+			return Get<TMPro.TextMeshProUGUI>(row, "m_rankNumber").text;
 		}
 
 		static string StarsOf(List<FriendLeadeboardItem> rows, string rank)
 		{
-			return GetField<TMPro.TextMeshProUGUI>(rows.Find(row => RankOf(row) == rank), "m_starText").text;
+			return Get<TMPro.TextMeshProUGUI>(rows.Find(row => RankOf(row) == rank), "m_starText").text;
 		}
 
 		static string NameOf(List<FriendLeadeboardItem> rows, string rank)
 		{
-			return GetField<TMPro.TextMeshProUGUI>(rows.Find(row => RankOf(row) == rank), "m_displayName").text;
+			return Get<TMPro.TextMeshProUGUI>(rows.Find(row => RankOf(row) == rank), "m_displayName").text;
 		}
 	}
 }

@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using GameServer;
-using Host;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -12,68 +9,26 @@ namespace Game.Tests
 {
 	// Issue 15: the store, its tiered offers and the VIP pass, driven through the main scene as the host builds
 	// it, for a returning player past the tutorial.
-	public class StoreTests : IDisposable
+	public class StoreTests : MainScene
 	{
-		readonly string m_folder = Path.Combine(Path.GetTempPath(), "store-" + Guid.NewGuid().ToString("N"));
-
-		public StoreTests()
+		public StoreTests() : base("store")
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			StoreStandIn.PayNextPurchase = false;
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			if (Directory.Exists(m_folder))
-				Directory.Delete(m_folder, true);
+			base.Dispose();
 		}
 
-		// Boots the game; once the guest has signed in, its stored record is made a returning player's (past the
-		// tutorial) and changed by `change`, then the boot runs to the wheel screen.
+		// a returning player past the tutorial (MainScene.Returning); what the boot itself logged
+		// (AssetsManager.AssignImage: the stand-in's asset bundles hold no textures) is another area's, the tests
+		// check that the store's paths log nothing
 		static MVCApplication BootReturning(Action<JObject> change)
 		{
-			Boot.Start();
-			for (int i = 0; i < 600 && string.IsNullOrEmpty(GamesparksPlugin.Instance.UserID); i++)
-				Boot.Run(1, true);
-			JObject record = Stored;
-			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
-			record["PlayerStatus"]["InGamePlayTutorials"] = new JArray(0, 1, 2, 3);
-			change(record);
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			Assert.Equal("wheel screen", Boot.Reached);
-			SceneArt(MVCApplication.instance.inGameObjectReferences);
-			StoreContent(MVCApplication.instance.hudManager.popUpsHandler.storePopup);
-			// what the boot itself logged (AssetsManager.AssignImage: the stand-in's asset bundles hold no
-			// textures) is another area's; the tests check that the store's paths log nothing
+			Returning(change);
 			Engine.Exceptions.Clear();
-			return MVCApplication.instance;
-		}
-
-		// what the store's prefab holds and the host's scene does not: the tabs' buttons animate. (The daily
-		// tab's reward tiles are not there either, so the tests open the store on its items tab; the offers, the
-		// VIP tile and the item groups are filled whichever tab opens.)
-		static void StoreContent(StoreHUDHandler store)
-		{
-			foreach (UnityEngine.UI.Button tab in new UnityEngine.UI.Button[] { store.m_dailyToggleButton, store.m_itemsToggleButton, store.m_gemsToggleButton })
-				tab.gameObject.AddComponent<Animator>();
-		}
-
-		// the rows of the scene's references that the store's tiles show for each resource and subscription
-		// (a sprite and a title material), as the scene file holds them; the host's scene has none
-		static void SceneArt(InGameObjectReferences references)
-		{
-			Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
-			references.resourcesReferences = Enum.GetValues(typeof(DBData.UserResourcesKey)).Cast<DBData.UserResourcesKey>()
-				.Select(key => new ResourceImgColor { resource = key, sprite = sprite, titleMaterial = new Material(Shader.Find("UI/Default")) }).ToArray();
-			references.subscriptionsReferences = Enum.GetValues(typeof(DBData.SubscriptionTypes)).Cast<DBData.SubscriptionTypes>()
-				.Select(type => new SubscriptionImgColor { subscription = type, sprite = sprite, titleMaterial = new Material(Shader.Find("UI/Default")) }).ToArray();
-		}
-
-		static JObject Stored
-		{
-			get { return Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID); }
+			return App;
 		}
 
 		static double Resource(string key)

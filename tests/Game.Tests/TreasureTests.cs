@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using GameServer;
-using Host;
 using Newtonsoft.Json.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -15,13 +11,10 @@ namespace Game.Tests
 {
 	// Issue 13: the treasure room, its keys, chests and cards, driven through the main scene as the host builds
 	// it, for a returning player past the tutorials.
-	public class TreasureTests : IDisposable
+	public class TreasureTests : MainScene
 	{
-		readonly string m_folder = Path.Combine(Path.GetTempPath(), "treasure-" + Guid.NewGuid().ToString("N"));
-
-		public TreasureTests()
+		public TreasureTests() : base("treasure")
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
 			CacheCardImages(m_folder);
 		}
 
@@ -41,127 +34,9 @@ namespace Game.Tests
 			File.WriteAllLines(Path.Combine(folder, "cardimages"), images);
 		}
 
-		public void Dispose()
-		{
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			if (Directory.Exists(m_folder))
-				Directory.Delete(m_folder, true);
-		}
-
-		// Boots the game; once the guest has signed in, its stored record is made a returning player's (past the
-		// tutorials) and changed by `change`, then the boot runs to the wheel screen.
-		static MVCApplication BootReturning(Action<JObject> change)
-		{
-			Boot.Start();
-			for (int i = 0; i < 600 && string.IsNullOrEmpty(GamesparksPlugin.Instance.UserID); i++)
-				Boot.Run(1, true);
-			JObject record = Stored;
-			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
-			record["PlayerStatus"]["InGamePlayTutorials"] = new JArray(0, 1, 2, 3);
-			change(record);
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			Assert.Equal("wheel screen", Boot.Reached);
-			SceneContent(MVCApplication.instance);
-			return MVCApplication.instance;
-		}
-
-		// What the scene file and its prefabs hold for the treasure room and the chest popup and the host's scene
-		// does not: the references that show each chest and resource, the chest titles' materials, the room (closed)
-		// with its four chest slots, its claim button and its labels' panels, the popup's four slots, its twelve
-		// mini cards, its earn icon (a text and an image) and its hidden offers, the chests' break effects and the
-		// sound mixer's snapshots of the chest popup.
-		static void SceneContent(MVCApplication app)
-		{
-			Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
-			InGameObjectReferences references = app.inGameObjectReferences;
-			List<ResourceImgColor> rows = new List<ResourceImgColor>();
-			foreach (DBData.UserResourcesKey key in Enum.GetValues(typeof(DBData.UserResourcesKey)))
-				rows.Add(new ResourceImgColor { resource = key, sprite = sprite, titleMaterial = new Material(Shader.Find("UI/Default")) });
-			references.resourcesReferences = rows.ToArray();
-
-			List<ChestReference> chests = new List<ChestReference>();
-			List<FX> breaks = new List<FX>(app.hudManager.sceneFXManager.fxList);
-			foreach (Chest chest in new Chest[] { Chest.Wood, Chest.Silver, Chest.Gold, Chest.Royal, Chest.Pet })
-			{
-				chests.Add(new ChestReference { ChestType = chest, DataAsset = ScriptableObject.CreateInstance<Spine.Unity.SkeletonDataAsset>(), ChestSprite = sprite });
-				app.model.TreasuresModel.ChestMaterials_bot.Add(new Material(Shader.Find("UI/Default")));
-				app.model.TreasuresModel.ChestMaterials_top.Add(new Material(Shader.Find("UI/Default")));
-				breaks.Add(new FX { fxName = "BreakChest" + chest, particleObjPrefab = new GameObject("BreakChest" + chest), isPlayOnce = true, fxContainer = app.hudManager.sceneFXManager.gameObject, fxParent = "Breaks", fxParticleSystems = new List<ParticleSystem>() });
-			}
-			new GameObject("Breaks").transform.SetParent(app.hudManager.sceneFXManager.transform, false);
-			references.chestReference = chests.ToArray();
-			references.EmptyChestSprite = sprite;
-			references.cardIcons = new Sprite[] { sprite, sprite, sprite, sprite, sprite, sprite };
-			app.hudManager.sceneFXManager.fxList = breaks.ToArray();
-
-			TreasuresHUDHandler room = app.hudManager.treasureHUDHandler;
-			List<ChestSlotView> roomSlots = new List<ChestSlotView>();
-			for (int i = 0; i < 4; i++)
-			{
-				ChestSlotView slot = UnityEngine.Object.Instantiate((ChestSlotView)Resources.Load("TreasureTests/roomSlot", typeof(ChestSlotView)), room.transform);
-				// the slot's chest skeleton holds the "openable" glow as its first child
-				new GameObject("glow").transform.SetParent(((Component)Field(slot, "m_chestSpine")).transform, false);
-				roomSlots.Add(slot);
-			}
-			Field(room, "chestSlotsView", roomSlots);
-			room.KeyClaimButton.gameObject.AddComponent<Button>();
-			// the timer, the next key's time and the full counter each sit in a panel of their own
-			foreach (TextMeshProUGUI label in new TextMeshProUGUI[] { room.KeyTimer, room.NextKey, room.KeysFull })
-				InPanel(label);
-			room.gameObject.SetActive(false);
-
-			ChestPopupHandler popup = app.hudManager.popUpsHandler.chestPopUp;
-			InPanel(popup.cardsAmount);
-			// the extra card's offer and the failed video's message start hidden
-			popup.extraCardObj.SetActive(false);
-			popup.popupFailAds.SetActive(false);
-			for (int i = 0; i < 4; i++)
-				popup.chestSlot.Add(UnityEngine.Object.Instantiate((ChestSpriteSlotView)Resources.Load("TreasureTests/popupSlot", typeof(ChestSpriteSlotView)), popup.chestSlotsPanel.transform));
-			for (int i = 0; i < 12; i++)
-				new GameObject("miniCard" + i).AddComponent<Image>().transform.SetParent(popup.miniCardsHolder.transform, false);
-			new GameObject("earnText").AddComponent<TextMeshProUGUI>().transform.SetParent(popup.earnImage.transform, false);
-			new GameObject("earnSprite").AddComponent<Image>().transform.SetParent(popup.earnImage.transform, false);
-
-			foreach (string snapshot in new string[] { "Chest Pop Up", "Open Chest Overlay" })
-				SoundManager.instance.availableSnapshots.Add(SoundManager.instance.audioMixer.FindSnapshot(snapshot));
-		}
-
-		static void InPanel(Component label)
-		{
-			GameObject panel = new GameObject(label.name + "Panel");
-			panel.transform.SetParent(label.transform.parent, false);
-			label.transform.SetParent(panel.transform, false);
-		}
-
-		static object Field(object owner, string name, object value = null)
-		{
-			FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if (value != null)
-				field.SetValue(owner, value);
-			return field.GetValue(owner);
-		}
-
-		static JObject Stored
-		{
-			get { return Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID); }
-		}
-
 		static List<string> StoredSlots
 		{
 			get { return Stored["Treasures"]["ChestSlots"].ToObject<List<string>>(); }
-		}
-
-		static double Now
-		{
-			get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
-		}
-
-		static double Wallet(DBData.UserResourcesKey key)
-		{
-			double amount = -1;
-			InventoryManager.instance.GetResource(key, (double value) => amount = value, true);
-			return amount;
 		}
 
 		// Hears the game's in-play notifications as a scene controller does: the cards that a chest holds and
@@ -201,7 +76,7 @@ namespace Game.Tests
 		public void KeysAccrueWhileAwayAndTheClaimPutsThemInTheWallet()
 		{
 			// the key counter was last told the time 2.5 hours ago: a key takes Key_SecondsToCraft (3600 s)
-			MVCApplication app = BootReturning(record =>
+			MVCApplication app = Returning(record =>
 			{
 				record["Treasures"]["KeySeconds"] = 0;
 				record["Treasures"]["LastInteraction"] = Now - 9000 * 1000;
@@ -223,7 +98,7 @@ namespace Game.Tests
 			Assert.InRange((double)Stored["Treasures"]["KeySeconds"], 1800, 1860);
 			// the flying keys land on the room's counter
 			Assert.True(Engine.RunUntil(() => room.KeyCount.text == "<size=30>x</size>3", 120), room.KeyCount.text);
-			Assert.Equal(3, Wallet(DBData.UserResourcesKey.Keys));
+			Assert.Equal(3, Held(DBData.UserResourcesKey.Keys));
 
 			// the room's back button returns to the wheel
 			room.BackButton();
@@ -235,16 +110,11 @@ namespace Game.Tests
 		public void TheTreasureTutorialClaimsAFullCounterOfKeys()
 		{
 			// every in-play tutorial seen but the treasure room's
-			MVCApplication app = BootReturning(record =>
+			MVCApplication app = Returning(record =>
 			{
 				record["PlayerStatus"]["InGamePlayTutorials"] = new JArray(0, 2, 3);
 				record["UserResources"]["Keys"] = 1;
 			});
-			// the tutorial's prefab: its message box is a button
-			TreasureTutorialManager prefab = Resources.Load<TreasureTutorialManager>("Tutorial/pnlTreasureTutorial");
-			if (!prefab.treasureTutorialMessageHUD.GetComponent<Button>())
-				prefab.treasureTutorialMessageHUD.gameObject.AddComponent<Button>();
-
 			// the room's door: the turtle's three messages, tapped through (a tap while one is typed shows it whole)
 			TreasuresHUDHandler room = app.hudManager.treasureHUDHandler;
 			room.Open();
@@ -270,7 +140,7 @@ namespace Game.Tests
 		[Fact]
 		public void AChestOpenedWithKeysPaysItsCards()
 		{
-			MVCApplication app = BootReturning(record =>
+			MVCApplication app = Returning(record =>
 			{
 				record["Treasures"]["ChestSlots"] = new JArray("Silver");
 				record["UserResources"]["Keys"] = 5;
@@ -293,7 +163,7 @@ namespace Game.Tests
 			Assert.Equal(5, heard.cards.Count);
 			AssertPaid(before, heard.cards);
 			Assert.Equal(3, (int)Stored["UserResources"]["Keys"]);
-			Assert.True(Engine.RunUntil(() => Wallet(DBData.UserResourcesKey.Keys) == 3, 30));
+			Assert.True(Engine.RunUntil(() => Held(DBData.UserResourcesKey.Keys) == 3, 30));
 			Assert.Empty(app.model.TreasuresModel.ChestSlots);
 
 			// the five cards show one after the other, then the extra card is offered for a video
@@ -316,7 +186,7 @@ namespace Game.Tests
 		{
 			// four chests stored, and spending has reached Chest_IndexValue (300000): the next chest of the drop
 			// cycle after index 1 is its third, a Silver one
-			MVCApplication app = BootReturning(record =>
+			MVCApplication app = Returning(record =>
 			{
 				record["Treasures"]["ChestSlots"] = new JArray("Wood", "Wood", "Gold", "Wood");
 				record["Treasures"]["MoneySpent"] = 300000;
@@ -353,7 +223,7 @@ namespace Game.Tests
 		public void OldChestsMoveIntoTheFreeSlotsAtTheStart()
 		{
 			// a Wood and a Gold chest kept from the old inventory (a count per chest type), one slot taken
-			MVCApplication app = BootReturning(record =>
+			MVCApplication app = Returning(record =>
 			{
 				record["Treasures"]["Chests"] = new JArray(1, 0, 1, 0);
 				record["Treasures"]["ChestSlots"] = new JArray("Silver");
@@ -366,12 +236,8 @@ namespace Game.Tests
 		[Fact]
 		public void CardsUnlockedAtAnIslandAreShownInTheUnlockPopup()
 		{
-			MVCApplication app = BootReturning(record => { });
-			// the unlock popup's prefab for cards: its card is the card prefab, which a layout group places
+			MVCApplication app = Returning(record => { });
 			FeatureUnlockedHUDHandler unlock = app.hudManager.popUpsHandler.featureUnlockPopup;
-			unlock.m_cardsUnlockedPrefab = (CardsUnlockedContent)Resources.Load("TreasureTests/cardsUnlocked", typeof(CardsUnlockedContent));
-			unlock.m_cardsUnlockedPrefab.m_cardPrefab = (CardView)Resources.Load("TreasureTests/card", typeof(CardView));
-			unlock.m_cardsUnlockedPrefab.m_cardPrefab.gameObject.AddComponent<LayoutElement>();
 
 			// the player's island 0 opens every card of Cards that asks for island 0; the popup shows five
 			List<Card> unlocked = CardUtils.GetUnlockedCards(app.model.IslandsModel.PlayerIsland.IslandNumber);
@@ -395,7 +261,7 @@ namespace Game.Tests
 		public void KeysStopAccruingAtTheClaimLimit()
 		{
 			// ten days away, with Key_MaxToClaim_Base 5 keys of 3600 s each
-			MVCApplication app = BootReturning(record =>
+			MVCApplication app = Returning(record =>
 			{
 				record["Treasures"]["KeySeconds"] = 1000;
 				record["Treasures"]["LastInteraction"] = Now - 10 * 24 * 3600 * 1000d;
@@ -418,7 +284,7 @@ namespace Game.Tests
 		[Fact]
 		public void ChestCardsAreDrawnByTheLootTableAndTheRaritysChances()
 		{
-			BootReturning(record => { });
+			Returning(record => { });
 			UnityEngine.Random.InitState(13);
 
 			// Chest_Loot_Silver: 5 cards, 1 or 2 Rare (a 0.3 chance of the second), 0 or 1 Epic (0.1), the rest Common
@@ -451,7 +317,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARarityWithNoCardOpenToTheIslandGivesNoCard()
 		{
-			BootReturning(record => { });
+			Returning(record => { });
 			// every Legendary kind is made to need island 99
 			Dictionary<string, CardUtils.CardAvailability> legendary = CardUtils.CardsChance[CardRarity.Legendary];
 			Dictionary<string, CardUtils.CardAvailability> kept = new Dictionary<string, CardUtils.CardAvailability>(legendary);

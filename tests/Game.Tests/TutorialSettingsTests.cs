@@ -14,28 +14,22 @@ using Xunit.Abstractions;
 namespace Game.Tests
 {
 	// Issue 17: the intro's tutorial, settings and languages, screen navigation and local notifications.
-	public class TutorialSettingsTests : IDisposable
+	public class TutorialSettingsTests : MainScene
 	{
-		readonly string m_folder = Path.Combine(Path.GetTempPath(), "job17-" + Guid.NewGuid().ToString("N"));
 		readonly ITestOutputHelper m_output;
 		readonly List<string> m_played = new List<string>();
 
-		public TutorialSettingsTests(ITestOutputHelper output)
+		public TutorialSettingsTests(ITestOutputHelper output) : base("job17")
 		{
 			m_output = output;
 			NotificationManager.Scheduled.Clear();
-			ForgetEarlierStarts();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
 			Engine.Reset();
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			File.Delete(PortugueseTexts);
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			if (Directory.Exists(m_folder))
-				Directory.Delete(m_folder, true);
+			base.Dispose();
 		}
 
 		// a second language that the server answers (data/ holds English only): the texts these tests read
@@ -55,30 +49,15 @@ namespace Game.Tests
 			File.WriteAllText(PortugueseTexts, file.ToString());
 		}
 
-		// a start in a new process: Engine.Reset sends no OnDisable, so the wheel views of earlier starts in this
-		// process would stay subscribed to the wheel's static events, and each would spend a spin
-		static void ForgetEarlierStarts()
-		{
-			foreach (System.Reflection.FieldInfo field in typeof(Roulette).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(field.FieldType))
-					field.SetValue(null, null);
-		}
-
-		static MVCApplication App
-		{
-			get { return MVCApplication.instance; }
-		}
-
 		static int StoredStatus()
 		{
-			return (int)Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID)["PlayerStatus"]["GameStatus"];
+			return (int)Stored["PlayerStatus"]["GameStatus"];
 		}
 
 		// a new player booted as the program does, up to the tutorial's first message
 		static void NewPlayerAtTheTutorial()
 		{
-			Boot.Start();
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			NewPlayer();
 			Assert.Equal("tutorial message", Boot.Reached);
 		}
 
@@ -87,81 +66,20 @@ namespace Game.Tests
 		static void ReturningPlayerAtTheWheel(Action<JObject> edit = null)
 		{
 			NewPlayerAtTheTutorial();
-			JObject saved = JObject.Parse(File.ReadAllText(Server.SavePath));
-			JObject record = (JObject)saved["Players"][GamesparksPlugin.Instance.UserID];
-			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
-			if (edit != null)
-				edit(record);
-			File.WriteAllText(Server.SavePath, saved.ToString());
-
-			ForgetEarlierStarts();
-			Boot.Start();
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			Assert.Equal("wheel screen", Boot.Reached);
+			Continue((record, players) =>
+			{
+				if (edit != null)
+					edit(record);
+			});
 			// what the boot itself logged is other areas' (the stand-in's bundles hold no art); the tests check
 			// that their own paths log nothing
 			Engine.Exceptions.Clear();
 		}
 
-		// the settings popup, closed, as the main scene's HUD holds it with its toggles and language picker wired
-		// to their handlers (the host's scene has none)
+		// the settings popup, closed, as the main scene's HUD holds it
 		static SettingsHUDHandler SettingsPopup()
 		{
-			GameObject popup = Child(App.hudManager.popUpsHandler.gameObject, "settingsPopup");
-			popup.SetActive(false);
-			SettingsHUDHandler settings = popup.AddComponent<SettingsHUDHandler>();
-			settings.m_picture = Child(popup, "picture").AddComponent<UserPictureHUD>();
-			settings.m_picture.userPicture = Child(settings.m_picture.gameObject, "image").AddComponent<Image>();
-			settings.m_userName = Child(popup, "userName").AddComponent<TMPro.TextMeshProUGUI>();
-			settings.m_uid = Child(popup, "uid").AddComponent<TMPro.TextMeshProUGUI>();
-			settings.m_versionNumber = Child(popup, "version").AddComponent<TMPro.TextMeshProUGUI>();
-			settings.m_sfxToggle = Child(popup, "sfx").AddComponent<Toggle>();
-			settings.m_musicToggle = Child(popup, "music").AddComponent<Toggle>();
-			settings.m_sfxToggle.onValueChanged.AddListener(on => settings.SetupSound());
-			settings.m_musicToggle.onValueChanged.AddListener(on => settings.SetupMusic());
-			GameObject language = Child(popup, "language");
-			language.SetActive(false);
-			settings.m_selectableText = language.AddComponent<UISelectableText>();
-			settings.m_selectableText.m_text = Child(language, "text").AddComponent<TMPro.TextMeshProUGUI>();
-			settings.m_selectableText.m_nextButton = Child(language, "next").AddComponent<Button>();
-			settings.m_selectableText.m_prevButton = Child(language, "previous").AddComponent<Button>();
-			settings.m_selectableText.OnChangeEvent += text => settings.SetupLanguage();
-			language.SetActive(true);
-			return settings;
-		}
-
-		// the wheel's result effects, which the server's configuration names for each tier of a win (the effect
-		// that ends the win and frees the wheel)
-		static readonly string[] ResultEffects = { "CashSmall", "CashMedium", "CashBig", "SpinsSmall" };
-
-		// the effects that a spin plays on the wheel and the deck, as the scene holds them (the host's scene has none;
-		// its one FXManager fills both slots)
-		static void WheelEffects()
-		{
-			Effects(App.view.rouletteView.rouletteFX, false, "SpinWheel", "EarnSpins");
-			Effects(App.view.rouletteView.rouletteFX, false, ResultEffects);
-			Effects(App.view.deckView.deckFX, false, "SpinButtonPress");
-		}
-
-		// effects that play on the scene (instantiated: made from a prefab under an anchor)
-		static void Effects(FXManager manager, bool instantiated, params string[] names)
-		{
-			List<FX> effects = new List<FX>(manager.fxList ?? new FX[0]);
-			foreach (string name in names)
-			{
-				GameObject container = Child(manager.gameObject, name);
-				if (instantiated)
-				{
-					Child(container, "anchor");
-					effects.Add(new FX { fxName = name, particleObjPrefab = new GameObject(name), fxContainer = container, fxParent = "anchor", fxParticleSystems = new List<ParticleSystem>() });
-				}
-				else
-				{
-					container.AddComponent<ParticleSystem>();
-					effects.Add(new FX { fxName = name, particleOnScene = container, fxParticleSystems = new List<ParticleSystem>() });
-				}
-			}
-			manager.fxList = effects.ToArray();
+			return App.hudManager.popUpsHandler.GetComponentInChildren<SettingsHUDHandler>(true);
 		}
 
 		static GameObject Child(GameObject parent, string name)
@@ -170,44 +88,6 @@ namespace Game.Tests
 			child.AddComponent<RectTransform>();
 			child.transform.SetParent(parent.transform, false);
 			return child;
-		}
-
-		// what the tutorial's first steps show and the host's scene does not hold: the build popup's buildings,
-		// the building's effects and ribbon, the wheel's effects and its timer's colour for each world, the
-		// attack target's picture on the top bar
-		static void TutorialContent()
-		{
-			BuildPopupItems();
-			ConstructionHUDHandler construction = App.hudManager.screenNavigationHandler.constructionHUDManager;
-			Effects(construction.playerIslandFXManager, true, "BuildOverlay", "BuildingComplete", "FindChestFX");
-			construction.ribbonAndBuilderSpine.gameObject.AddComponent<Canvas>();
-			WheelEffects();
-			App.view.rouletteView.rouletteTimerBGColors.colorsPerWorld = new List<Color> { Color.white, Color.white, Color.white, Color.white, Color.white };
-			SocialHUDHandler target = App.hudManager.upperHUDHandler.attackSelectionPanel.AddComponent<SocialHUDHandler>();
-			target.userPicture = Child(target.gameObject, "picture").AddComponent<UserPictureHUD>();
-			target.userPicture.userPicture = target.userPicture.gameObject.AddComponent<Image>();
-		}
-
-		// the build popup's five rows of five buildings (each with its cost and check mark), as the scene holds
-		// them (the host's scene has none)
-		static void BuildPopupItems()
-		{
-			BuildPopUpHandler popup = App.hudManager.popUpsHandler.buildPopUp;
-			List<BuildPopUpItem>[] rows = { popup.categoryOneItems, popup.categoryTwoItems, popup.categoryThreeItems, popup.categoryFourItems, popup.categoryFiveItems };
-			for (int row = 0; row < rows.Length; row++)
-			{
-				GameObject group = Child(popup.gameObject, "group" + row);
-				popup.groupItems.Add(group.transform);
-				for (int level = 0; level < 5; level++)
-				{
-					GameObject item = Child(group, "item" + row + level);
-					item.AddComponent<Image>();
-					item.AddComponent<Button>();
-					Child(item, "cost").AddComponent<TMPro.TextMeshProUGUI>();
-					Child(item, "imgCheck").AddComponent<Image>();
-					rows[row].Add(item.AddComponent<BuildPopUpItem>());
-				}
-			}
 		}
 
 		// the player's part in the tutorial: a tap on the message or on the hand, or the swipe that the hand
@@ -268,7 +148,6 @@ namespace Game.Tests
 		{
 			NewPlayerAtTheTutorial();
 			Assert.Equal((int)GameStatus.TUTORIAL_START, StoredStatus());
-			TutorialContent();
 
 			// Hoots' lines, the first building, a swipe to the wheel and four spins that the tutorial sets up:
 			// the last one lands on Attack and the attack begins
@@ -284,7 +163,7 @@ namespace Game.Tests
 			Assert.IsType<TutorialIslandsController>(App.controller.IslandController);
 
 			// what the server keeps: the step, Le Maze tower (the third row's first building) and the spins left
-			JObject record = Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID);
+			JObject record = Stored;
 			Assert.Equal((int)GameStatus.TUTORIAL_SLICE_FIRST_ATTACK, StoredStatus());
 			int leMaze = (int)App.model.IslandsModel.PlayerIsland.BuildingBases[2].Buildings[0].BuildingType;
 			Assert.Equal(0, (int)record["ActiveIsland"]["Buildings"][leMaze]);
@@ -353,10 +232,9 @@ namespace Game.Tests
 			Assert.False(NotificationManager.Scheduled.ContainsKey((int)NotificationTypes.Spins));
 
 			// a spin, as the spin button starts it
-			WheelEffects();
 			App.view.rouletteView.SpinRoulette(false);
 			Assert.True(Engine.RunUntil(() => NotificationManager.Scheduled.ContainsKey((int)NotificationTypes.Spins), 300));
-			Assert.Equal(full - 1, (int)Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID)["UserResources"]["Spins"]);
+			Assert.Equal(full - 1, (int)Stored["UserResources"]["Spins"]);
 
 			// the spent spin comes back with the wave that starts now, an hour from now
 			dynamic notification = NotificationManager.Scheduled[(int)NotificationTypes.Spins];
@@ -409,10 +287,9 @@ namespace Game.Tests
 			// a player who left during the third scripted spin
 			NewPlayerAtTheTutorial();
 			JObject saved = JObject.Parse(File.ReadAllText(Server.SavePath));
-			saved["Players"][GamesparksPlugin.Instance.UserID]["PlayerStatus"]["GameStatus"] = (int)GameStatus.TUTORIAL_SLICE_100K;
+			saved["Players"][Me]["PlayerStatus"]["GameStatus"] = (int)GameStatus.TUTORIAL_SLICE_100K;
 			File.WriteAllText(Server.SavePath, saved.ToString());
-			ForgetEarlierStarts();
-			Boot.Start();
+			Start();
 			TutorialHandManager hand = null;
 			for (int frame = 0; frame < Boot.FrameLimit && !(hand && hand._currentHandAction != null && hand._button.triggers.Count > 0); frame++)
 			{
@@ -422,12 +299,11 @@ namespace Game.Tests
 
 			// the hand waits on the spin button for that spin, with that step's spins and cash
 			Assert.Equal("TA_SpinWheel100k", hand._currentHandAction.Method.Name);
-			JObject record = Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID);
+			JObject record = Stored;
 			Assert.True(Engine.RunUntil(() => (int)record["UserResources"]["Spins"] == 5, 100));
 			Assert.Equal(102000, (double)record["UserResources"]["Cash"]);
 
 			// its spin saves the next step, and the attack comes after it
-			WheelEffects();
 			Play(() => StoredStatus() == (int)GameStatus.TUTORIAL_SLICE_FIRST_ATTACK && hand._button.gameObject.activeInHierarchy, 600);
 			Assert.Equal((int)GameStatus.TUTORIAL_SLICE_FIRST_ATTACK, StoredStatus());
 			Assert.Equal("Gold6", App.model.RouletteModel.rouletteReference.currentSliceComponent.GetSliceName());
