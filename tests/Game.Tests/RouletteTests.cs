@@ -13,34 +13,10 @@ namespace Game.Tests
 {
 	// Issue 9: the wheel as RouletteController runs it in the main scene that the host builds, each test
 	// booting a returning player with its own data folder.
-	public class RouletteTests : IDisposable
+	public class RouletteTests : MainScene
 	{
-		readonly string m_folder = Path.Combine(Path.GetTempPath(), "roulette-" + Guid.NewGuid().ToString("N"));
-		readonly ITestOutputHelper m_output;
-
-		public RouletteTests(ITestOutputHelper output)
+		public RouletteTests(ITestOutputHelper output) : base("roulette", output)
 		{
-			m_output = output;
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
-			Engine.Reset();
-		}
-
-		public void Dispose()
-		{
-			foreach (string exception in Engine.Exceptions)
-				m_output.WriteLine(exception);
-			// the bundles stay loaded across an engine reset
-			foreach (AssetBundle loaded in AssetBundle.GetAllLoadedAssetBundles())
-				loaded.Unload(false);
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			if (Directory.Exists(m_folder))
-				Directory.Delete(m_folder, true);
-		}
-
-		static MVCApplication App
-		{
-			get { return MVCApplication.instance; }
 		}
 
 		static RouletteModel Wheel
@@ -48,14 +24,9 @@ namespace Game.Tests
 			get { return App.model.RouletteModel; }
 		}
 
-		static JObject Record
+		static double Resource(string resource)
 		{
-			get { return Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID); }
-		}
-
-		static double Stored(string resource)
-		{
-			return (double)Record["UserResources"][resource];
+			return (double)Stored["UserResources"][resource];
 		}
 
 		// ---- the jobs
@@ -64,7 +35,7 @@ namespace Game.Tests
 		public void ASpinAtX2SpendsTwoSpinsAndPaysTwiceTheStoppedSlice()
 		{
 			ReturningPlayerAtTheWheel(record => record["UserResources"]["Spins"] = 10);
-			double cash = Stored("Cash");
+			double cash = Resource("Cash");
 
 			App.InGamePlayNotify("roulette.toggle");
 			Assert.Equal(2, Wheel.currentMultiplier);
@@ -73,10 +44,10 @@ namespace Game.Tests
 			Assert.Equal("Gold4", Wheel.rouletteReference.currentSliceComponent.GetSliceName());
 			int value = Wheel.rouletteReference.currentSliceComponent.GetSliceIntValue();
 			Assert.True(value > 0);
-			Assert.Equal(8, Stored("Spins"));
-			Assert.Equal(cash + 2 * value, Stored("Cash"));
+			Assert.Equal(8, Resource("Spins"));
+			Assert.Equal(cash + 2 * value, Resource("Cash"));
 			Assert.Equal(8, Wheel.SpinsLeft);
-			Assert.Equal(cash + 2 * value, LocalResource(UserResourcesKey.Cash));
+			Assert.Equal(cash + 2 * value, Held(UserResourcesKey.Cash));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -87,7 +58,7 @@ namespace Game.Tests
 		{
 			ReturningPlayerAtTheWheel(record => record["UserResources"]["Spins"] = 10);
 			AddTargetIslandPrefab();
-			double cash = Stored("Cash");
+			double cash = Resource("Cash");
 
 			App.InGamePlayNotify("roulette.toggle");
 			SpinOnto(slice);
@@ -96,8 +67,8 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => App.hudManager.screenNavigationHandler.currentBottomGameScreen == screen, 900), App.hudManager.screenNavigationHandler.currentBottomGameScreen.ToString());
 			Assert.Equal(status, App.gameStatus);
 			// the bet is spent; the slice itself pays nothing on the wheel
-			Assert.Equal(8, Stored("Spins"));
-			Assert.Equal(cash, Stored("Cash"));
+			Assert.Equal(8, Resource("Spins"));
+			Assert.Equal(cash, Resource("Cash"));
 		}
 
 		[Fact]
@@ -112,11 +83,11 @@ namespace Game.Tests
 			});
 
 			int refilled = 3 + 2 * Wheel.spinsPerWave;
-			Assert.Equal(refilled, Stored("Spins"));
+			Assert.Equal(refilled, Resource("Spins"));
 			Assert.Equal(refilled, Wheel.SpinsLeft);
 			Assert.Equal(refilled + "/" + Wheel.rouletteMaxSpins, App.view.rouletteView.spins.text);
 			// the next wave stays on the hourly grid: half an hour from now
-			Assert.Equal(due + 2 * 3600000L, (long)(double)Record["PlayerStatus"]["NextSpinEarned"]);
+			Assert.Equal(due + 2 * 3600000L, (long)(double)Stored["PlayerStatus"]["NextSpinEarned"]);
 			Assert.InRange(Wheel.secondsPassed, 29 * 60, 31 * 60);
 		}
 
@@ -131,7 +102,7 @@ namespace Game.Tests
 
 			Assert.True(Engine.RunUntil(() => popup.gameObject.activeInHierarchy, 100), "out-of-spins popup");
 			Assert.False(Wheel.rouletteReference.isSpinning);
-			Assert.Equal(0, Stored("Spins"));
+			Assert.Equal(0, Resource("Spins"));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -148,8 +119,8 @@ namespace Game.Tests
 			App.InGamePlayNotify("upgrade.Roulette");
 
 			Assert.True(Engine.RunUntil(() => slice.GetSliceIntValue() == values[1], 600), "slice value " + slice.GetSliceIntValue());
-			Assert.Equal(1, (int)Record["RouletteInfo"]["RouletteUpgradeNumber"]);
-			Assert.Equal(0, Stored("CRouletteUpgrade"));
+			Assert.Equal(1, (int)Stored["RouletteInfo"]["RouletteUpgradeNumber"]);
+			Assert.Equal(0, Resource("CRouletteUpgrade"));
 			Assert.Equal(1, Wheel.rouletteUpgradeLevel);
 			Assert.Same(slice, Wheel.rouletteReference.currentSliceComponent);
 			Assert.Empty(Engine.Exceptions);
@@ -169,76 +140,15 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => !Wheel.rouletteReference.isSpinning, 900), "the wheel stays busy");
 		}
 
-		// the client's copy of a resource
-		static double LocalResource(UserResourcesKey resource)
-		{
-			double amount = -1;
-			InventoryManager.instance.GetResource(resource, (Action<double>)(value => amount = value), true);
-			return amount;
-		}
-
 		// a player who has finished the tutorial, booted a second time as the program does, up to the wheel;
 		// edit changes the stored record before that second start
 		static void ReturningPlayerAtTheWheel(Action<JObject> edit)
 		{
-			ForgetEarlierStarts();
-			Boot.Start();
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			JObject saved = JObject.Parse(File.ReadAllText(Server.SavePath));
-			JObject record = (JObject)saved["Players"][GamesparksPlugin.Instance.UserID];
-			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
-			edit(record);
-			File.WriteAllText(Server.SavePath, saved.ToString());
-
-			ForgetEarlierStarts();
-			Boot.Start();
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			Assert.Equal("wheel screen", Boot.Reached);
+			NewPlayer();
+			Continue((record, players) => edit(record));
 			// what the boot itself logged is other areas' (the stand-in's bundles hold no art); the tests
 			// check that the wheel's paths log nothing
 			Engine.Exceptions.Clear();
-		}
-
-		// a start in a new process: Engine.Reset sends no OnDisable, so the wheel views of earlier starts in this
-		// process would stay subscribed to the wheel's static events
-		static void ForgetEarlierStarts()
-		{
-			foreach (System.Reflection.FieldInfo field in typeof(Roulette).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(field.FieldType))
-					field.SetValue(null, null);
-		}
-
-		// What the attack and steal need and the host's scene does not hold: the worlds' island prefab (asset
-		// "Island" of the bundle "world0") that targets' islands are copied from, made of the parts of a copy of
-		// the player's island, and the attack list shown.
-		static void AddTargetIslandPrefab()
-		{
-			App.hudManager.popUpsHandler.attackSocialList.gameObject.SetActive(true);
-			string path = Path.Combine(Application.persistentDataPath, "world0");
-			foreach (AssetBundle loaded in AssetBundle.GetAllLoadedAssetBundles())
-				if (loaded.name == "world0")
-					loaded.Unload(false);
-			List<string> assets = new List<string>(File.Exists(path) ? File.ReadAllLines(path) : new string[0]);
-			if (!assets.Contains("GameObject Island"))
-				assets.Add("GameObject Island");
-			File.WriteAllLines(path, assets);
-			AssetBundleCreateRequest load = AssetBundle.LoadFromFileAsync(path);
-			Assert.True(Engine.RunUntil(() => load.isDone, 5));
-			GameObject prefab = load.assetBundle.LoadAsset<GameObject>("Island");
-			Island player = App.model.IslandsModel.PlayerIsland;
-			Island parts = UnityEngine.Object.Instantiate(player, player.transform.parent);
-			Island island = prefab.AddComponent<Island>();
-			island.BuildingBases = parts.BuildingBases;
-			island.IslandCeiling = parts.IslandCeiling;
-			island.IslandFloor = parts.IslandFloor;
-			island.ShieldGO = parts.ShieldGO;
-			island.IslandSpine = parts.IslandSpine;
-			island.ButtonPositionGraphics = parts.ButtonPositionGraphics;
-			while (parts.transform.childCount > 0)
-				parts.transform.GetChild(0).SetParent(prefab.transform, false);
-			foreach (BuildingBase buildingBase in island.BuildingBases)
-				buildingBase.Island = island;
-			UnityEngine.Object.Destroy(parts.gameObject);
 		}
 	}
 }

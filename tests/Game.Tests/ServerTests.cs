@@ -11,30 +11,12 @@ namespace Game.Tests
 {
 	// Issue 5: the game's own server calls (UserDB through GamesparksPlugin) against the server stand-in, for
 	// a player signed in as the boot signs in a new one, with its own data folder.
-	public class ServerTests : IDisposable
+	public class ServerTests : MainScene
 	{
-		readonly string m_folder = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-
-		public ServerTests()
+		public ServerTests() : base("server")
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_folder);
-			Engine.Reset();
-			Boot.Start();
-			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			NewPlayer();
 			Assert.Equal("tutorial message", Boot.Reached);
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			if (Directory.Exists(m_folder))
-				Directory.Delete(m_folder, true);
-		}
-
-		static JObject Record
-		{
-			get { return Server.Instance.GetPlayer(GamesparksPlugin.Instance.UserID); }
 		}
 
 		const int Mascot = (int)BuildingType.Mascot;
@@ -42,10 +24,10 @@ namespace Game.Tests
 		[Fact]
 		public void APurchaseChangesWhatTheNextDataReadReturns()
 		{
-			int island = (int)Record["ActiveIsland"]["Id"];
-			double cash = (double)Record["UserResources"]["Cash"];
+			int island = (int)Stored["ActiveIsland"]["Id"];
+			double cash = (double)Stored["UserResources"]["Cash"];
 			double price = (double)Server.Instance.Config["Island_BuildCosts"][island][Mascot][0];
-			Assert.Equal(-1, (int)Record["ActiveIsland"]["Buildings"][Mascot]);
+			Assert.Equal(-1, (int)Stored["ActiveIsland"]["Buildings"][Mascot]);
 
 			ActiveIsland bought = null;
 			UserDB.PurchaseIslandBuilding(island, Mascot, price, price, (resources, treasures, activeIsland, division) => bought = activeIsland, error => Assert.Fail(error));
@@ -64,8 +46,8 @@ namespace Game.Tests
 		[Fact]
 		public void ARefusedPurchaseReachesTheErrorCallbackAndChangesNothing()
 		{
-			int island = (int)Record["ActiveIsland"]["Id"];
-			double cash = (double)Record["UserResources"]["Cash"];
+			int island = (int)Stored["ActiveIsland"]["Id"];
+			double cash = (double)Stored["UserResources"]["Cash"];
 
 			bool replied = false;
 			string error = null;
@@ -74,8 +56,8 @@ namespace Game.Tests
 
 			Assert.False(replied);
 			Assert.Equal("NOT_ENOUGH", (string)JObject.Parse(error)["UserResources.Cash"]);
-			Assert.Equal(cash, (double)Record["UserResources"]["Cash"]);
-			Assert.Equal(-1, (int)Record["ActiveIsland"]["Buildings"][Mascot]);
+			Assert.Equal(cash, (double)Stored["UserResources"]["Cash"]);
+			Assert.Equal(-1, (int)Stored["ActiveIsland"]["Buildings"][Mascot]);
 		}
 	}
 }
