@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using DBData;
-using GameServer;
-using Host;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;

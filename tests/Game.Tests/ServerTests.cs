@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using DBData;
 using GameServer;
 using Host;
