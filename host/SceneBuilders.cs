@@ -500,7 +500,7 @@ namespace Host
 			return BuildIsland(parent, name, false);
 		}
 
-		// (a target's island: each building's button, hidden until the game shows it, shows the building's icon)
+		// (each building's button shows the building's icon; a target's is hidden until the game shows it)
 		static Island BuildIsland(GameObject parent, string name, bool target)
 		{
 			Island island = Add<Island>(parent, name);
@@ -511,12 +511,10 @@ namespace Host
 				BuildingBase buildingBase = Add<BuildingBase>(island.gameObject, type + "Base");
 				buildingBase.gameObject.AddComponent<Canvas>();
 				buildingBase.ButtonPosition = Add<Button>(buildingBase.gameObject, "ButtonPosition").gameObject;
+				buildingBase.ButtonPosition.AddComponent<Image>();
+				Object.Instantiate(Prefab<Image>("icon"), buildingBase.ButtonPosition.transform).name = "icon";
 				if (target)
-				{
 					buildingBase.ButtonPosition.SetActive(false);
-					buildingBase.ButtonPosition.AddComponent<Image>();
-					Object.Instantiate(Prefab<Image>("icon"), buildingBase.ButtonPosition.transform).name = "icon";
-				}
 				buildingBase.Island = island;
 				buildingBase.Buildings = new List<Building>();
 				for (int level = 0; level < 5; level++)
@@ -581,6 +579,8 @@ namespace Host
 			upper.stars = Label(upper.gameObject, "stars", "0");
 
 			ScreenNavigationHandler navigation = hud.screenNavigationHandler = Add<ScreenNavigationHandler>(hud.gameObject, "ScreenNavigation");
+			// the game starts on the wheel, the lower section
+			navigation.currentGameplayScreenSection = GameplayScreenSection.Lower;
 			navigation.mainOverlay = Add<Button>(navigation.gameObject, "mainOverlay").gameObject;
 			navigation.rouletteHUDHandler = Add<RouletteHUDHandler>(navigation.gameObject, "RouletteHUD");
 			navigation.rouletteHUDHandler.objectButton = Add<Button>(navigation.rouletteHUDHandler.gameObject, "objectButton").gameObject;
