@@ -8,9 +8,9 @@ namespace Host
 	/// <summary>
 	/// Starts the game as the phone does (the Splash scene first) and runs its frames. Where the boot waits
 	/// for a tap that a player makes to get into the game, it plays the player's part: the guest sign-in on
-	/// the account panel, the intro's pages, a name in the name popup, closing the newsfeed that the
-	/// startup shows. It stops when the game waits for the player otherwise (the tutorial's first message,
-	/// the wheel screen) or at the frame limit.
+	/// the account panel, the intro's pages, a name in the name popup, closing the newsfeed and the offer
+	/// popup that the startup shows. It stops when the game waits for the player otherwise (the tutorial's
+	/// first message, the wheel screen) or at the frame limit.
 	/// </summary>
 	public static class Boot
 	{
@@ -44,6 +44,8 @@ namespace Host
 					GiveName();
 				else if (waiting == "newsfeed")
 					Act(MVCApplication.instance.hudManager.popUpsHandler.newsfeedPopup.Close);
+				else if (waiting == "offer popup")
+					Act(MVCApplication.instance.hudManager.popUpsHandler.contextualPopup.Close);
 				else if (waiting != null)
 				{
 					Reached = waiting;
@@ -71,6 +73,8 @@ namespace Host
 				return "name popup";
 			if (IsOpen(app.hudManager.popUpsHandler.newsfeedPopup))
 				return "newsfeed";
+			if (app.StartupRunning && IsOpen(app.hudManager.popUpsHandler.contextualPopup))
+				return "offer popup";
 			TutorialMessageHUD message = UnityEngine.Object.FindObjectOfType<TutorialMessageHUD>();
 			if (message)
 				return "tutorial message";

@@ -186,6 +186,7 @@ namespace Host
 			SocialScreens(main.hudManager, main.inGameObjectReferences);
 			StoreAndDaily(main.hudManager);
 			TutorialScreens(main);
+			RankBannerAndOfferTimer(main.hudManager);
 
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
@@ -597,6 +598,14 @@ namespace Host
 		{
 			{ typeof(NewsfeedList), "m_root" }, { typeof(SocialPopup), "m_root" }, { typeof(QuestHUDManager), "m_questPanel" }
 		};
+
+		// the upper message of a rank gained or lost in the league room, and the offer popup's countdown (its
+		// TimerRoutine, on the popup's own object)
+		static void RankBannerAndOfferTimer(HUDManager hud)
+		{
+			((List<UpperMessagePrefabs>)Get(hud.upperMessageHUDHandler, "m_prefabs")).Add(new UpperMessagePrefabs { m_type = UpperMessage.TypeEnum.ChangeRank, m_prefab = Prefab<ChangeRankUpMsgHUD>("changeRankMessage") });
+			hud.popUpsHandler.contextualPopup.gameObject.AddComponent<TimerRoutine>();
+		}
 
 		// every popup of the game starts closed: its object is off, but for the three that stay on and
 		// switch a panel inside; the two that the game instantiates are prefabs

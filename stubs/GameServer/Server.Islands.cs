@@ -17,8 +17,10 @@ namespace GameServer
 		private readonly Dictionary<string, int> m_attackTurn = new Dictionary<string, int>();
 
 		/// <summary>
-		/// Buys a building level or a repair on the active island: spends the request's Price in cash; a damaged
-		/// building is repaired, any other one raised one level (one star, Exp, per level).
+		/// Buys a building level or a repair on the active island: spends the request's Price in cash and counts
+		/// its FullPrice (the part paid in gems included) towards the next chest; a damaged building is repaired,
+		/// any other one raised one level (one star, Exp, per level), which may move the player in their league
+		/// room.
 		/// </summary>
 		private JObject PurchaseIslandBuilding(Call call)
 		{
@@ -32,6 +34,8 @@ namespace GameServer
 			int slot = Slot(island, (int)J.Num(json, "BuildingId"));
 			int previousDivision = CurrentDivision(player, GlobalLeague);
 			Spend(player, "Cash", J.Num(json, "Price"));
+			AddMoneySpent(player, J.Num(json, "FullPrice"));
+			double stars = J.Num(Resources(player), "Exp");
 			JArray damaged = (JArray)island["Damaged"];
 			if (damaged[slot].Value<bool>())
 			{
@@ -42,6 +46,7 @@ namespace GameServer
 				JArray buildings = (JArray)island["Buildings"];
 				buildings[slot] = buildings[slot].Value<int>() + 1;
 				J.Add(Resources(player), "Exp", 1);
+				PushRankChanges(call.PlayerId, stars);
 			}
 			JObject reply = Parts(player, "UserResources", "Treasures", "ActiveIsland");
 			reply["DivisionPromoted"] = DivisionPromoted(player, GlobalLeague, previousDivision);
@@ -49,7 +54,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Hires a worker on a completed island for the request's Price in cash.
+		/// Hires a worker on a completed island for the request's Price in cash, counting its FullPrice towards
+		/// the next chest.
 		/// </summary>
 		private JObject PurchaseWorker(Call call)
 		{
@@ -58,6 +64,7 @@ namespace GameServer
 			int islandId = (int)J.Num(json, "IslandId");
 			int previousDivision = CurrentDivision(player, GlobalLeague);
 			Spend(player, "Cash", J.Num(json, "Price"));
+			AddMoneySpent(player, J.Num(json, "FullPrice"));
 			JObject completed = CompletedIslandOf(player, islandId);
 			J.Add(completed, "Workers", 1);
 			JObject reply = Parts(player, "UserResources", "CompletedIsland", "Treasures", "Analytics");
@@ -127,11 +134,13 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Repairs every damaged building, adding the request's UserResources (the repair item spent).
+		/// Repairs every damaged building, adding the request's UserResources (the repair item spent) and
+		/// counting the repairs' price (MoneySpent) towards the next chest.
 		/// </summary>
 		private JObject RepairBuildings(Call call)
 		{
 			AddChecked(call.Player, call.Json["UserResources"] as JObject);
+			AddMoneySpent(call.Player, J.Num(call.Json, "MoneySpent"));
 			JArray damaged = J.Arr(J.Obj(call.Player, "ActiveIsland"), "Damaged");
 			for (int i = 0; i < damaged.Count; i++)
 			{
@@ -312,8 +321,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Moves the request's Cash (at most what the target holds; nothing while the target is immune) from the
-		/// target to the player; answers the amount moved. The target gets the news, a revenge and a message.
+		/// Moves the request's Cash (at most what the target holds) from the target to the player; answers the
+		/// amount moved. The target gets the news, a revenge and a message. A steal from a target protected by
+		/// its Immunity is refused: it moves nothing and answers 0.
 		/// </summary>
 		private JObject StealTarget(Call call)
 		{
@@ -331,8 +341,11 @@ namespace GameServer
 			{
 				throw new ServerError("Target", "NOT_FOUND");
 			}
-			bool immune = J.Num(J.Obj(target, "PlayerStatus"), "Immunity") > Now;
-			double amount = immune ? 0 : Math.Floor(Math.Max(0, Math.Min(cash, J.Num(Resources(target), "Cash"))));
+			if (J.Num(J.Obj(target, "PlayerStatus"), "Immunity") > Now)
+			{
+				return 0;
+			}
+			double amount = Math.Floor(Math.Max(0, Math.Min(cash, J.Num(Resources(target), "Cash"))));
 			J.Add(Resources(target), "Cash", -amount);
 			J.Add(Resources(GetPlayer(thiefId)), "Cash", amount);
 			J.Add(J.Obj(target, "Analytics"), "StolenGoldToLog", amount);

@@ -4,7 +4,8 @@
 // SeasonStart. A player's division is the last whose star threshold (value) their stars (UserResources.Exp)
 // reach; a player joins a division's room of the season when promoted into it. A room is named
 // "League-division-season"; its players are those whose active room it is, and, for the running season, the
-// other players of data/players.json of that division.
+// other players of data/players.json of that division. A player whose stars move them in their room, and the
+// room mates that they pass, get a message of the rank gained or lost.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -16,6 +17,8 @@ namespace GameServer
 		private const string GlobalLeague = "Global";
 		private const int LeaderboardPromotedStatus = 24000;
 		private const int GameplayDefaultStatus = 20000;
+		private const int RankGained = 201;
+		private const int RankLost = 202;
 
 		/// <summary>
 		/// The league's room of the player (their room when they have one), its configuration, the player's
@@ -104,6 +107,57 @@ namespace GameServer
 				});
 			}
 			return new JObject { { "leaderboardShortCode", J.Str(request, "leaderboardShortCode") }, { "data", data } };
+		}
+
+		/// <summary>
+		/// The player's stars changed from previousStars: each player of their league room whose place in it
+		/// (0 first) moved by that, the player and the room mates passed, gets a message of the rank gained
+		/// (201) or lost (202) with the room's division, the new rank and the previous one.
+		/// </summary>
+		private void PushRankChanges(string playerId, double previousStars)
+		{
+			JObject room = ActiveRoom(GetPlayer(playerId), GlobalLeague);
+			JObject view = room == null ? null : RoomView(J.Str(room, "Id"));
+			if (view == null)
+			{
+				return;
+			}
+			JObject members = (JObject)view["Players"];
+			List<string> before = RoomOrder(members, playerId, previousStars);
+			List<string> after = RoomOrder(members, playerId, J.Num(Resources(GetPlayer(playerId)), "Exp"));
+			for (int rank = 0; rank < after.Count; rank++)
+			{
+				int previousRank = before.IndexOf(after[rank]);
+				if (rank != previousRank)
+				{
+					Push(after[rank], new JObject
+					{
+						{ "code", rank < previousRank ? RankGained : RankLost },
+						{ "division", view["Division"] },
+						{ "rank", rank },
+						{ "previousRank", previousRank },
+					});
+				}
+			}
+		}
+
+		/// <summary>
+		/// The room's players by stars (Value), most first (then by id), the player counted with the given stars.
+		/// </summary>
+		private static List<string> RoomOrder(JObject members, string playerId, double stars)
+		{
+			List<string> ids = new List<string>();
+			foreach (JProperty member in members.Properties())
+			{
+				ids.Add(member.Name);
+			}
+			Func<string, double> value = id => id == playerId ? stars : J.Num(members[id], "Value");
+			ids.Sort((a, b) =>
+			{
+				int byStars = value(b).CompareTo(value(a));
+				return byStars != 0 ? byStars : string.CompareOrdinal(a, b);
+			});
+			return ids;
 		}
 
 		// ---- helpers

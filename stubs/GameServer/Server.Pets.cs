@@ -10,7 +10,8 @@ namespace GameServer
 		private static readonly string[] s_tokens = { "Bronze", "Silver", "Gold" };
 
 		/// <summary>
-		/// Raises the pet one level (one star, Exp) for the next level's token price.
+		/// Raises the pet one level (one star, Exp, which may move the player in their league room) for the next
+		/// level's token price.
 		/// </summary>
 		private JObject LevelUpPet(Call call)
 		{
@@ -38,7 +39,9 @@ namespace GameServer
 				Spend(player, "P" + petType + s_tokens[i], price[i].Value<double>());
 			}
 			pet["Level"] = nextLevel;
+			double stars = J.Num(Resources(player), "Exp");
 			J.Add(Resources(player), "Exp", 1);
+			PushRankChanges(call.PlayerId, stars);
 			JObject reply = Parts(player, "Pets", "UserResources");
 			reply["DivisionPromoted"] = DivisionPromoted(player, GlobalLeague, previousDivision);
 			return reply;

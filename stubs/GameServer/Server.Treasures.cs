@@ -1,5 +1,6 @@
 // Part of the game-server stand-in (in-process, see Server.cs): the treasure room: keys and their timer, the
 // chests won (Treasures.ChestSlots, by chest name) and the old chests (Treasures.Chests, a count per chest type).
+using System;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -104,6 +105,15 @@ namespace GameServer
 			RemoveChest(call.Player, J.Str(json, "Chest"), false);
 			AddChecked(call.Player, json["UserResources"] as JObject);
 			return Parts(call.Player, "UserResources", "Treasures");
+		}
+
+		/// <summary>
+		/// Counts a purchase's price in cash towards the next chest (Treasures.MoneySpent, which the game
+		/// measures against Chest_IndexValue).
+		/// </summary>
+		private static void AddMoneySpent(JObject player, double price)
+		{
+			J.Add(J.Obj(player, "Treasures"), "MoneySpent", Math.Max(0, price));
 		}
 
 		private static void RemoveChest(JObject player, string chest, bool last)

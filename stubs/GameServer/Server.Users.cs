@@ -243,15 +243,17 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Protects the player from steals for the configuration's "StealImmunityTime" seconds (none when the
-		/// configuration has no such time).
+		/// Protects the player from steals for the seconds that the configuration holds under the request's
+		/// type of immunity ("StealImmunityOnOpenOldChest", "StealImmunityOnPurchase"; none for another type);
+		/// a longer protection already running stays.
 		/// </summary>
 		private JObject SetImmunity(Call call)
 		{
-			double seconds = J.Num(m_config, "StealImmunityTime");
+			double seconds = J.Num(m_config, J.Str(call.Json, "type") ?? string.Empty);
+			JObject status = J.Obj(call.Player, "PlayerStatus");
 			if (seconds > 0)
 			{
-				J.Set(call.Player, "PlayerStatus.Immunity", J.Number(Now + seconds * 1000));
+				status["Immunity"] = J.Number(Math.Max(J.Num(status, "Immunity"), Now + seconds * 1000));
 			}
 			return Parts(call.Player, "PlayerStatus");
 		}

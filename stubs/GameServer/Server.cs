@@ -4,7 +4,7 @@
 // continues), signs devices in, answers each event key that the game sends with the ScriptData keys that the
 // game reads, doing the bookkeeping that the request names, pushes script messages to a signed-in player, and
 // answers the game server's web addresses through UnityEngine.Engine.WebHandler. Values come from the request,
-// data/config.json or the records; it holds no game balancing of its own.
+// data/config.json, data/promotions.json or the records; it holds no game balancing of its own.
 // The GameSparks SDK stand-in talks to it in JSON text, as over the network: Handle(request) -> reply.
 using System;
 using System.Collections.Generic;
@@ -30,6 +30,7 @@ namespace GameServer
 		private readonly JObject m_config;
 		private readonly JObject m_newPlayer;
 		private readonly JObject m_seed;
+		private readonly JObject m_promotions;
 		private JObject m_store;
 		private readonly Dictionary<string, Func<Call, JObject>> m_events = new Dictionary<string, Func<Call, JObject>>();
 
@@ -80,6 +81,7 @@ namespace GameServer
 			m_config = ReadDataObject("config.json");
 			m_newPlayer = ReadDataObject("new_player.json");
 			m_seed = ReadDataObject("players.json");
+			m_promotions = ReadDataObject("promotions.json");
 			RegisterEvents();
 			Load();
 		}
