@@ -249,7 +249,8 @@ namespace GameServer
 		/// </summary>
 		private JObject SetImmunity(Call call)
 		{
-			double seconds = J.Num(m_config, J.Str(call.Json, "type") ?? string.Empty);
+			string type = J.Str(call.Json, "type") ?? string.Empty;
+			double seconds = type.StartsWith("StealImmunityOn", StringComparison.Ordinal) ? J.Num(m_config, type) : 0;
 			JObject status = J.Obj(call.Player, "PlayerStatus");
 			if (seconds > 0)
 			{

@@ -134,8 +134,8 @@ namespace Game.Tests
 			}
 		}
 
-		// Issue 24: an immunity lasts the time that data/config.json holds for its type (none for another type);
-		// a steal on an immune player is refused
+		// Issue 24: an immunity lasts the time that data/config.json holds for its type (none for another key of
+		// it); a steal on an immune player is refused
 		[Fact]
 		public void AnImmunityLastsItsTypesTimeAndRefusesSteals()
 		{
@@ -148,7 +148,7 @@ namespace Game.Tests
 				return status.Immunity - Now;
 			};
 			Stored["UserResources"]["Cash"] = 100000;
-			Assert.True(immunity("NoSuchImmunity") < 0);
+			Assert.True(immunity("Chest_IndexValue") < 0);
 			Assert.Equal(1000, Server.Instance.RobPlayer(Rex, Me, 1000));
 
 			Assert.InRange(immunity(InGamePlayDBNotifType.StealImmunityOnOpenOldChest.ToString()), 7190000, 7200000);
