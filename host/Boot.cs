@@ -20,9 +20,11 @@ namespace Host
 		// what the boot reached (the last waiting point, or the frame limit)
 		public static string Reached = "";
 
-		// a fresh world and server, the scenes registered and Splash loading; GAME_DATA_PATH names the data folder
+		// a fresh world and server, the scenes registered and Splash loading; GAME_DATA_PATH names the data folder,
+		// GAME_OPEN_LINK the link (an invite link) that the game is opened with
 		public static void Start()
 		{
+			AppsFlyer.OpenLink = Environment.GetEnvironmentVariable("GAME_OPEN_LINK");
 			GameSparks.Core.GS.Reset();
 			Engine.Reset();
 			GameServer.Server.Restart();

@@ -186,6 +186,7 @@ namespace Host
 			SocialScreens(main.hudManager, main.inGameObjectReferences);
 			StoreAndDaily(main.hudManager);
 			TutorialScreens(main);
+			ReferralsLinksAndLeagues(main);
 
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
@@ -493,6 +494,42 @@ namespace Host
 			language.SetActive(true);
 		}
 
+		// the referrals tab's tiers (one slot a tier of the server's FriendReferralTiers); the objects of the
+		// AppsFlyer SDK (its plugin and the object that its callbacks reach); the season results' row and the
+		// promotion popup's three reward slots (an image and an amount each); the newsfeed and the social popup
+		// are their own root, switched on while open
+		static void ReferralsLinksAndLeagues(MVCMainScene main)
+		{
+			PopUpsHandler popups = main.hudManager.popUpsHandler;
+			FriendListHUDHandler friends = popups.socialPopup.m_friendList;
+			friends.m_rewardList = new FriendListHUDHandler.RewardItemView[4];
+			for (int i = 0; i < friends.m_rewardList.Length; i++)
+			{
+				GameObject tier = Child(friends.gameObject, "rewardTier" + i);
+				friends.m_rewardList[i] = new FriendListHUDHandler.RewardItemView { rewardImage = Add<Image>(tier, "rewardImage"), rewardValue = Add<TextMeshProUGUI>(tier, "rewardValue"), rewardThreshold = Add<TextMeshProUGUI>(tier, "rewardThreshold"), claimedReward = Child(tier, "claimedReward") };
+			}
+
+			new GameObject("AppsFlyerPlugin").AddComponent<AppsFlyerPlugin>();
+			new GameObject("AppsFlyerTrackerCallbacks").AddComponent<AppsFlyerTrackerCallbacks>();
+
+			Set(popups.leaderboardResultPopupPrefab, "m_leaderboardItem", Prefab<FriendLeadeboardItem>("leaderboardItem"));
+			LeaderboardPromotionHUDHandler promotion = popups.leaderboardPromotionPopupPrefab;
+			if (promotion.m_items.Count == 0)
+			{
+				promotion.m_valueItems = new TextMeshProUGUI[3];
+				promotion.m_spriteItems = new Image[3];
+				for (int i = 0; i < 3; i++)
+				{
+					promotion.m_spriteItems[i] = Add<Image>(promotion.gameObject, "rewardImage" + i);
+					promotion.m_valueItems[i] = Add<TextMeshProUGUI>(promotion.gameObject, "rewardValue" + i);
+					promotion.m_items.Add(new GameObjectArray { gameObjects = new GameObject[] { promotion.m_spriteItems[i].gameObject, promotion.m_valueItems[i].gameObject } });
+				}
+			}
+
+			Set(popups.newsfeedPopup, "m_root", popups.newsfeedPopup.gameObject);
+			popups.socialPopup.m_root = popups.socialPopup.gameObject;
+		}
+
 		// an island: its base image and a building base (with its canvas and button) for each building type,
 		// each with the type's five buildings, one a level (with its destruction effect)
 		static Island BuildIsland(GameObject parent, string name)
@@ -595,11 +632,11 @@ namespace Host
 		// the popups that stay on and show a panel inside: the panel's field
 		public static readonly Dictionary<System.Type, string> PopupPanels = new Dictionary<System.Type, string>
 		{
-			{ typeof(NewsfeedList), "m_root" }, { typeof(SocialPopup), "m_root" }, { typeof(QuestHUDManager), "m_questPanel" }
+			{ typeof(QuestHUDManager), "m_questPanel" }
 		};
 
-		// every popup of the game starts closed: its object is off, but for the three that stay on and
-		// switch a panel inside; the two that the game instantiates are prefabs
+		// every popup of the game starts closed: its object is off, but for the one that stays on and
+		// switches a panel inside; the two that the game instantiates are prefabs
 		static void ClosedPopups(PopUpsHandler popups)
 		{
 			foreach (FieldInfo field in typeof(PopUpsHandler).GetFields())
