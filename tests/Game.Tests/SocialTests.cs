@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GameServer;
+using Host;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -70,6 +71,34 @@ namespace Game.Tests
 			Run(() => app.model.RouletteModel.spinsLeft == (int)spins + 1 && !GiftRow(Luna).hasEnergy, "the spins shown were not updated");
 			Assert.Equal(1, (int)Stored["PlayerStatus"]["TotalSpinsCollected"]);
 			Assert.False((bool)Stored["Friends"][Luna]["HasEnergy"]);
+
+			// the back key closes the friends list
+			app.hudManager.interactionManager.BackButton();
+			Assert.False(Boot.IsOpen(app.hudManager.popUpsHandler.socialPopup));
+			Assert.Equal("Roulette", FlowManager.CurrentScreen);
+		}
+
+		[Fact]
+		public void TheReferralsTabMarksTheTiersReached()
+		{
+			// the player brought 3 players: the tiers of 1 and 3 referrals are reached, those of 5 and 10 not
+			MVCApplication app = BootReturning(record => record["InviteInfo"]["TotalReferrals"] = 3);
+			SocialPopup social = app.hudManager.popUpsHandler.socialPopup;
+			social.OpenSocial();
+			social.OpenSocialRewards();
+
+			Run(() => social.m_friendList.m_sliderText.text == "3/10", "the referrals tab did not open");
+			List<string> thresholds = new List<string>(), values = new List<string>();
+			List<bool> claimed = new List<bool>();
+			foreach (FriendListHUDHandler.RewardItemView tier in social.m_friendList.m_rewardList)
+			{
+				thresholds.Add(tier.rewardThreshold.text);
+				values.Add(tier.rewardValue.text);
+				claimed.Add(tier.claimedReward.activeSelf);
+			}
+			Assert.Equal(new[] { "1", "3", "5", "10" }, thresholds);
+			Assert.Equal(new[] { "20x", "10x", "100000x", "50x" }, values);
+			Assert.Equal(new[] { true, true, false, false }, claimed);
 		}
 
 		[Fact]
@@ -103,6 +132,10 @@ namespace Game.Tests
 			string message = Get<TMPro.TextMeshProUGUI>(NewsRows()[0], "m_msg").text;
 			Assert.StartsWith("Captain Rex ", message);
 			Assert.Equal("AttackNews", (string)Stored["News"][0]["type"]);
+
+			// the back key closes the feed
+			app.hudManager.interactionManager.BackButton();
+			Assert.False(Boot.IsOpen(app.hudManager.popUpsHandler.newsfeedPopup));
 		}
 
 		[Fact]
@@ -138,7 +171,11 @@ namespace Game.Tests
 
 			app.hudManager.popUpsHandler.FriendsLeaderboardPopup.Open();
 			Run(() => UnityEngine.Object.FindObjectOfType<LeaderboardPromotionHUDHandler>() != null, "no promotion popup");
-			UnityEngine.Object.FindObjectOfType<LeaderboardPromotionHUDHandler>().Claim();
+			LeaderboardPromotionHUDHandler popup = UnityEngine.Object.FindObjectOfType<LeaderboardPromotionHUDHandler>();
+			// its two rewards shown, its third slot hidden
+			Assert.Equal(new[] { "<size=-8>x</size>20", "<size=-8>x</size>10" }, new[] { popup.m_valueItems[0].text, popup.m_valueItems[1].text });
+			Assert.False(popup.m_items[2].gameObjects[0].activeSelf);
+			popup.Claim();
 
 			// reward_division_1: 20 spins and 10 gems
 			Run(() => (double)Stored["UserResources"]["Gems"] == gems + 10, "the reward was not paid");
@@ -148,12 +185,39 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSeasonResultsListTheRoomAndPayItsReward()
+		{
+			// the season before ended while the player was away, in division 1's room (rank 1: 50 gems, 100 spins)
+			Start();
+			for (int i = 0; i < 600 && string.IsNullOrEmpty(Me); i++)
+				Boot.Run(1, true);
+			Stored["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
+			Stored["PlayerStatus"]["InGamePlayTutorials"] = new JArray(0, 1, 2, 3);
+			Stored["UserResources"]["Exp"] = 30;
+			JoinRoom(Stored, 1, 1);
+			double gems = (double)Stored["UserResources"]["Gems"];
+			LeaderboardResultsHUDHandler results = null;
+			for (int i = 0; i < 600 && !results; i++)
+			{
+				Boot.Run(1, true);
+				results = UnityEngine.Object.FindObjectOfType<LeaderboardResultsHUDHandler>();
+			}
+			Assert.True(results, "no results popup");
+			Engine.Exceptions.Clear();
+
+			// the startup's results popup lists the room (the player alone) and the player claims
+			Run(() => results.GetComponentsInChildren<FriendLeadeboardItem>().Length == 1, "the room is not listed");
+			results.ClaimReward();
+			Run(() => (double)Stored["UserResources"]["Gems"] == gems + 50, "the reward was not paid");
+			Assert.True((bool)Stored["Leaderboards"]["ActiveRooms"][0]["EndRewardReceived"]);
+		}
+
+		[Fact]
 		public void AnInviteLinkMakesAFriendOnce()
 		{
-			BootReturning(record => { });
-			// the AppsFlyer SDK tells the scene's callback object about the link that opened the game
-			GameObject callbacks = new GameObject("AppsFlyerTrackerCallbacks");
-			callbacks.AddComponent<AppsFlyerTrackerCallbacks>();
+			MVCApplication app = BootReturning(record => { });
+			// the AppsFlyer SDK tells the scene's callback object about a link that opened the game
+			GameObject callbacks = GameObject.Find("AppsFlyerTrackerCallbacks");
 			string link = "{\"link\":\"https://invites.example/share?af_app_invites=MIA00003\"}";
 
 			callbacks.SendMessage("onAppOpenAttribution", link, SendMessageOptions.RequireReceiver);
@@ -166,19 +230,24 @@ namespace Game.Tests
 			Engine.Run(30);
 			Assert.Single((JArray)Server.Instance.GetPlayer(Mia)["News"]);
 			Assert.Equal(string.Empty, AnalyticsPlugin.LinkFriendCode);
+
+			// a code that no player has: the game's answer in the bottom box
+			callbacks.SendMessage("onAppOpenAttribution", "{\"link\":\"https://invites.example/share?af_app_invites=ZZZZ9999\"}", SendMessageOptions.RequireReceiver);
+			Run(() => app.hudManager.popUpsHandler.BottomMessageBox.messageTxt.text == "No player found with this code.", "the wrong code was not answered");
 		}
 
 		[Fact]
-		public void AReferralInviteNamesTheReferee()
+		public void AStartFromAnInviteLinkNamesTheReferee()
 		{
-			MVCApplication app = BootReturning(record => { });
+			// a new player opens the game from Luna's invite link (the host's GAME_OPEN_LINK): the tutorial's start
+			// answers its code as a referral
+			Start();
+			AppsFlyer.OpenLink = "https://invites.example/share?af_app_invites=LUNA0002";
+			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
+			Engine.Exceptions.Clear();
+			MVCApplication app = App;
 
-			// a referral link's code answered as the tutorial's end answers it
-			int answered = 0;
-			SocialManager.instance.AnswerInviteRequest("LUNA0002", true, true, true, () => answered++);
-			Run(() => answered > 0, "the referral was not answered");
-			Engine.Run(30);
-			Assert.Equal(1, answered);
+			Run(() => app.model.UserModel.InviteInfo.Referee != null && app.model.UserModel.InviteInfo.Referee.Id == Luna, "the referral was not answered");
 			DBData.Referee referee = app.model.UserModel.InviteInfo.Referee;
 			Assert.Equal(Luna, referee.Id);
 			Assert.Equal("Luna Pearl", referee.SocialInfo.DisplayName);
@@ -274,11 +343,12 @@ namespace Game.Tests
 			Server.Instance.GetPlayer(friendId)["Friends"] = new JObject { { Me, new JObject { { "Id", Me }, { "LastTimeSent", 0 }, { "HasEnergy", false }, { "KingBoomFriend", true } } } };
 		}
 
-		// puts the player into the running season's room of a division of the "Global" league of data/players.json
-		static void JoinRoom(JObject record, int division)
+		// puts the player into the room of a division of the "Global" league of data/players.json, of the running
+		// season or of one that ended seasonsAgo seasons ago
+		static void JoinRoom(JObject record, int division, int seasonsAgo = 0)
 		{
 			DateTime seasonStart = DateTimeOffset.FromUnixTimeMilliseconds(1704067200000).UtcDateTime;
-			int season = (int)Math.Floor((DateTime.UtcNow - seasonStart).TotalDays / 7);
+			int season = (int)Math.Floor((DateTime.UtcNow - seasonStart).TotalDays / 7) - seasonsAgo;
 			record["Leaderboards"] = new JObject { { "ActiveRooms", new JArray(new JObject
 			{
 				{ "Name", "Global" }, { "Id", "Global-" + division + "-" + season }, { "Division", division },
