@@ -497,7 +497,8 @@ namespace Host
 		// the referrals tab's tiers (one slot a tier of the server's FriendReferralTiers); the objects of the
 		// AppsFlyer SDK (its plugin and the object that its callbacks reach); the season results' row and the
 		// promotion popup's three reward slots (an image and an amount each); the newsfeed and the social popup
-		// are their own root, switched on while open
+		// are their own root, switched on while open (they register the back key in OnEnable, which the scene's
+		// switching on at its start sends before the scene is the current one)
 		static void ReferralsLinksAndLeagues(MVCMainScene main)
 		{
 			PopUpsHandler popups = main.hudManager.popUpsHandler;

@@ -38,6 +38,7 @@ public static class AppsFlyer
 		Engine.After(0f, () =>
 		{
 			GameObject callbacks = GameObject.Find(callbackObject);
+			Debug.Log("AppsFlyer: conversion data " + conversion.ToString(Newtonsoft.Json.Formatting.None) + (firstLaunch || string.IsNullOrEmpty(link) ? "" : ", opened from " + link));
 			callbacks.SendMessage("didReceiveConversionData", conversion.ToString(), SendMessageOptions.RequireReceiver);
 			if (!firstLaunch && !string.IsNullOrEmpty(link))
 				callbacks.SendMessage("onAppOpenAttribution", LinkData(null, link).ToString(), SendMessageOptions.RequireReceiver);
