@@ -186,6 +186,8 @@ namespace Host
 			SocialScreens(main.hudManager, main.inGameObjectReferences);
 			StoreAndDaily(main.hudManager);
 			TutorialScreens(main);
+			MysteryAndIdleContent(main.hudManager);
+			PetChestAndStoreContent(main.hudManager);
 
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
@@ -438,11 +440,93 @@ namespace Host
 			DailyRewardItemView tile = Prefab<DailyRewardItemView>("dailyTile").GetComponent<DailyRewardItemView>();
 			for (int i = tile.itemImages.Count; i < 2; i++)
 			{
-				tile.itemImages.Add(Resources.Load<Image>("Host/dailyTileImage" + i));
-				tile.itemValuesText.Add(Resources.Load<TextMeshProUGUI>("Host/dailyTileCount" + i));
+				tile.itemImages.Add(Add<Image>(tile.gameObject, "itemImage" + i));
+				tile.itemValuesText.Add(Add<TextMeshProUGUI>(tile.gameObject, "itemCount" + i));
 			}
 			hud.dailyRewardHUDHandler = Add<DailyRewardHUDHandler>(hud.gameObject, "dailyRewardHUDHandler");
 			hud.dailyRewardHUDHandler.dailyItemPrefab1 = hud.dailyRewardHUDHandler.dailyItemPrefab2 = tile.gameObject;
+		}
+
+		// the island-complete mystery's three guess slots (closed); the idle screen's canvas, holding the workers
+		// screen, off while the game starts on the wheel; the buy panel (closed) with its five workers, each a
+		// button with its image, price and check mark
+		static void MysteryAndIdleContent(HUDManager hud)
+		{
+			MysteryGuessHUD mystery = hud.mysteryGuessHUD = Add<MysteryGuessHUD>(hud.gameObject, "mysteryGuessHUD");
+			mystery.slots = new List<Image>();
+			for (int i = 0; i < 3; i++)
+				mystery.slots.Add(Add<Image>(mystery.gameObject, "slot" + i));
+			mystery.gameObject.SetActive(false);
+
+			ScreenNavigationHandler navigation = hud.screenNavigationHandler;
+			navigation.WorkersAndMapCanvas = Child(navigation.gameObject, "WorkersAndMapCanvas");
+			navigation.workersHUDHandler.transform.SetParent(navigation.WorkersAndMapCanvas.transform, false);
+			navigation.WorkersAndMapCanvas.SetActive(false);
+			// the piggy bank's gold sprite, in a panel of its own that the island-complete sequence hides
+			navigation.workersHUDHandler.goldImage = Child(Child(navigation.workersHUDHandler.gameObject, "goldPanel"), "goldImage").GetComponent<RectTransform>();
+
+			BuyWorkerHUDHandler buy = navigation.workersHUDHandler.idleWorkersHandler.buyWorkersHUDHandler = Add<BuyWorkerHUDHandler>(navigation.workersHUDHandler.gameObject, "buyWorkersHUDHandler");
+			buy.priceTexts = new List<TextMeshProUGUI>();
+			buy.checkMarks = new List<GameObject>();
+			buy.workerImages = new List<Image>();
+			buy.workerButtons = new List<Button>();
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject worker = Child(buy.gameObject, "worker" + i);
+				buy.workerImages.Add(worker.AddComponent<Image>());
+				buy.workerButtons.Add(worker.AddComponent<Button>());
+				buy.workerButtons[i].onClick.AddListener(buy.ClickBuyWorkerAction);
+				buy.priceTexts.Add(Add<TextMeshProUGUI>(worker, "price"));
+				buy.checkMarks.Add(Child(worker, "checkMark"));
+			}
+			buy.gameObject.SetActive(false);
+		}
+
+		// the pet room's animator (its level-up triggers); the chest popup's keys-to-open label; the store's items
+		// and gems tabs, each with its group of tiles (the items bought with gems, the gems bought for money), and
+		// the tiles' and bundles' prefabs of each kind; the confirmation's reward view with three item entries
+		// (each an object with its background, title, count and image)
+		static void PetChestAndStoreContent(HUDManager hud)
+		{
+			hud.popUpsHandler.petPopup.gameObject.AddComponent<Animator>();
+			hud.popUpsHandler.chestPopUp.keysToOpenChest = new TextMeshProUGUI[] { Add<TextMeshProUGUI>(hud.popUpsHandler.chestPopUp.gameObject, "keysToOpenChest") };
+
+			StoreHUDHandler store = hud.popUpsHandler.storePopup;
+			store.m_itemsGroup = Add<ScrollRect>(store.gameObject, "m_itemsGroup");
+			store.m_gemsGroup = Add<ScrollRect>(store.gameObject, "m_gemsGroup");
+			List<ShopItemGroupHUD> groups = new List<ShopItemGroupHUD>();
+			foreach (ScrollRect tab in new ScrollRect[] { store.m_itemsGroup, store.m_gemsGroup })
+			{
+				tab.content = Child(tab.gameObject, "content").GetComponent<RectTransform>();
+				ShopItemGroupHUD group = Add<ShopItemGroupHUD>(tab.content.gameObject, "group");
+				group.ItemKind = tab == store.m_itemsGroup ? ShopData.ItemKind.IAI : ShopData.ItemKind.IAP;
+				group.keyGroup = group.ItemKind.ToString();
+				group.ItemsParent = group.transform;
+				group.TypesToDisplay = new ShopData.ItemKind[] { group.ItemKind };
+				groups.Add(group);
+			}
+			store.m_itemsSubGroups = groups.ToArray();
+			store.IAIPrefab = Prefab<ShopItemHUD>("IAIItem").GetComponent<ShopItemHUD>();
+			store.IAPPrefab = Prefab<ShopItemHUD>("IAPItem").GetComponent<ShopItemHUD>();
+			store.IAIBundlePrefab = Prefab<BundleItemView>("IAIBundle").GetComponent<BundleItemView>();
+			store.IAPBundlePrefab = Prefab<BundleItemView>("IAPBundle").GetComponent<BundleItemView>();
+
+			StoreConfirmationHUDHandler confirmation = hud.storeConfirmationHUDHandler = Add<StoreConfirmationHUDHandler>(hud.gameObject, "storeConfirmationHUDHandler");
+			RewardItemView reward = confirmation.m_rewardItemView = Add<RewardItemView>(confirmation.gameObject, "m_rewardItemView");
+			reward.m_items = new List<GameObjectArray>();
+			reward.m_backgroundItems = new GameObject[3];
+			reward.m_title = new TextMeshProUGUI[3];
+			reward.m_valueItems = new TextMeshProUGUI[3];
+			reward.m_spriteItems = new Image[3];
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject item = Child(reward.gameObject, "item" + i);
+				reward.m_items.Add(new GameObjectArray { gameObjects = new GameObject[] { item } });
+				reward.m_backgroundItems[i] = Child(item, "background");
+				reward.m_title[i] = Add<TextMeshProUGUI>(item, "title");
+				reward.m_valueItems[i] = Add<TextMeshProUGUI>(item, "value");
+				reward.m_spriteItems[i] = Add<Image>(item, "image");
+			}
 		}
 
 		// what the tutorial's first steps show: the build popup's five rows of five buildings (each with its cost

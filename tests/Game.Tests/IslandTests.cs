@@ -134,16 +134,42 @@ namespace Game.Tests
 			CompleteTheIsland();
 			double spins = (double)Stored["UserResources"]["Spins"];
 
-			// the island's chest opened, then its popup closed
-			App.InGamePlayNotify("go.next.island");
-			Assert.True(Engine.RunUntil(() => (double)Stored["UserResources"]["Spins"] == spins + 20, 300));
-			Assert.Equal(1, (int)Stored["ActiveIsland"]["Id"]);
+			// the advance button, then a wrong guess on three buildings' buttons: the mystery ends, not found, and
+			// the popup shows the island's chest
+			App.controller.IslandController.IslandCompleteSequenceOnPressButton();
+			Assert.True(Engine.RunUntil(() => island.BuildingBases.TrueForAll(b => b.ButtonPosition.activeSelf), 90));
+			for (int guess = 0; guess < 3; guess++)
+			{
+				island.BuildingBases[guess].ButtonPosition.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+				Assert.True(Engine.RunUntil(() => App.model.IslandsModel.Secret.Count == guess + 1, 60));
+			}
+			ChestPopupHandler chest = App.hudManager.popUpsHandler.chestPopUp;
+			Assert.True(Engine.RunUntil(() => chest.gameObject.activeSelf && chest.isMysteryScreen, 150));
+			Assert.Equal((Chest)(int)Config["Island_ChestRewards"][0], ((RegularChest)chest.GetCurrentChest()).chestType);
+
+			// the island's chest opened (its Open button), then its popup closed (what the close sends: the cards'
+			// art that the popup shows first is in the asset bundles, blank in the stand-in)
+			chest.OpenChestAction();
+			Assert.True(Engine.RunUntil(() => (int)Stored["ActiveIsland"]["Id"] == 1, 300));
+			// 20 spins for the island, beside what the chest's cards paid
+			Assert.True(Engine.RunUntil(() => (double)Stored["UserResources"]["Spins"] >= spins + 20, 60));
 			App.InGamePlayNotify("check.island.complete");
 
 			// the sequence's second half moves the player's island on to the next, empty one
 			Assert.True(Engine.RunUntil(() => island.IslandNumber == 1 && island.BuildingBases.TrueForAll(b => b.CurrentActiveBuildingNumber == -1), 300));
 			// and the wheel counts the spins
-			Assert.True(Engine.RunUntil(() => App.model.RouletteModel.SpinsLeft == spins + 20, 600));
+			Assert.True(Engine.RunUntil(() => App.model.RouletteModel.SpinsLeft == (double)Stored["UserResources"]["Spins"], 600));
+			// the rate-us popup's Cancel, then each unlock's popup closed: the sequence ends
+			RateUsHUDHandler rateUs = App.hudManager.popUpsHandler.rateUsPopup;
+			Assert.True(Engine.RunUntil(() => rateUs.gameObject.activeSelf, 600));
+			rateUs.Cancel();
+			FeatureUnlockedHUDHandler unlock = App.hudManager.popUpsHandler.featureUnlockPopup;
+			for (int popup = 0; popup < 10 && Engine.RunUntil(() => unlock.gameObject.activeSelf, 30); popup++)
+			{
+				unlock.Close();
+				Engine.Run(20);
+			}
+			Assert.True(Engine.RunUntil(() => App.gameStatus == GameStatus.GAMEPLAY_DEFAULT, 60));
 		}
 
 		[Fact]
@@ -156,9 +182,17 @@ namespace Game.Tests
 			IslandsIdleModel idle = App.model.IslandsIdleModel;
 			double price = idle.GetWorkerPrice(1, 0);
 
-			// the workers screen shows island 1, where the buy panel's button buys
-			App.hudManager.screenNavigationHandler.workersHUDHandler.idleScrollManager.horizontalScroll._currentPage = 1;
-			App.hudManager.screenNavigationHandler.workersHUDHandler.idleWorkersHandler.buyWorkersHUDHandler.ClickBuyWorkerAction();
+			// the side menu's My Islands button; the workers screen shows island 1, where the buy panel opens with
+			// the first worker's price, then its button buys
+			ScreenNavigationHandler navigation = App.hudManager.screenNavigationHandler;
+			navigation.MenuToMap();
+			Assert.True(Engine.RunUntil(() => navigation.WorkersAndMapCanvas.activeSelf, 60));
+			navigation.workersHUDHandler.idleScrollManager.horizontalScroll._currentPage = 1;
+			navigation.workersHUDHandler.idleWorkersHandler.GoToBuyWorkerHUD();
+			BuyWorkerHUDHandler buy = navigation.workersHUDHandler.idleWorkersHandler.buyWorkersHUDHandler;
+			Assert.Equal(NumberFormatter.ToFormattedString(price), buy.priceTexts[0].text);
+			Assert.False(buy.checkMarks[0].activeSelf);
+			buy.workerButtons[0].onClick.Invoke();
 
 			Assert.Equal(1, idle.WorkersPerIslands[1]);
 			Assert.True(Engine.RunUntil(() => (int)Stored["CompletedIsland"]["1"]["Workers"] == 1, 300));
