@@ -93,6 +93,18 @@ namespace Game.Tests
 			Assert.Equal(5, (int)Stored["UserResources"]["PPigBronze"]);
 			Assert.Equal(0, (int)Stored["UserResources"]["PPigSilver"]);
 			Assert.Equal(stars + 1, (double)Stored["UserResources"]["Exp"]);
+
+			// the level-up plays on the room's animator, the room shows level 3, then it ends: the unlocks' popups
+			// closed, the room's touch blocker off and its Level Up button usable again
+			Assert.True(Engine.RunUntil(() => Get<TMPro.TextMeshProUGUI>(room, "m_levelText").text == "3", 300));
+			FeatureUnlockedHUDHandler unlock = app.hudManager.popUpsHandler.featureUnlockPopup;
+			for (int popup = 0; popup < 5 && Engine.RunUntil(() => unlock.gameObject.activeSelf || room.m_levelUpButton.interactable, 150) && unlock.gameObject.activeSelf; popup++)
+			{
+				unlock.Close();
+				Engine.Run(20);
+			}
+			Assert.True(room.m_levelUpButton.interactable);
+			Assert.False(Get<GameObject>(room, "m_petRoomTouchBlocker").activeSelf);
 		}
 
 		[Fact]
@@ -172,10 +184,19 @@ namespace Game.Tests
 			app.hudManager.dailyRewardHUDHandler.StartDailyRewards(true);
 			DailyRewardItemView[] tiles = app.hudManager.dailyRewardHUDHandler.prefabsContainer.GetComponentsInChildren<DailyRewardItemView>();
 			Assert.Equal(7, tiles.Length);
+			// each tile shows its own day's reward: day 3's 2 keys, day 7's 20 gems and 50 spins
+			Assert.Equal("x2", tiles[2].itemValuesText[0].text);
+			Assert.Equal(new[] { "x20", "x50" }, tiles[6].itemValuesText.ConvertAll(text => text.text));
+			Engine.Exceptions.Clear();
 			tiles[2].ClaimTodayReward();
 			Assert.True(Engine.RunUntil(() => FlowManager.CurrentScreen == "StoreConfirmation", 30));
 			Assert.Equal(3, (int)Stored["Rewards"]["Daily"]["CurrentStreak"]);
 			Assert.Equal(3, (int)Stored["UserResources"]["Keys"]);
+			// the confirmation shows the reward and plays its effect, then its back arrow closes it
+			Assert.Equal("<size=-8>x</size>2", confirmation.m_rewardItemView.m_valueItems[0].text);
+			Assert.True(Engine.RunUntil(() => confirmation.m_backButton.activeSelf, 60));
+			Engine.Run(30);
+			Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
 			confirmation.Close();
 
 			DBData.DailyRewards streak = app.model.UserModel.Rewards.DailyRewards;

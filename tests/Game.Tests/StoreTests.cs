@@ -44,21 +44,17 @@ namespace Game.Tests
 			return held;
 		}
 
-		// the store's item group of one kind, as the scene holds it, then the store opened on its items tab;
-		// returns the tile of the item
+		// the store opened on its items tab (the items bought with gems) or its gems tab (the packs bought for
+		// money); returns the tab's tile of the item
 		static ShopItemHUD OpenItemsTab(MVCApplication app, ShopData.ItemKind kind, string itemId)
 		{
 			StoreHUDHandler store = app.hudManager.popUpsHandler.storePopup;
-			ShopItemGroupHUD group = new GameObject(kind + "Group").AddComponent<ShopItemGroupHUD>();
-			group.transform.SetParent(store.m_itemsGroup.transform, false);
-			group.ItemKind = kind;
-			group.ItemsParent = group.transform;
-			group.TypesToDisplay = new ShopData.ItemKind[] { kind };
-			store.m_itemsSubGroups = new ShopItemGroupHUD[] { group };
-
-			store.OpenItems();
+			if (kind == ShopData.ItemKind.IAI)
+				store.OpenItems();
+			else
+				store.OpenGems();
 			Engine.Run(2);
-			return group.GetComponentsInChildren<ShopItemHUD>(true).Single(tile => tile.ShopItem.ID == itemId);
+			return (kind == ShopData.ItemKind.IAI ? store.m_itemsGroup : store.m_gemsGroup).GetComponentsInChildren<ShopItemHUD>(true).Single(tile => tile.ShopItem.ID == itemId);
 		}
 
 		// the confirmation popup's buy button
