@@ -148,7 +148,9 @@ namespace Game.Tests
 			Assert.Equal((Chest)(int)Config["Island_ChestRewards"][0], ((RegularChest)chest.GetCurrentChest()).chestType);
 
 			// the island's chest opened (its Open button), then its popup closed (what the close sends: the cards'
-			// art that the popup shows first is in the asset bundles, blank in the stand-in)
+			// art that the popup shows first is in the asset bundles, blank in the stand-in); its cards drawn as with
+			// the seed 1 (no wheel upgrade, which the wheel would offer before the sequence goes on)
+			UnityEngine.Random.InitState(1);
 			chest.OpenChestAction();
 			Assert.True(Engine.RunUntil(() => (int)Stored["ActiveIsland"]["Id"] == 1, 300));
 			// 20 spins for the island, beside what the chest's cards paid
