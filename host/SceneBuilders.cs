@@ -483,10 +483,10 @@ namespace Host
 		}
 
 		// the pet room's animator (its level-up triggers) and the unlock popup's prefab for a pet level's cards
-		// (its card the card prefab); the chest popup's keys-to-open label; the store's items
-		// and gems tabs, each with its group of tiles (the items bought with gems, the gems bought for money), and
-		// the tiles' and bundles' prefabs of each kind; the confirmation's reward view with three item entries
-		// (each an object with its background, title, count and image)
+		// (its card the card prefab); the chest popup's keys-to-open label; the store's items and gems tabs, each
+		// with its group of tiles (the items bought with gems, the gems bought for money), and the tiles' and
+		// bundles' prefabs of each kind; the confirmation's reward view with three item entries (each an object
+		// with its background, title, count and image)
 		static void PetChestAndStoreContent(HUDManager hud)
 		{
 			hud.popUpsHandler.petPopup.gameObject.AddComponent<Animator>();
