@@ -20,6 +20,7 @@ namespace Host
 			Engine.RegisterScene("Loading", BuildLoading);
 			Engine.RegisterScene("IntroScene", BuildIntro);
 			Engine.RegisterScene("MainScene", BuildMain);
+			AssetBundle.RegisterAsset("Island", IslandPrefab);
 		}
 
 		// ---- Splash: the splash movie, then the Loading scene
@@ -503,7 +504,11 @@ namespace Host
 		// (each building's button shows the building's icon; a target's is hidden until the game shows it)
 		static Island BuildIsland(GameObject parent, string name, bool target)
 		{
-			Island island = Add<Island>(parent, name);
+			return BuildIsland(Add<Island>(parent, name), target);
+		}
+
+		static Island BuildIsland(Island island, bool target)
+		{
 			Add<Image>(island.gameObject, "IslandBase");
 			island.BuildingBases = new List<BuildingBase>();
 			foreach (BuildingType type in System.Enum.GetValues(typeof(BuildingType)))
@@ -528,6 +533,24 @@ namespace Host
 				island.BuildingBases.Add(buildingBase);
 			}
 			return island;
+		}
+
+		// the island prefab of a world's asset bundle (asset "Island" of the bundle worldN), as its prefab file holds
+		// it: an island numbered N with its ceiling and floor, shield, spine and buttons' images, one of its building
+		// bases holding the mystery treasure
+		static void IslandPrefab(GameObject prefab, string bundle)
+		{
+			Island island = BuildIsland(prefab.AddComponent<Island>(), false);
+			island.IslandNumber = int.Parse(bundle.Substring("world".Length));
+			island.IslandCeiling = Child(prefab, "IslandCeiling");
+			island.IslandFloor = Child(prefab, "IslandFloor");
+			island.ShieldGO = Child(prefab, "Shield");
+			island.ShieldGO.SetActive(false);
+			island.ShieldGO.AddComponent<Spine.Unity.SkeletonGraphic>();
+			island.ShieldGO.AddComponent<ShieldAnimations>();
+			island.IslandSpine = Add<Spine.Unity.SkeletonGraphic>(prefab, "IslandSpine");
+			island.ButtonPositionGraphics = island.BuildingBases.ConvertAll(buildingBase => buildingBase.ButtonPosition.GetComponent<Image>());
+			island.BuildingBases[island.IslandNumber % island.BuildingBases.Count].HoldsMysteryTreasue = true;
 		}
 
 		static void BuildHud(HUDManager hud)

@@ -139,7 +139,9 @@ namespace Game.Tests
 				{ "c", Revenge("c", false) },
 			});
 			WinAttack();
+			// the attack screen's list of targets, shown
 			AttackSocialList list = App.hudManager.popUpsHandler.attackSocialList;
+			list.gameObject.SetActive(true);
 			Tap(list.revengeButton.gameObject);
 			Assert.True(Engine.RunUntil(() => !list.loadingGroup.activeSelf, 100), "revenge list");
 
@@ -173,7 +175,6 @@ namespace Game.Tests
 		// the wheel stops on Attack; answers the target's house once its buttons are up
 		static BuildingBase WinAttack()
 		{
-			AddTargetIslandPrefab();
 			App.InGamePlayNotify("roulette.Stopped", App.model.RouletteModel.rouletteReference.GetSliceByName("Attack"));
 			BuildingBase house = null;
 			Assert.True(Engine.RunUntil(() =>
@@ -187,7 +188,6 @@ namespace Game.Tests
 		// the wheel stops on Steal; answers the three islands' pickers once they can be chosen
 		static List<CashKingIsland> WinSteal()
 		{
-			AddTargetIslandPrefab();
 			App.InGamePlayNotify("roulette.Stopped", App.model.RouletteModel.rouletteReference.GetSliceByName("Steal"));
 			List<CashKingIsland> pickers = App.hudManager.screenNavigationHandler.cashKingHUDHandler.cashKingIslands;
 			Assert.True(Engine.RunUntil(() => pickers.TrueForAll(p => p.chooseButton.interactable) && pickers.Exists(p => p.isCashKing) && !App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600), "steal screen");

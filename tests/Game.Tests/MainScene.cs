@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using GameServer;
@@ -74,7 +73,7 @@ namespace Game.Tests
 			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
 		}
 
-		// The player that the start before made, started again as one who finished the tutorial, to the wheel
+		// The player that the start before made, started again as one who finished the tutorials, to the wheel
 		// screen; edit changes the stored records first (given the player's record and all the players by id).
 		public static void Continue(Action<JObject, JObject> edit)
 		{
@@ -82,6 +81,7 @@ namespace Game.Tests
 			JObject players = (JObject)saved["Players"];
 			JObject record = (JObject)players[Me];
 			record["PlayerStatus"]["GameStatus"] = (int)GameStatus.GAMEPLAY_DEFAULT;
+			record["PlayerStatus"]["InGamePlayTutorials"] = new JArray(0, 1, 2, 3);
 			edit(record, players);
 			File.WriteAllText(Server.SavePath, saved.ToString());
 
@@ -104,39 +104,6 @@ namespace Game.Tests
 			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
 			Assert.Equal("wheel screen", Boot.Reached);
 			return App;
-		}
-
-		// What the attack and steal need that the world's asset bundle holds: the island prefab (asset "Island"
-		// of the bundle "world0", blank in the stand-in's bundles) that targets' islands are copied from, made of
-		// the parts of a copy of the attack island as the host builds it; and the attack list shown.
-		public static void AddTargetIslandPrefab()
-		{
-			App.hudManager.popUpsHandler.attackSocialList.gameObject.SetActive(true);
-			string path = Path.Combine(Application.persistentDataPath, "world0");
-			foreach (AssetBundle loaded in AssetBundle.GetAllLoadedAssetBundles())
-				if (loaded.name == "world0")
-					loaded.Unload(false);
-			List<string> assets = new List<string>(File.Exists(path) ? File.ReadAllLines(path) : new string[0]);
-			if (!assets.Contains("GameObject Island"))
-				assets.Add("GameObject Island");
-			File.WriteAllLines(path, assets);
-			AssetBundleCreateRequest load = AssetBundle.LoadFromFileAsync(path);
-			Assert.True(Engine.RunUntil(() => load.isDone, 5));
-			GameObject prefab = load.assetBundle.LoadAsset<GameObject>("Island");
-			Island target = App.model.IslandsModel.AttackIsland;
-			Island parts = UnityEngine.Object.Instantiate(target, target.transform.parent);
-			Island island = prefab.AddComponent<Island>();
-			island.BuildingBases = parts.BuildingBases;
-			island.IslandCeiling = parts.IslandCeiling;
-			island.IslandFloor = parts.IslandFloor;
-			island.ShieldGO = parts.ShieldGO;
-			island.IslandSpine = parts.IslandSpine;
-			island.ButtonPositionGraphics = parts.ButtonPositionGraphics;
-			while (parts.transform.childCount > 0)
-				parts.transform.GetChild(0).SetParent(prefab.transform, false);
-			foreach (BuildingBase buildingBase in island.BuildingBases)
-				buildingBase.Island = island;
-			UnityEngine.Object.Destroy(parts.gameObject);
 		}
 
 		// ---- look-ups

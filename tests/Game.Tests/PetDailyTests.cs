@@ -146,7 +146,7 @@ namespace Game.Tests
 			// the Pig's cooldown had passed: one mission drawn for it; the Wolf's has ten minutes to go
 			Assert.True(Engine.RunUntil(() => app.model.QuestsModel.QuestList.Count > 0, 30));
 			Engine.Run(30);
-			IQuest mission = Assert.Single(app.model.QuestsModel.QuestList);
+			IQuest mission = Assert.Single(app.model.QuestsModel.QuestList, quest => !quest.IsEmptyQuest());
 			Assert.Equal((string)Stored["UserQuests"]["PetQuestList"]["Pig"]["Id"], mission.Id);
 			Assert.Equal(PetType.Pig, mission.GetPetType());
 			Assert.Equal("", (string)Stored["UserQuests"]["PetQuestList"]["Wolf"]["Id"]);

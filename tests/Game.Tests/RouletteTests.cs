@@ -54,7 +54,6 @@ namespace Game.Tests
 		public void AnAttackOrStealSliceStartsItsResultAtTheBetsStatus(string slice, GameStatus status, BottomGameScreens screen)
 		{
 			ReturningPlayerAtTheWheel(record => record["UserResources"]["Spins"] = 10);
-			AddTargetIslandPrefab();
 			double cash = Resource("Cash");
 
 			App.InGamePlayNotify("roulette.toggle");

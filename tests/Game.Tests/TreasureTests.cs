@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,23 +13,6 @@ namespace Game.Tests
 	{
 		public TreasureTests() : base("treasure")
 		{
-			CacheCardImages(m_folder);
-		}
-
-		// The cards' art as a returning player's phone holds it, downloaded: the asset bundle that a card's
-		// faces come from (a bundle file of the stand-ins lists its blank assets, "Type name" a line).
-		static void CacheCardImages(string folder)
-		{
-			Directory.CreateDirectory(folder);
-			List<string> images = new List<string> { "Texture2D Card_Back" };
-			foreach (CardRarity rarity in Enum.GetValues(typeof(CardRarity)))
-			{
-				images.Add("Texture2D Card_Front_" + rarity);
-				images.Add("Texture2D Card_TitleBox_" + rarity);
-				foreach (string resource in new string[] { "Resource_Cash", "Resource_spins", "Powerup_Attack", "Powerup_Steal", "Powerup_Wheel", "Powerup_Repair" })
-					images.Add("Texture2D " + rarity + "_" + resource);
-			}
-			File.WriteAllLines(Path.Combine(folder, "cardimages"), images);
 		}
 
 		static List<string> StoredSlots

@@ -1,8 +1,11 @@
 // Stand-in for Unity's UnityEngine.Resources, ResourceRequest, AssetBundle and AssetBundleCreateRequest.
 // There is no art here, so a load gives a blank placeholder of the asked type: for a GameObject or a component
 // a prefab-like object in no scene (with a RectTransform, and the component's serialized fields filled as a
-// scene's are), for a Sprite a blank one, for anything else a new blank instance. The same path gives the same
-// placeholder. An asset bundle loads only from a file that exists; its assets are such placeholders too.
+// scene's are), for a Sprite or a Texture2D a blank one, for anything else a new blank instance (a
+// ScriptableObject's lists empty). The same path gives the same placeholder. An asset bundle loads only from a
+// file that exists; its assets are such placeholders too, but what a blank listing cannot describe (a prefab's
+// parts) is built by the builder that the host registers for the asset's name (AssetBundle.RegisterAsset, not
+// Unity's), as it builds the scenes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,10 +50,20 @@ namespace UnityEngine
 				sprite.name = name;
 				return sprite;
 			}
+			if (type == typeof(Texture2D))
+			{
+				Texture2D texture = new Texture2D(2, 2);
+				texture.name = name;
+				return texture;
+			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				ScriptableObject so = ScriptableObject.CreateInstance(type);
 				so.name = name;
+				// as a loaded asset holds them: its serialized lists and arrays empty, not missing
+				foreach (System.Reflection.FieldInfo field in SerializationRules.Fields(type))
+					if (field.GetValue(so) == null && SerializationRules.ElementType(field.FieldType) != null)
+						field.SetValue(so, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
 				return so;
 			}
 			if (type.IsAbstract)
@@ -132,11 +145,19 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		static readonly List<AssetBundle> s_bundles = new List<AssetBundle>();
+		static readonly Dictionary<string, Action<GameObject, string>> s_builders = new Dictionary<string, Action<GameObject, string>>();
 
 		readonly Dictionary<string, Object> m_assets = new Dictionary<string, Object>();
 
 		// No art: a bundle file here lists its blank assets, one "Type name" a line.
 		string[] m_listed = new string[0];
+
+		// NOT PART OF UNITY: build fills a bundle's GameObject asset of this name (given its blank placeholder and
+		// the bundle's name) wherever a bundle's listing holds it
+		public static void RegisterAsset(string name, Action<GameObject, string> build)
+		{
+			s_builders[name] = build;
+		}
 
 		internal static void UnloadAll()
 		{
@@ -189,7 +210,15 @@ namespace UnityEngine
 				{
 					Object found;
 					if (!m_assets.TryGetValue(entry[1], out found) || !found)
+					{
 						m_assets[entry[1]] = found = Resources.Placeholder(entry[1], type);
+						Action<GameObject, string> build;
+						if (found is GameObject && s_builders.TryGetValue(entry[1], out build))
+						{
+							build((GameObject)found, name);
+							SceneFiller.FillPrefab((GameObject)found);
+						}
+					}
 					assets.Add((T)found);
 				}
 			}
