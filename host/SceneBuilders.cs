@@ -187,6 +187,7 @@ namespace Host
 			SocialScreens(main.hudManager, main.inGameObjectReferences);
 			StoreAndDaily(main.hudManager);
 			TutorialScreens(main);
+			CardBackgroundEffects();
 
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
@@ -533,6 +534,18 @@ namespace Host
 				island.BuildingBases.Add(buildingBase);
 			}
 			return island;
+		}
+
+		// the chest popup's card background effects (Resources' FX/Cards/Resources/FX_CardBack_<rarity>), each of
+		// three parts, the third the one that a card's rarity switches on
+		static void CardBackgroundEffects()
+		{
+			foreach (CardRarity rarity in System.Enum.GetValues(typeof(CardRarity)))
+			{
+				GameObject effect = Resources.Load<GameObject>("FX/Cards/Resources/FX_CardBack_" + rarity);
+				while (effect.transform.childCount < 3)
+					Child(effect, "part" + effect.transform.childCount).SetActive(false);
+			}
 		}
 
 		// the island prefab of a world's asset bundle (asset "Island" of the bundle worldN), as its prefab file holds

@@ -31,6 +31,9 @@ namespace Game.Tests
 
 			BuildingBase house = WinAttack();
 			Assert.Equal(Rex, house.Island.OwnerId);
+			// the target's island is loaded from the world's prefab: the player's own stays the player's
+			Assert.Equal(me, App.model.IslandsModel.PlayerIsland.OwnerId);
+			Assert.Equal(Island(me)["Buildings"].ToObject<List<int>>(), App.model.IslandsModel.PlayerIsland.buildingsCurrentNumbers);
 			Tap(house.ButtonPosition);
 
 			Assert.True(Engine.RunUntil(() => Cash(me) == cash + 300000, 300), "cash " + Cash(me));
