@@ -34,14 +34,6 @@ namespace Game.Tests
 				record["ActiveIsland"]["Buildings"] = new JArray(levels);
 				setRecord(record);
 			});
-			AddSceneContent(islandNumber);
-		}
-
-		// What the world's asset bundle holds for these jobs: the island's number (the world's island prefab
-		// carries it; the blank bundles hold no island).
-		static void AddSceneContent(int islandNumber)
-		{
-			App.model.IslandsModel.PlayerIsland.IslandNumber = islandNumber;
 		}
 
 		// the completed islands below the active one, with their workers

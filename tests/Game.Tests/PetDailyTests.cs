@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -13,27 +12,6 @@ namespace Game.Tests
 	{
 		public PetDailyTests() : base("petdaily")
 		{
-			CachePetBundles(m_folder);
-		}
-
-		// The pets' art as a returning player's phone holds it, downloaded: the asset bundles that the pet room
-		// and the missions panel load (a bundle file of the stand-ins lists its blank assets, "Type name" a line).
-		static void CachePetBundles(string folder)
-		{
-			Directory.CreateDirectory(folder);
-			List<string> pets = new List<string>(), chests = new List<string>(), emoji = new List<string>(), cards = new List<string>();
-			foreach (PetType pet in Enum.GetValues(typeof(PetType)))
-			{
-				pets.Add("SkeletonDataAsset " + pet + "_SkeletonData");
-				chests.Add("SkeletonDataAsset " + pet + "Chest_SkeletonData");
-				emoji.Add("SkeletonDataAsset " + pet + "Emoji_SkeletonData");
-				cards.Add("Texture2D PetCard_" + pet);
-				cards.Add("Texture2D PetCard_" + pet + "_Locked");
-			}
-			File.WriteAllLines(Path.Combine(folder, "pets"), pets);
-			File.WriteAllLines(Path.Combine(folder, "petchests"), chests);
-			File.WriteAllLines(Path.Combine(folder, "petemoji"), emoji);
-			File.WriteAllLines(Path.Combine(folder, "cardimages"), cards);
 		}
 
 		// a returning player past the tutorials (MainScene.Returning) on island 1, the Pig unlocked, the record

@@ -261,10 +261,8 @@ namespace Game.Tests
 		[Fact]
 		public void ChestsFromSpendingFollowTheIslandsThreshold()
 		{
-			MVCApplication app = BootReturning(record => { });
+			MVCApplication app = BootReturning(record => record["ActiveIsland"]["Id"] = 1);
 			TreasuresModel treasures = app.model.TreasuresModel;
-			// the island's number is what its prefab holds (the stand-in's asset bundles give a blank island)
-			app.model.IslandsModel.PlayerIsland.IslandNumber = 1;
 			treasures.MoneySpentCache = 0;
 
 			Assert.Equal(0, ShopController.CheckIfWillWinChests(599999));
