@@ -154,8 +154,7 @@ namespace Game.Tests
 		{
 			NewPlayer();
 			Continue((record, players) => edit(record));
-			// what the boot itself logged is other areas' (the stand-in's bundles hold no art); the tests
-			// check that the wheel's paths log nothing
+			// what the boot itself logged is other areas'; the tests check that the wheel's paths log nothing
 			Engine.Exceptions.Clear();
 		}
 	}
