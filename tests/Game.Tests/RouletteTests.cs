@@ -31,23 +31,11 @@ namespace Game.Tests
 		[Fact]
 		public void ASpinAtX2SpendsTwoSpinsAndPaysTwiceTheStoppedSlice()
 		{
-			ReturningPlayerAtTheWheel(record =>
-			{
-				record["UserResources"]["Spins"] = 10;
-				record["ActiveIsland"]["Id"] = 5;
-			});
+			ReturningPlayerAtTheWheel(record => record["UserResources"]["Spins"] = 10);
 			double cash = Resource("Cash");
 
-			// on island 5 the multiplier button goes x1, x2, x3, x5 and back to x1
-			Assert.Equal(5, App.model.IslandsModel.PlayerIsland.IslandNumber);
-			Assert.True(Engine.RunUntil(() => !App.hudManager.interactionManager.touchBlocker.activeSelf, 60));
-			List<int> bets = new List<int>();
-			for (int i = 0; i < 5; i++)
-			{
-				App.view.rouletteView.ToggleMultiplier();
-				bets.Add(Wheel.currentMultiplier);
-			}
-			Assert.Equal(new List<int> { 2, 3, 5, 1, 2 }, bets);
+			App.InGamePlayNotify("roulette.toggle");
+			Assert.Equal(2, Wheel.currentMultiplier);
 			SpinOnto("Gold4");
 
 			Assert.Equal("Gold4", Wheel.rouletteReference.currentSliceComponent.GetSliceName());
@@ -58,6 +46,23 @@ namespace Game.Tests
 			Assert.Equal(8, Wheel.SpinsLeft);
 			Assert.Equal(cash + 2 * value, Held(UserResourcesKey.Cash));
 			Assert.Empty(Engine.Exceptions);
+		}
+
+		// the multiplier button's cap follows the island that the player's record holds: on island 5 it goes x2, x3,
+		// x5 and back to x1
+		[Fact]
+		public void OnIslandFiveTheMultiplierButtonGoesUpToX5()
+		{
+			ReturningPlayerAtTheWheel(record => record["ActiveIsland"]["Id"] = 5);
+			Assert.Equal(5, App.model.IslandsModel.PlayerIsland.IslandNumber);
+			Assert.True(Engine.RunUntil(() => !App.hudManager.interactionManager.touchBlocker.activeSelf, 60));
+			List<int> bets = new List<int>();
+			for (int i = 0; i < 5; i++)
+			{
+				App.view.rouletteView.ToggleMultiplier();
+				bets.Add(Wheel.currentMultiplier);
+			}
+			Assert.Equal(new List<int> { 2, 3, 5, 1, 2 }, bets);
 		}
 
 		[Theory]
