@@ -31,6 +31,9 @@ namespace Game.Tests
 
 			BuildingBase house = WinAttack();
 			Assert.Equal(Rex, house.Island.OwnerId);
+			// the target's island is loaded from the world's prefab: the player's own stays the player's
+			Assert.Equal(me, App.model.IslandsModel.PlayerIsland.OwnerId);
+			Assert.Equal(Island(me)["Buildings"].ToObject<List<int>>(), App.model.IslandsModel.PlayerIsland.buildingsCurrentNumbers);
 			Tap(house.ButtonPosition);
 
 			Assert.True(Engine.RunUntil(() => Cash(me) == cash + 300000, 300), "cash " + Cash(me));
@@ -139,7 +142,9 @@ namespace Game.Tests
 				{ "c", Revenge("c", false) },
 			});
 			WinAttack();
+			// the attack screen's list of targets, shown
 			AttackSocialList list = App.hudManager.popUpsHandler.attackSocialList;
+			list.gameObject.SetActive(true);
 			Tap(list.revengeButton.gameObject);
 			Assert.True(Engine.RunUntil(() => !list.loadingGroup.activeSelf, 100), "revenge list");
 
@@ -173,7 +178,6 @@ namespace Game.Tests
 		// the wheel stops on Attack; answers the target's house once its buttons are up
 		static BuildingBase WinAttack()
 		{
-			AddTargetIslandPrefab();
 			App.InGamePlayNotify("roulette.Stopped", App.model.RouletteModel.rouletteReference.GetSliceByName("Attack"));
 			BuildingBase house = null;
 			Assert.True(Engine.RunUntil(() =>
@@ -187,7 +191,6 @@ namespace Game.Tests
 		// the wheel stops on Steal; answers the three islands' pickers once they can be chosen
 		static List<CashKingIsland> WinSteal()
 		{
-			AddTargetIslandPrefab();
 			App.InGamePlayNotify("roulette.Stopped", App.model.RouletteModel.rouletteReference.GetSliceByName("Steal"));
 			List<CashKingIsland> pickers = App.hudManager.screenNavigationHandler.cashKingHUDHandler.cashKingIslands;
 			Assert.True(Engine.RunUntil(() => pickers.TrueForAll(p => p.chooseButton.interactable) && pickers.Exists(p => p.isCashKing) && !App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600), "steal screen");

@@ -48,13 +48,29 @@ namespace Game.Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		// the multiplier button's cap follows the island that the player's record holds: on island 5 it goes x2, x3,
+		// x5 and back to x1
+		[Fact]
+		public void OnIslandFiveTheMultiplierButtonGoesUpToX5()
+		{
+			ReturningPlayerAtTheWheel(record => record["ActiveIsland"]["Id"] = 5);
+			Assert.Equal(5, App.model.IslandsModel.PlayerIsland.IslandNumber);
+			Assert.True(Engine.RunUntil(() => !App.hudManager.interactionManager.touchBlocker.activeSelf, 60));
+			List<int> bets = new List<int>();
+			for (int i = 0; i < 5; i++)
+			{
+				App.view.rouletteView.ToggleMultiplier();
+				bets.Add(Wheel.currentMultiplier);
+			}
+			Assert.Equal(new List<int> { 2, 3, 5, 1, 2 }, bets);
+		}
+
 		[Theory]
 		[InlineData("Attack", GameStatus.GAMEPLAY_ATTACK2, BottomGameScreens.Attack)]
 		[InlineData("Steal", GameStatus.GAMEPLAY_STEAL2, BottomGameScreens.Steal)]
 		public void AnAttackOrStealSliceStartsItsResultAtTheBetsStatus(string slice, GameStatus status, BottomGameScreens screen)
 		{
 			ReturningPlayerAtTheWheel(record => record["UserResources"]["Spins"] = 10);
-			AddTargetIslandPrefab();
 			double cash = Resource("Cash");
 
 			App.InGamePlayNotify("roulette.toggle");
@@ -143,8 +159,7 @@ namespace Game.Tests
 		{
 			NewPlayer();
 			Continue((record, players) => edit(record));
-			// what the boot itself logged is other areas' (the stand-in's bundles hold no art); the tests
-			// check that the wheel's paths log nothing
+			// what the boot itself logged is other areas'; the tests check that the wheel's paths log nothing
 			Engine.Exceptions.Clear();
 		}
 	}
