@@ -186,6 +186,8 @@ namespace Host
 			SocialScreens(main.hudManager, main.inGameObjectReferences);
 			StoreAndDaily(main.hudManager);
 			TutorialScreens(main);
+			WheelAndTutorialContent(main, roulette);
+			AttackAndStealContent(main);
 
 			GameObject camera = new GameObject("Main Camera");
 			camera.tag = "MainCamera";
@@ -263,8 +265,6 @@ namespace Host
 				Island steal = BuildIsland(main.gameObject, "StealIsland" + i, true);
 				CashKingIsland picker = Object.Instantiate(Prefab<CashKingIsland>("cashKingIsland").GetComponent<CashKingIsland>(), steal.transform);
 				picker.number = i;
-				// its button works once the game sets it up
-				picker.chooseButton.interactable = false;
 				islands.StealIslands.Add(steal);
 				cashKingHUD.cashKingIslands.Add(picker);
 			}
@@ -297,6 +297,103 @@ namespace Host
 			SocialHUDHandler target = upper.attackSelectionPanel.AddComponent<SocialHUDHandler>();
 			target.userPicture = Add<UserPictureHUD>(target.gameObject, "picture");
 			target.userPicture.userPicture = target.userPicture.gameObject.AddComponent<Image>();
+		}
+
+		// what the wheel and the tutorial need from the scene: the Shield slice's pay (one shield a bet step, as
+		// RouletteController.PaySlice counts them) and the MoreSpins slice's (the wheel's spins a slice wins,
+		// RouletteModel.rouletteWinsPerSlice); the deck's cannon effects and the shields' effects of the top
+		// bar; the top bar's shields (three, a fourth for a VIP player); the multiplier's warning, which
+		// destroys itself; the out-of-spins popup's offers (three, as the configuration's OutOfSpinsShopItems);
+		// the touch blocker's canvas; the tutorial's hand; the tutorial's rewards popup, closed
+		static void WheelAndTutorialContent(MVCMainScene main, Roulette roulette)
+		{
+			roulette.rouletteSlicesSetup.Find(slice => slice.sliceName == "Shield").sliceIntValue = 1;
+			roulette.rouletteSlicesSetup.Find(slice => slice.sliceName == "MoreSpins").sliceIntValue = 6;
+
+			FXManager fx = main.hudManager.sceneFXManager;
+			List<FX> effects = new List<FX>(fx.fxList);
+			foreach (string name in new string[] { "CannonShoot", "PowerShotActive", "PowerShotReady", "ShieldFull", "GainShield1", "GainShield2", "GainShield3", "GainShield4", "LoseShield1", "LoseShield2", "LoseShield3", "LoseShield4" })
+			{
+				GameObject particles = Child(fx.gameObject, name);
+				particles.AddComponent<ParticleSystem>();
+				effects.Add(new FX { fxName = name, particleOnScene = particles, fxParticleSystems = new List<ParticleSystem>() });
+			}
+			fx.fxList = effects.ToArray();
+
+			UpperHUDHandler upper = main.hudManager.upperHUDHandler;
+			upper.shieldFilledImage = Resources.Load<Sprite>("Host/shieldFilled");
+			upper.shieldEmptyImage = Resources.Load<Sprite>("Host/shieldEmpty");
+			upper.shieldsImage = new List<Image>();
+			for (int i = 0; i < 4; i++)
+				upper.shieldsImage.Add(Add<Image>(upper.gameObject, "shield" + i));
+
+			GameObject warning = Resources.Load<GameObject>("Host/multiplierWarning");
+			if (!warning.GetComponent<GameObjectDestroyer>())
+				warning.AddComponent<GameObjectDestroyer>();
+			main.inGameObjectReferences.multiplierWarningPrefab = warning;
+
+			OutOfSpinsContextualHUD outOfSpins = main.hudManager.popUpsHandler.outOfSpinsContextualHUD;
+			outOfSpins.m_shopItems = new ShopItemHUD[3];
+			for (int i = 0; i < outOfSpins.m_shopItems.Length; i++)
+				outOfSpins.m_shopItems[i] = Add<ShopItemHUD>(outOfSpins.gameObject, "shopItem" + i);
+
+			// the touch blocker (the HUD's, and the tutorial's own) draws on a canvas of its own, which the
+			// tutorial raises above its popups
+			foreach (InteractionManager interaction in new InteractionManager[] { main.hudManager.interactionManager, main.tutorialManager.GetComponentInChildren<TutorialInteractionManager>(true) })
+			{
+				interaction.touchBlocker = Child(interaction.gameObject, "touchBlocker");
+				interaction.touchBlocker.AddComponent<Canvas>();
+			}
+
+			// the tutorial's hand, an object of its own (the tutorial destroys it with itself): the hand's
+			// picture takes the taps
+			TutorialHandManager hand = main.tutorialManager.GetComponent<TutorialManager>().tutorialHandManager = Add<TutorialHandManager>(main.hudManager.gameObject, "tutorialHand");
+			hand.handSpine = Add<Spine.Unity.SkeletonGraphic>(hand.gameObject, "handSpine");
+			hand._button = hand.handSpine.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+
+			PopUpsHandler popups = main.hudManager.popUpsHandler;
+			popups.rewardsPopUp = Child(popups.gameObject, "rewardsPopUp");
+			popups.rewardsPopUp.SetActive(false);
+		}
+
+		// what attacks and steals need from the scene: the steal's, the hit's and the attacked island's effects; the
+		// bottom message box slides in by its own animator; the smoke of a damaged building draws with a
+		// renderer; the attack list's revenges scroll, and its first row (the first target, from the list's row
+		// prefab) on the list's panel
+		static void AttackAndStealContent(MVCMainScene main)
+		{
+			FXManager fx = main.hudManager.sceneFXManager;
+			List<FX> effects = new List<FX>(fx.fxList);
+			GameObject once = Child(fx.gameObject, "PlayedOnce");
+			foreach (string name in new string[] { "StealCoins", "StealCoinsMissed", "Attacked", "AttackHit", "AttackPowerShotHit" })
+				effects.Add(new FX { fxName = name, particleObjPrefab = Resources.Load<GameObject>("Host/" + name), isPlayOnce = true, fxContainer = fx.gameObject, fxParent = once.name, fxParticleSystems = new List<ParticleSystem>() });
+			fx.fxList = effects.ToArray();
+
+			// the steal islands' choose buttons show with the steal screen (CashKingHUDHandler.ShowHUDAndButton),
+			// ready for the first steal (the tutorial's)
+			foreach (CashKingIsland picker in main.hudManager.screenNavigationHandler.cashKingHUDHandler.cashKingIslands)
+				picker.chooseButton.gameObject.SetActive(false);
+
+			LowerMessageBoxPopUp box = main.hudManager.popUpsHandler.BottomMessageBox;
+			box.uiMovementAnimator = box.gameObject.AddComponent<UIMovementAnimator>();
+			box.uiMovementAnimator.direction = Direction.Down;
+			box.uiMovementAnimator.movementEasing = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+			box.uiMovementAnimator.animationDuration = 0.5f;
+
+			GameObject smoke = Resources.Load<GameObject>("FX/Island/DamageSmoke");
+			if (!smoke.GetComponent<ParticleSystem>())
+			{
+				smoke.AddComponent<ParticleSystem>();
+				smoke.AddComponent<Renderer>();
+			}
+
+			AttackSocialList list = main.hudManager.popUpsHandler.attackSocialList;
+			list.revengeScroll = Add<ScrollRect>(list.gameObject, "revengeScroll");
+			list.revengeScroll.content = (RectTransform)Child(list.revengeScroll.gameObject, "content").transform;
+			AttackSocialHUDHandler first = Object.Instantiate(list.listItemPrefab, list.userListPanel.transform).GetComponent<AttackSocialHUDHandler>();
+			first.name = "firstAttackTarget";
+			first.gameObject.SetActive(false);
+			Set(list, "m_firstAttackTarget", first);
 		}
 
 		static void Column(GameObject item)
@@ -595,7 +692,8 @@ namespace Host
 		// the popups that stay on and show a panel inside: the panel's field
 		public static readonly Dictionary<System.Type, string> PopupPanels = new Dictionary<System.Type, string>
 		{
-			{ typeof(NewsfeedList), "m_root" }, { typeof(SocialPopup), "m_root" }, { typeof(QuestHUDManager), "m_questPanel" }
+			{ typeof(NewsfeedList), "m_root" }, { typeof(SocialPopup), "m_root" }, { typeof(QuestHUDManager), "m_questPanel" },
+			{ typeof(AttackSocialList), "userListPanel" }
 		};
 
 		// every popup of the game starts closed: its object is off, but for the three that stay on and

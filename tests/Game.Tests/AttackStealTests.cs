@@ -184,13 +184,14 @@ namespace Game.Tests
 			return house;
 		}
 
-		// the wheel stops on Steal; answers the three islands' pickers once they can be chosen
+		// the wheel stops on Steal; answers the three islands' pickers once they can be chosen (the steal screen
+		// offers its power-up last)
 		static List<CashKingIsland> WinSteal()
 		{
 			AddTargetIslandPrefab();
 			App.InGamePlayNotify("roulette.Stopped", App.model.RouletteModel.rouletteReference.GetSliceByName("Steal"));
 			List<CashKingIsland> pickers = App.hudManager.screenNavigationHandler.cashKingHUDHandler.cashKingIslands;
-			Assert.True(Engine.RunUntil(() => pickers.TrueForAll(p => p.chooseButton.interactable) && pickers.Exists(p => p.isCashKing) && !App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600), "steal screen");
+			Assert.True(Engine.RunUntil(() => Get<bool>(App.hudManager.powerUpHud, "showing") && pickers.TrueForAll(p => p.chooseButton.gameObject.activeInHierarchy && p.chooseButton.interactable) && pickers.Exists(p => p.isCashKing) && !App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600), "steal screen");
 			return pickers;
 		}
 
