@@ -358,7 +358,7 @@ namespace Host
 
 		// what attacks and steals need from the scene: the steal's, the hit's and the attacked island's effects; the
 		// bottom message box slides in by its own animator; the smoke of a damaged building draws with a
-		// renderer; the attack list's revenges scroll, and its first row (the first target, from the list's row
+		// renderer; the request's loading panel; the attack list's revenges scroll, and its first row (the first target, from the list's row
 		// prefab) on the list's panel
 		static void AttackAndStealContent(MVCMainScene main)
 		{
@@ -387,7 +387,13 @@ namespace Host
 				smoke.AddComponent<Renderer>();
 			}
 
-			AttackSocialList list = main.hudManager.popUpsHandler.attackSocialList;
+			// the loading that a request shows (as a revenge's island loads): its spine on a panel of its own, closed
+			PopUpsHandler popups = main.hudManager.popUpsHandler;
+			GameObject loading = Child(popups.gameObject, "loadingOnRequest");
+			loading.SetActive(false);
+			popups.loadingSpine = Add<Spine.Unity.SkeletonGraphic>(loading, "loadingSpine");
+
+			AttackSocialList list = popups.attackSocialList;
 			list.revengeScroll = Add<ScrollRect>(list.gameObject, "revengeScroll");
 			list.revengeScroll.content = (RectTransform)Child(list.revengeScroll.gameObject, "content").transform;
 			AttackSocialHUDHandler first = Object.Instantiate(list.listItemPrefab, list.userListPanel.transform).GetComponent<AttackSocialHUDHandler>();
