@@ -17,6 +17,8 @@ namespace Game.Tests
 		// one of the other players in data/players.json: the first attack target in turn and the richest (the
 		// cash king); his island's buildings stand at levels 2, 3, 1, 2, 0
 		const string Rex = "5c1a00000000000000000001";
+		// three more of them: Mia's island stands built, Old Salty's and Bo's hardly
+		const string Mia = "5c1a00000000000000000003", Salty = "5c1a00000000000000000004", Bo = "5c1a00000000000000000005";
 
 		public AttackStealTests(ITestOutputHelper output) : base("attack", output)
 		{
@@ -37,29 +39,29 @@ namespace Game.Tests
 			Assert.Equal(-1, (int)Island(Rex)["Buildings"][House]);
 			Assert.Equal(-1, house.CurrentActiveBuildingNumber);
 
-			// the hit's message confirmed: back to the wheel
-			App.InGamePlayNotify("check.attack.process");
-			Assert.True(Engine.RunUntil(() => FlowManager.CurrentScreen == FlowManager.screen.Roulette.ToString(), 300), FlowManager.CurrentScreen);
+			ConfirmTheMessage();
 			Assert.Equal(GameStatus.GAMEPLAY_DEFAULT, App.gameStatus);
 		}
 
-		[Fact]
-		public void AStealWithTheRightGuessPaysTheStolenCash()
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void AStealGuessPaysTheChosenIslandsCash(bool right)
 		{
 			string me = Returning((record, players) => { });
-			double cash = Cash(me), kingsCash = Cash(Rex);
+			double cash = Cash(me);
 
 			List<CashKingIsland> pickers = WinSteal();
-			CashKingIsland king = pickers.Find(p => p.isCashKing);
-			Assert.Equal(Rex, king.GetComponentInParent<Island>().OwnerId);
-			Tap(king.chooseButton.gameObject);
+			CashKingIsland chosen = pickers.Find(p => p.isCashKing == right);
+			string owner = chosen.GetComponentInParent<Island>().OwnerId;
+			Assert.Equal(right, owner == Rex);
+			double ownersCash = Cash(owner);
+			Tap(chosen.chooseButton.gameObject);
 
-			Assert.True(Engine.RunUntil(() => Cash(me) == cash + kingsCash, 300), "cash " + Cash(me));
-			Assert.Equal(0, Cash(Rex));
-
-			// the steal's message confirmed: back to the wheel
-			App.InGamePlayNotify("check.steal.process");
-			Assert.True(Engine.RunUntil(() => FlowManager.CurrentScreen == FlowManager.screen.Roulette.ToString(), 300), FlowManager.CurrentScreen);
+			// the right guess takes all the king holds, a wrong one what that island's owner holds
+			Assert.True(Engine.RunUntil(() => Cash(me) == cash + ownersCash, 300), "cash " + Cash(me));
+			Assert.Equal(0, Cash(owner));
+			ConfirmTheMessage();
 		}
 
 		[Fact]
@@ -109,6 +111,11 @@ namespace Game.Tests
 
 			Assert.True(Engine.RunUntil(() => house.IsDamaged, 100), "house damaged");
 			Assert.Equal(2, house.CurrentActiveBuildingNumber);
+			// the bottom message tells who did it
+			LowerMessageBoxPopUp box = App.hudManager.popUpsHandler.BottomMessageBox;
+			Assert.True(Engine.RunUntil(() => box.gameObject.activeInHierarchy, 100), "message");
+			Assert.Contains("Captain Rex", box.messageTxt.text);
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
@@ -134,19 +141,27 @@ namespace Game.Tests
 			// three who attacked the player, only the second with buildings on their island
 			Returning((record, players) => record["Revenges"] = new JObject
 			{
-				{ "a", Revenge("a", false) },
-				{ "b", Revenge("b", true) },
-				{ "c", Revenge("c", false) },
+				{ Bo, Revenge(Bo, false) },
+				{ Mia, Revenge(Mia, true) },
+				{ Salty, Revenge(Salty, false) },
 			});
 			WinAttack();
 			AttackSocialList list = App.hudManager.popUpsHandler.attackSocialList;
 			Tap(list.revengeButton.gameObject);
 			Assert.True(Engine.RunUntil(() => !list.loadingGroup.activeSelf, 100), "revenge list");
+			Assert.True(list.userListPanel.activeInHierarchy);
 
-			List<string> order = new List<string>();
-			foreach (Transform row in list.revengeScroll.content)
-				order.Add(row.GetComponent<AttackSocialHUDHandler>().UserId);
-			Assert.Equal(new List<string> { "b", "a", "c" }, order);
+			List<AttackSocialHUDHandler> rows = new List<AttackSocialHUDHandler>(list.revengeScroll.content.GetComponentsInChildren<AttackSocialHUDHandler>());
+			Assert.Equal(new List<string> { Mia, Bo, Salty }, rows.ConvertAll(row => row.UserId));
+
+			// the revenge on Mia: her island up, a shot, its message confirmed
+			Tap(rows[0].btnChoose.gameObject);
+			Assert.True(Engine.RunUntil(() => App.model.IslandsModel.AttackIsland.OwnerId == Mia, 300), "Mia's island");
+			BuildingBase target = null;
+			Assert.True(Engine.RunUntil(() => (target = App.model.IslandsModel.AttackIsland.BuildingBases.Find(b => b.ButtonPosition.activeInHierarchy)) && !App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600), "attack buttons");
+			Tap(target.ButtonPosition);
+			ConfirmTheMessage();
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		static JObject Revenge(string id, bool hasBuildings)
@@ -195,6 +210,15 @@ namespace Game.Tests
 			return pickers;
 		}
 
+		// the result's message slides in at the bottom; its confirm button goes back to the wheel
+		static void ConfirmTheMessage()
+		{
+			LowerMessageBoxPopUp box = App.hudManager.popUpsHandler.BottomMessageBox;
+			Assert.True(Engine.RunUntil(() => box.gameObject.activeInHierarchy && !Get<bool>(box.uiMovementAnimator, "isAnimating") && box.messageTxt.text != "", 300), "message");
+			Tap(box.confirmButton.gameObject);
+			Assert.True(Engine.RunUntil(() => FlowManager.CurrentScreen == FlowManager.screen.Roulette.ToString(), 300), FlowManager.CurrentScreen);
+		}
+
 		// the player taps a button
 		static void Tap(GameObject button)
 		{
@@ -207,6 +231,8 @@ namespace Game.Tests
 		{
 			NewPlayer();
 			Continue(edit);
+			// what the boot logged is other areas' (the stand-in's bundles hold no art)
+			Engine.Exceptions.Clear();
 			return Me;
 		}
 	}

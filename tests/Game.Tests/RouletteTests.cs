@@ -48,6 +48,32 @@ namespace Game.Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		[Fact]
+		public void AShieldSliceAndASpinsSlicePayTheirOwnAndTheWheelSpinsOn()
+		{
+			ReturningPlayerAtTheWheel(record => record["UserResources"]["Spins"] = 10);
+			double cash = Resource("Cash");
+
+			// one shield a bet, shown in the top bar
+			SpinOnto("Shield");
+			Assert.Equal(1, Resource("Shields"));
+			Assert.Equal(1, Held(UserResourcesKey.Shields));
+			Assert.Equal(9, Resource("Spins"));
+			UpperHUDHandler top = App.hudManager.upperHUDHandler;
+			Assert.True(Engine.RunUntil(() => top.shieldsImage[0].sprite == top.shieldFilledImage, 300), "shield shown");
+
+			// the spins that the slice holds, less the one bet
+			SpinOnto("MoreSpins");
+			int spins = Wheel.rouletteReference.GetSliceByName("MoreSpins").GetSliceIntValue();
+			Assert.True(spins > 0);
+			Assert.Equal(8 + spins, Resource("Spins"));
+			Assert.Equal(8 + spins, Wheel.SpinsLeft);
+
+			SpinOnto("Gold1");
+			Assert.Equal(cash + Wheel.rouletteReference.GetSliceByName("Gold1").GetSliceIntValue(), Resource("Cash"));
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		[Theory]
 		[InlineData("Attack", GameStatus.GAMEPLAY_ATTACK2, BottomGameScreens.Attack)]
 		[InlineData("Steal", GameStatus.GAMEPLAY_STEAL2, BottomGameScreens.Steal)]
@@ -98,6 +124,8 @@ namespace Game.Tests
 			App.view.rouletteView.SpinRoulette(false);
 
 			Assert.True(Engine.RunUntil(() => popup.gameObject.activeInHierarchy, 100), "out-of-spins popup");
+			// its offers, as the configuration lists them
+			Assert.Equal(App.serverJsonManager.GetStringList("OutOfSpinsShopItems"), Array.ConvertAll(popup.m_shopItems, item => item.ShopItem.ID));
 			Assert.False(Wheel.rouletteReference.isSpinning);
 			Assert.Equal(0, Resource("Spins"));
 			Assert.Empty(Engine.Exceptions);

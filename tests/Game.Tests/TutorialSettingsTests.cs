@@ -148,6 +148,7 @@ namespace Game.Tests
 		{
 			NewPlayerAtTheTutorial();
 			Assert.Equal((int)GameStatus.TUTORIAL_START, StoredStatus());
+			Assert.False(App.hudManager.popUpsHandler.rewardsPopUp.activeInHierarchy);
 
 			// Hoots' lines, the first building, a swipe to the wheel and four spins that the tutorial sets up:
 			// the last one lands on Attack and the attack begins
@@ -168,6 +169,16 @@ namespace Game.Tests
 			int leMaze = (int)App.model.IslandsModel.PlayerIsland.BuildingBases[2].Buildings[0].BuildingType;
 			Assert.Equal(0, (int)record["ActiveIsland"]["Buildings"][leMaze]);
 			Assert.Equal(3, (int)record["UserResources"]["Spins"]);
+
+			// a shot at one of the target's buildings: the cannon fires, the hit's message shows and the tutorial
+			// moves on to the shield
+			Engine.Exceptions.Clear();
+			BuildingBase target = null;
+			Play(() => (target = App.model.IslandsModel.AttackIsland.BuildingBases.Find(b => b.ButtonPosition.activeInHierarchy)) && !App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600);
+			Touch(target.ButtonPosition.GetComponent<Button>().onClick.Invoke);
+			Play(() => App.hudManager.popUpsHandler.BottomMessageBox.gameObject.activeInHierarchy, 600);
+			Assert.Equal((int)GameStatus.TUTORIAL_SLICE_SHIELD, StoredStatus());
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
