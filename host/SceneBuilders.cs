@@ -301,7 +301,7 @@ namespace Host
 
 		// what the wheel and the tutorial need from the scene: the Shield slice's pay (one shield a bet step, as
 		// RouletteController.PaySlice counts them) and the MoreSpins slice's (the wheel's spins a slice wins,
-		// RouletteModel.rouletteWinsPerSlice); the deck's cannon effects and the shields' effects of the top
+		// RouletteModel.rouletteWinsPerSlice), and the icon of the spins won; the deck's cannon effects and the shields' effects of the top
 		// bar; the top bar's shields (three, a fourth for a VIP player); the multiplier's warning, which
 		// destroys itself; the out-of-spins popup's offers (three, as the configuration's OutOfSpinsShopItems);
 		// the touch blocker's canvas; the tutorial's hand; the tutorial's rewards popup, closed
@@ -319,6 +319,11 @@ namespace Host
 				effects.Add(new FX { fxName = name, particleOnScene = particles, fxParticleSystems = new List<ParticleSystem>() });
 			}
 			fx.fxList = effects.ToArray();
+
+			// the spins won rise from a copy of a switched-off icon (a shown one destroys itself once hidden)
+			GameObject earnedSpins = Child(main.view.rouletteView.gameObject, "earnSpinsImage");
+			earnedSpins.SetActive(false);
+			main.view.rouletteView.earnSpinsImage = earnedSpins.AddComponent<ResourceEffect>();
 
 			UpperHUDHandler upper = main.hudManager.upperHUDHandler;
 			upper.shieldFilledImage = Resources.Load<Sprite>("Host/shieldFilled");
