@@ -301,10 +301,11 @@ namespace Host
 
 		// what the wheel and the tutorial need from the scene: the Shield slice's pay (one shield a bet step, as
 		// RouletteController.PaySlice counts them) and the MoreSpins slice's (the wheel's spins a slice wins,
-		// RouletteModel.rouletteWinsPerSlice), and the icon of the spins won; the deck's cannon effects and the shields' effects of the top
-		// bar; the top bar's shields (three, a fourth for a VIP player); the multiplier's warning, which
-		// destroys itself; the out-of-spins popup's offers (three, as the configuration's OutOfSpinsShopItems);
-		// the touch blocker's canvas; the tutorial's hand; the tutorial's rewards popup, closed
+		// RouletteModel.rouletteWinsPerSlice), and the icon of the spins won; the deck's cannon effects and the
+		// shields' effects of the top bar; the top bar's shields (three, a fourth for a VIP player); the
+		// multiplier's warning, which destroys itself; the out-of-spins popup's offers (three, as the
+		// configuration's OutOfSpinsShopItems); the touch blockers' canvas; the tutorial's hand; the tutorial's
+		// rewards popup, closed
 		static void WheelAndTutorialContent(MVCMainScene main, Roulette roulette)
 		{
 			roulette.rouletteSlicesSetup.Find(slice => slice.sliceName == "Shield").sliceIntValue = 1;
@@ -361,10 +362,10 @@ namespace Host
 			popups.rewardsPopUp.SetActive(false);
 		}
 
-		// what attacks and steals need from the scene: the steal's, the hit's and the attacked island's effects; the
-		// bottom message box slides in by its own animator; the smoke of a damaged building draws with a
-		// renderer; the request's loading panel; the attack list's revenges scroll, and its first row (the first target, from the list's row
-		// prefab) on the list's panel
+		// what attacks and steals need from the scene: the steal's, the hit's and the attacked island's effects;
+		// the steal islands' choose buttons; the bottom message box slides in by its own animator; the smoke of
+		// a damaged building draws with a renderer; the request's loading panel; the attack list's revenges
+		// scroll, and its first row (the first target, from the list's row prefab) on the list's panel
 		static void AttackAndStealContent(MVCMainScene main)
 		{
 			FXManager fx = main.hudManager.sceneFXManager;
@@ -392,7 +393,8 @@ namespace Host
 				smoke.AddComponent<Renderer>();
 			}
 
-			// the loading that a request shows (as a revenge's island loads): its spine on a panel of its own, closed
+			// the loading that a request shows (as a revenge's island loads): its spine on a panel of its own,
+			// closed
 			PopUpsHandler popups = main.hudManager.popUpsHandler;
 			GameObject loading = Child(popups.gameObject, "loadingOnRequest");
 			loading.SetActive(false);
@@ -707,7 +709,7 @@ namespace Host
 			{ typeof(AttackSocialList), "userListPanel" }
 		};
 
-		// every popup of the game starts closed: its object is off, but for the three that stay on and
+		// every popup of the game starts closed: its object is off, but for the four that stay on and
 		// switch a panel inside; the two that the game instantiates are prefabs
 		static void ClosedPopups(PopUpsHandler popups)
 		{
