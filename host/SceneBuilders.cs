@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
 using TMPro;
 using UnityEngine.Audio;
 
@@ -464,10 +465,11 @@ namespace Host
 			foreach (string label in new string[] { "keyTimer", "nextKey", "keysFull" })
 				Set(room, label, Add<TextMeshProUGUI>(Child(room.gameObject, label + "Panel"), label));
 			room.gameObject.SetActive(false);
-			// the room's tutorial, a prefab that the game loads: its message box is a button
-			TreasureTutorialManager tutorial = Resources.Load<TreasureTutorialManager>("Tutorial/pnlTreasureTutorial");
-			if (!tutorial.treasureTutorialMessageHUD.GetComponent<Button>())
-				tutorial.treasureTutorialMessageHUD.gameObject.AddComponent<Button>();
+			// the in-play tutorials, prefabs that the game loads (the room's, the missions', the idle screen's and
+			// the pet level's): each message box is a button
+			foreach (TutorialMessageHUD message in new TutorialMessageHUD[] { Resources.Load<TreasureTutorialManager>("Tutorial/pnlTreasureTutorial").treasureTutorialMessageHUD, Resources.Load<MissionsTutorialManager>("Tutorial/pnlMissionsTutorial").missionsTutorialMessageHUD, Resources.Load<IdleTutorialManager>("Tutorial/pnlIdleTutorialMessages").idleTutorialMessageHUD, Resources.Load<PetLevelTutorialManager>("Tutorial/pnlPetLevelTutorial").petLevelTutorialMessageHUD })
+				if (!message.GetComponent<Button>())
+					message.gameObject.AddComponent<Button>();
 
 			// the unlock popup's prefab for cards: its card is the card prefab, which a layout group places
 			CardsUnlockedContent cardsUnlocked = hud.popUpsHandler.featureUnlockPopup.m_cardsUnlockedPrefab = Prefab<CardsUnlockedContent>("cardsUnlocked").GetComponent<CardsUnlockedContent>();
@@ -594,6 +596,34 @@ namespace Host
 				buy.checkMarks.Add(Child(worker, "checkMark"));
 			}
 			buy.gameObject.SetActive(false);
+
+			// the My Islands carousel (its swipes page it): its pages (the current island's pivot with its island, then the coming soon
+			// island) and the page prefab, an island's image
+			navigation.workersHUDHandler.isEnabled = true;
+			IdleScrollManager carousel = navigation.workersHUDHandler.idleScrollManager = Add<IdleScrollManager>(navigation.workersHUDHandler.gameObject, "idleScrollManager");
+			ScrollRect scroll = Add<ScrollRect>(carousel.gameObject, "horizontalScroll");
+			scroll.content = Child(scroll.gameObject, "content").GetComponent<RectTransform>();
+			carousel.horizontalScroll = scroll.gameObject.AddComponent<HorizontalScrollSnap>();
+			carousel.islandPivot = IdlePage(Child(scroll.content.gameObject, "islandPivot")).transform;
+			carousel.islandPivot.GetComponent<IdleIsland>().isCurrentIsland = true;
+			carousel.currentIsland = BuildIsland(carousel.islandPivot.gameObject, "currentIsland");
+			carousel.comingSoonIsland = IdlePage(Child(scroll.content.gameObject, "ComingSoonIsland")).transform;
+			carousel.comingSoonIsland.gameObject.AddComponent<Image>();
+			carousel.comingSoonIsland.GetComponent<IdleIsland>().isComingSoon = true;
+			carousel.idleScrollItemPrefab = IdlePage(Prefab<Image>("idleScrollItem")).gameObject;
+		}
+
+		// a page of the carousel: its rect and its workers' anchor
+		static IdleIsland IdlePage(GameObject page)
+		{
+			IdleIsland island = page.GetComponent<IdleIsland>();
+			if (!island)
+			{
+				island = page.AddComponent<IdleIsland>();
+				island.idleIslandRect = page.GetComponent<RectTransform>();
+				island.workersAnchor = Child(page, "workersAnchor").transform;
+			}
+			return island;
 		}
 
 		// the pet room's animator (its level-up triggers) and the unlock popup's prefab for a pet level's cards

@@ -176,12 +176,17 @@ namespace Game.Tests
 			IslandsIdleModel idle = App.model.IslandsIdleModel;
 			double price = idle.GetWorkerPrice(1, 0);
 
-			// the side menu's My Islands button; the workers screen shows island 1, where the buy panel opens with
-			// the first worker's price, then its button buys
+			// the side menu's My Islands button: the carousel, a page an island and the coming soon one, on the
+			// player's island; a swipe to island 1, where the buy panel opens with the first worker's price, then
+			// its button buys
 			ScreenNavigationHandler navigation = App.hudManager.screenNavigationHandler;
 			navigation.MenuToMap();
-			Assert.True(Engine.RunUntil(() => navigation.WorkersAndMapCanvas.activeSelf, 60));
-			navigation.workersHUDHandler.idleScrollManager.horizontalScroll._currentPage = 1;
+			IdleScrollManager carousel = navigation.workersHUDHandler.idleScrollManager;
+			Assert.True(Engine.RunUntil(() => FlowManager.CurrentScreen == "Idle", 120));
+			Assert.Equal(9, carousel.horizontalScroll._screensContainer.childCount);
+			Assert.Equal(2, carousel.GetCurrentSliderPage());
+			navigation.RightSwipe();
+			Assert.Equal(1, carousel.GetCurrentSliderPage());
 			navigation.workersHUDHandler.idleWorkersHandler.GoToBuyWorkerHUD();
 			BuyWorkerHUDHandler buy = navigation.workersHUDHandler.idleWorkersHandler.buyWorkersHUDHandler;
 			Assert.Equal(NumberFormatter.ToFormattedString(price), buy.priceTexts[0].text);
@@ -191,6 +196,7 @@ namespace Game.Tests
 			Assert.Equal(1, idle.WorkersPerIslands[1]);
 			Assert.True(Engine.RunUntil(() => (int)Stored["CompletedIsland"]["1"]["Workers"] == 1, 300));
 			Assert.Equal(1000000 - price, Cash());
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
