@@ -166,8 +166,6 @@ public class QuestController : MVCElement {
     /// <param name="newPetQuestCB">New pet quest callback</param>
     public void ShuffleNewPetQuest(PetType petType, bool adsSkipped, Action newPetQuestCB = null) {
         // The pet's existing quest is removed from QuestList before the replacement is drawn.
-        // SetNewPetQuest adds the new one only after the server responds, so the pet has no quest
-        // in the list until then.
         int index = app.model.QuestsModel.QuestList.FindIndex(q => q.GetPetType() == petType);
         if (index >= 0) {
             app.model.QuestsModel.QuestList.RemoveAt(index);
@@ -202,17 +200,17 @@ public class QuestController : MVCElement {
         quest.Progression = 0;
         quest.ReloadTimer = 0;
 
-        // The local model is updated only inside the server callback. The outgoing quest id is
-        // saved to the recent history before UserQuests is replaced, so the id is read from the
-        // old list.
+        // The outgoing quest id is saved to the recent history, and the pet's record and the quest
+        // list hold the new quest at once, so a draw made before the server answers (the start
+        // draws every cooled-down slot in one go) does not take a quest another pet is being given.
+        if (app.model.UserModel.UserQuests.PetQuestList.ContainsKey(petType)) {
+            SaveLastQuest(app.model.UserModel.UserQuests.PetQuestList[petType].Id);
+        }
+        app.model.UserModel.UserQuests.PetQuestList[petType] = quest;
+        app.model.QuestsModel.QuestList.Add(questItem);
+
         UserDB.SetPetQuest(petType, quest, adsSkipped, userQuests => {
-            if (app.model.UserModel.UserQuests.PetQuestList.ContainsKey(petType)) {
-                SaveLastQuest(app.model.UserModel.UserQuests.PetQuestList[petType].Id);
-            }
-
             app.model.UserModel.UserQuests = userQuests;
-
-            app.model.QuestsModel.QuestList.Add(questItem);
 
             if (newPetQuestCB != null) {
                 newPetQuestCB();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -233,6 +234,44 @@ namespace Game.Tests
 			// the first quest of Pet_Quests comes up too
 			Assert.Contains("quest_spin_wheel", drawn);
 			Assert.Equal("quest_build_statue", app.model.UserModel.UserQuests.PetQuestList[PetType.Wolf].Id);
+		}
+
+		[Fact]
+		public void OnAHigherIslandEachPetDrawsAMissionOfItsOwnThatSpinsProgress()
+		{
+			// island 5, the six pets unlocked, their slots empty and cooled down: the start draws six missions at once
+			MVCApplication app = BootReturning(record =>
+			{
+				record["ActiveIsland"]["Id"] = 5;
+				record["UserQuests"]["PetQuestList"] = new JObject();
+				foreach (PetType pet in Enum.GetValues(typeof(PetType)))
+				{
+					record["Pets"][pet.ToString()]["Level"] = 1;
+					record["UserQuests"]["PetQuestList"][pet.ToString()] = Quest("");
+				}
+			});
+			RouletteModel wheel = app.model.RouletteModel;
+			Engine.Exceptions.Clear();
+			for (int draw = 0; draw < 4; draw++)
+			{
+				// then all six drawn again in one frame, each mission a quest that no other pet holds
+				if (draw > 0)
+					foreach (PetType pet in Enum.GetValues(typeof(PetType)))
+						app.controller.questController.ShuffleNewPetQuest(pet, false);
+				Engine.Run(30);
+				Assert.Equal(6, app.model.UserModel.UserQuests.PetQuestList.Values.Select(quest => quest.Id).Distinct().Count());
+
+				// a spin onto a coins slice: each mission counts on its own pet's record, as the server holds it
+				wheel.rouletteReference.rouletteSlicesList.ForEach(slice => slice.sliceData.sliceChance = 0);
+				wheel.rouletteReference.GetSliceByName("Gold4").sliceData.sliceChance = 9000;
+				app.view.rouletteView.SpinRoulette(false);
+				Assert.True(Engine.RunUntil(() => !wheel.rouletteReference.isSpinning, 900));
+				Engine.Run(90);
+				Assert.Equal(6, app.model.QuestsModel.QuestList.Count);
+				foreach (IQuest mission in app.model.QuestsModel.QuestList)
+					Assert.Equal((int)Stored["UserQuests"]["PetQuestList"][mission.GetPetType().ToString()]["Progression"], mission.GetPetQuest().Progression);
+			}
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
