@@ -126,28 +126,33 @@ namespace Game.Tests
 			CompleteTheIsland();
 			double spins = (double)Stored["UserResources"]["Spins"];
 
-			// the advance button, then a wrong guess on three buildings' buttons: the mystery ends, not found, and
-			// the popup shows the island's chest
+			// the advance button, then guesses on the buildings' buttons: two wrong, then the one that holds the
+			// island's treasure (the first, on island 0): the mystery ends, found, and the popup shows the island's
+			// chest, one better for the find
 			App.controller.IslandController.IslandCompleteSequenceOnPressButton();
 			Assert.True(Engine.RunUntil(() => island.BuildingBases.TrueForAll(b => b.ButtonPosition.activeSelf), 90));
-			for (int guess = 0; guess < 3; guess++)
+			foreach (int guess in new[] { 1, 2, 0 })
 			{
+				int guesses = App.model.IslandsModel.Secret.Count;
 				island.BuildingBases[guess].ButtonPosition.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-				Assert.True(Engine.RunUntil(() => App.model.IslandsModel.Secret.Count == guess + 1, 60));
+				Assert.True(Engine.RunUntil(() => App.model.IslandsModel.Secret.Count == guesses + 1, 60));
 			}
+			Assert.True(App.hudManager.mysteryGuessHUD.mysteryFound.gameObject.activeSelf);
 			ChestPopupHandler chest = App.hudManager.popUpsHandler.chestPopUp;
 			Assert.True(Engine.RunUntil(() => chest.gameObject.activeSelf && chest.isMysteryScreen, 150));
-			Assert.Equal((Chest)(int)Config["Island_ChestRewards"][0], ((RegularChest)chest.GetCurrentChest()).chestType);
+			Assert.Equal((Chest)(int)Config["Island_ChestRewards"][0] + 1, ((RegularChest)chest.GetCurrentChest()).chestType);
 
-			// the island's chest opened (its Open button), then its popup closed (what the close sends: the cards'
-			// art that the popup shows first is in the asset bundles, blank in the stand-in); its cards drawn as with
-			// the seed 1 (no wheel upgrade, which the wheel would offer before the sequence goes on)
+			// the island's chest opened (its Open button), its cards revealed and the popup closed; its cards drawn
+			// as with the seed 1 (no wheel upgrade, which the wheel would offer before the sequence goes on)
 			UnityEngine.Random.InitState(1);
 			chest.OpenChestAction();
 			Assert.True(Engine.RunUntil(() => (int)Stored["ActiveIsland"]["Id"] == 1, 300));
 			// 20 spins for the island, beside what the chest's cards paid
 			Assert.True(Engine.RunUntil(() => (double)Stored["UserResources"]["Spins"] >= spins + 20, 60));
-			App.InGamePlayNotify("check.island.complete");
+			// the extra card's offer, declined
+			Assert.True(Engine.RunUntil(() => chest.extraCardObj.activeSelf, 1500));
+			chest.ExtraCardEnded();
+			Assert.True(Engine.RunUntil(() => !chest.gameObject.activeSelf, 600));
 
 			// the sequence's second half moves the player's island on to the next, empty one
 			Assert.True(Engine.RunUntil(() => island.IslandNumber == 1 && island.BuildingBases.TrueForAll(b => b.CurrentActiveBuildingNumber == -1), 300));
@@ -164,6 +169,7 @@ namespace Game.Tests
 				Engine.Run(20);
 			}
 			Assert.True(Engine.RunUntil(() => App.gameStatus == GameStatus.GAMEPLAY_DEFAULT, 60));
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
