@@ -233,8 +233,6 @@ namespace Game.Tests
 		{
 			NewPlayer();
 			Continue(edit);
-			// what the boot logged is other areas' (the stand-in's bundles hold no art)
-			Engine.Exceptions.Clear();
 			return Me;
 		}
 	}

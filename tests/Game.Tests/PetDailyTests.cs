@@ -166,7 +166,6 @@ namespace Game.Tests
 			// each tile shows its own day's reward: day 3's 2 keys, day 7's 20 gems and 50 spins
 			Assert.Equal("x2", tiles[2].itemValuesText[0].text);
 			Assert.Equal(new[] { "x20", "x50" }, tiles[6].itemValuesText.ConvertAll(text => text.text));
-			Engine.Exceptions.Clear();
 			tiles[2].ClaimTodayReward();
 			Assert.True(Engine.RunUntil(() => FlowManager.CurrentScreen == "StoreConfirmation", 30));
 			Assert.Equal(3, (int)Stored["Rewards"]["Daily"]["CurrentStreak"]);
@@ -251,7 +250,6 @@ namespace Game.Tests
 				}
 			});
 			RouletteModel wheel = app.model.RouletteModel;
-			Engine.Exceptions.Clear();
 			for (int draw = 0; draw < 4; draw++)
 			{
 				// then all six drawn again in one frame, each mission a quest that no other pet holds

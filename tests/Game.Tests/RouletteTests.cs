@@ -187,8 +187,6 @@ namespace Game.Tests
 		{
 			NewPlayer();
 			Continue((record, players) => edit(record));
-			// what the boot itself logged is other areas'; the tests check that the wheel's paths log nothing
-			Engine.Exceptions.Clear();
 		}
 	}
 }

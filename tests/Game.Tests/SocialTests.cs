@@ -20,12 +20,10 @@ namespace Game.Tests
 		{
 		}
 
-		// a returning player past the tutorials (MainScene.Returning); what the boot itself logged is the boot's
-		// business (BootTests), these tests look at their own steps
+		// a returning player past the tutorials (MainScene.Returning)
 		static MVCApplication BootReturning(Action<JObject> change)
 		{
 			Returning(change);
-			Engine.Exceptions.Clear();
 			return App;
 		}
 
@@ -203,7 +201,6 @@ namespace Game.Tests
 				results = UnityEngine.Object.FindObjectOfType<LeaderboardResultsHUDHandler>();
 			}
 			Assert.True(results, "no results popup");
-			Engine.Exceptions.Clear();
 
 			// the startup's results popup lists the room (the player alone) and the player claims
 			Run(() => results.GetComponentsInChildren<FriendLeadeboardItem>().Length == 1, "the room is not listed");
@@ -244,7 +241,6 @@ namespace Game.Tests
 			Start();
 			AppsFlyer.OpenLink = "https://invites.example/share?af_app_invites=LUNA0002";
 			Assert.True(Boot.Run(Boot.FrameLimit, true), Boot.Reached);
-			Engine.Exceptions.Clear();
 			MVCApplication app = App;
 
 			Run(() => app.model.UserModel.InviteInfo.Referee != null && app.model.UserModel.InviteInfo.Referee.Id == Luna, "the referral was not answered");

@@ -21,13 +21,10 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		// a returning player past the tutorial (MainScene.Returning); what the boot itself logged
-		// (AssetsManager.AssignImage: the stand-in's asset bundles hold no textures) is another area's, the tests
-		// check that the store's paths log nothing
+		// a returning player past the tutorial (MainScene.Returning)
 		static MVCApplication BootReturning(Action<JObject> change)
 		{
 			Returning(change);
-			Engine.Exceptions.Clear();
 			return App;
 		}
 

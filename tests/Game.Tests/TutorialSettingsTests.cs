@@ -71,9 +71,6 @@ namespace Game.Tests
 				if (edit != null)
 					edit(record);
 			});
-			// what the boot itself logged is other areas' (the stand-in's bundles hold no art); the tests check
-			// that their own paths log nothing
-			Engine.Exceptions.Clear();
 		}
 
 		// the settings popup, closed, as the main scene's HUD holds it
@@ -172,7 +169,6 @@ namespace Game.Tests
 
 			// a shot at one of the target's buildings: the cannon fires, the hit's message shows and the tutorial
 			// moves on to the shield
-			Engine.Exceptions.Clear();
 			BuildingBase target = null;
 			Play(() => (target = App.model.IslandsModel.AttackIsland.BuildingBases.Find(b => b.ButtonPosition.activeInHierarchy)) && !App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600);
 			Touch(target.ButtonPosition.GetComponent<Button>().onClick.Invoke);
