@@ -18,6 +18,7 @@ namespace Game.Tests
 	{
 		readonly ITestOutputHelper m_output;
 		readonly List<string> m_played = new List<string>();
+		int m_touched;
 
 		public TutorialSettingsTests(ITestOutputHelper output) : base("job17")
 		{
@@ -97,6 +98,7 @@ namespace Game.Tests
 				if (m_played.Count == 0 || m_played[m_played.Count - 1] != "message: " + message.messageTextCompoment.text)
 					m_played.Add("message: " + message.messageTextCompoment.text);
 				Touch(message.CheckForTextOver);
+				m_touched = Time.frameCount;
 				return;
 			}
 			TutorialHandManager hand = UnityEngine.Object.FindObjectOfType<TutorialHandManager>();
@@ -108,6 +110,50 @@ namespace Game.Tests
 					Touch(() => App.hudManager.interactionManager.OnSwipeEvent(animation == "swipe_right" ? Direction.Right : Direction.Left));
 				else
 					Touch(() => hand._button.OnPointerDown(new PointerEventData(null)));
+				m_touched = Time.frameCount;
+				return;
+			}
+			// the bottom message's confirm, the steal's first island, the revenge list's first row, the rewards and
+			// the popups after the tutorial; and where the tutorial waits for a shot or a spin, a building of the target's
+			// island or the spin button
+			PopUpsHandler popups = App.hudManager.popUpsHandler;
+			CashKingIsland pick = App.hudManager.screenNavigationHandler.cashKingHUDHandler.cashKingIslands.Find(p => p.chooseButton.gameObject.activeInHierarchy && p.chooseButton.interactable);
+			AttackSocialList list = popups.attackSocialList;
+			TutorialManager tutorial = UnityEngine.Object.FindObjectOfType<TutorialManager>();
+			// (the first attack's once Hoots has asked for it)
+			BuildingBase target = App.gameStatus >= GameStatus.GAMEPLAY_DEFAULT || m_played.Contains("message: " + Localization.Instance.GetText("tutorial_attack_hoots_1b")) ? App.model.IslandsModel.AttackIsland.BuildingBases.Find(b => b.ButtonPosition.activeInHierarchy && b.ButtonPosition.GetComponent<Button>().interactable) : null;
+			Action touch = null;
+			if (popups.BottomMessageBox.gameObject.activeInHierarchy && popups.BottomMessageBox.confirmButton.interactable)
+				touch = popups.BottomMessageBox.confirmButton.onClick.Invoke;
+			else if (App.hudManager.interactionManager.touchBlocker.activeInHierarchy)
+				return;
+			else if (pick)
+			{
+				m_played.Add("steal island " + pick.number);
+				touch = pick.chooseButton.onClick.Invoke;
+			}
+			else if (list.userListPanel.activeInHierarchy && list.revengeScroll.content.childCount > 0)
+				touch = list.revengeScroll.content.GetChild(0).GetComponent<AttackSocialHUDHandler>().btnChoose.onClick.Invoke;
+			else if (popups.rewardsPopUp.activeInHierarchy && tutorial)
+				touch = tutorial.EarnRewardsAfterTutorial;
+			else if (popups.associatePopup.gameObject.activeInHierarchy)
+				touch = popups.associatePopup.Close;
+			else if (popups.featureUnlockPopup.gameObject.activeInHierarchy)
+				touch = popups.featureUnlockPopup.Close;
+			else if (Time.frameCount - m_touched > 240 && App.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Attack && target)
+			{
+				m_played.Add("attack " + target.name);
+				touch = target.ButtonPosition.GetComponent<Button>().onClick.Invoke;
+			}
+			else if (Time.frameCount - m_touched > 150 && !App.model.RouletteModel.rouletteReference.isSpinning && App.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Roulette)
+			{
+				m_played.Add("spin button");
+				touch = () => { App.hudManager.PressSpinButton(); App.hudManager.UnpressSpinButton(); };
+			}
+			if (touch != null)
+			{
+				Touch(touch);
+				m_touched = Time.frameCount;
 			}
 		}
 
@@ -141,7 +187,7 @@ namespace Game.Tests
 		// ---- the jobs
 
 		[Fact]
-		public void TheTutorialRunsFromItsStartThroughTheFirstSpinsToTheAttack()
+		public void TheTutorialRunsFromItsStartThroughTheSpinsAttacksAndStealToTheGame()
 		{
 			NewPlayerAtTheTutorial();
 			Assert.Equal((int)GameStatus.TUTORIAL_START, StoredStatus());
@@ -169,11 +215,13 @@ namespace Game.Tests
 
 			// a shot at one of the target's buildings: the cannon fires, the hit's message shows and the tutorial
 			// moves on to the shield
-			BuildingBase target = null;
-			Play(() => (target = App.model.IslandsModel.AttackIsland.BuildingBases.Find(b => b.ButtonPosition.activeInHierarchy)) && !App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600);
-			Touch(target.ButtonPosition.GetComponent<Button>().onClick.Invoke);
-			Play(() => App.hudManager.popUpsHandler.BottomMessageBox.gameObject.activeInHierarchy, 600);
+			Play(() => App.hudManager.popUpsHandler.BottomMessageBox.gameObject.activeInHierarchy, 900);
 			Assert.Equal((int)GameStatus.TUTORIAL_SLICE_SHIELD, StoredStatus());
+
+			// the shield, the build, the steal, the revenge and the rewards: the game begins
+			Play(() => StoredStatus() == (int)GameStatus.GAMEPLAY_DEFAULT && !UnityEngine.Object.FindObjectOfType<TutorialManager>() && Boot.Waiting() == "wheel screen", 9000);
+			Assert.Equal(GameStatus.GAMEPLAY_DEFAULT, App.gameStatus);
+			Assert.Equal("wheel screen", Boot.Waiting());
 			Assert.Empty(Engine.Exceptions);
 		}
 
