@@ -123,6 +123,10 @@ namespace Host
 			main.view.rouletteView.spriteGradientData = ScriptableObject.CreateInstance<SpriteGradientData>();
 			main.view.rouletteView.spriteGradientData.spriteGradientData = new List<SpriteGradientData.SpriteGradientFields> { new SpriteGradientData.SpriteGradientFields(), new SpriteGradientData.SpriteGradientFields() };
 			main.view.rouletteView.spriteGradientData.spriteGradientMaterial = new Material(Shader.Find("UI/Default"));
+			// the wheel's upgrade button: its click sends RouletteController the upgrade
+			AnimationEventsHandler upgradeEvents = Add<AnimationEventsHandler>(main.view.rouletteView.gameObject, "sliceUpgradeButton");
+			main.view.rouletteView.sliceUpgradeButton = upgradeEvents.gameObject.AddComponent<Button>();
+			main.view.rouletteView.sliceUpgradeButton.onClick.AddListener(() => upgradeEvents.SendNotification(MVCNotifications.Roulette.UpgradeRoulette));
 
 			// the controllers, on the controller's object (the tutorial finds IslandsController there); they
 			// start switched off: StartScene switches them on once the scene is current

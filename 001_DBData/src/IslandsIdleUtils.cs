@@ -25,7 +25,6 @@ public static class IslandsIdleUtils
 
 	public static int GetNextTotalGoldGeneratedPerDayWithIsland (int islandNumber)
 	{
-		int totalGoldIncreasedRate = GetTotalGoldIncreasedRatePerDay (islandNumber);
 		int currentWorkers = app.model.IslandsIdleModel.WorkersPerIslands [islandNumber] + 1;
 
 		// Shows the rate after hiring one more worker, capped at 5, so InitialWorkerRates needs at
@@ -35,6 +34,7 @@ public static class IslandsIdleUtils
 		} else if (currentWorkers > 5) {
 			currentWorkers = 5;
 		}
+		int totalGoldIncreasedRate = GetTotalGoldIncreasedRatePerDay (islandNumber, currentWorkers - app.model.IslandsIdleModel.WorkersPerIslands [islandNumber]);
 
 		return totalGoldIncreasedRate + app.model.IslandsIdleModel.InitialWorkerRates [currentWorkers - 1];
 	}

@@ -123,12 +123,14 @@ public class RouletteController : InGamePlayNotifiable
 
 	/// <summary>
 	/// Opens the out-of-spins popup, delay seconds later, when the spins left cannot pay the
-	/// current bet; onClose runs when the popup closes.
+	/// current bet; onClose runs when the popup closes. The spins notification is scheduled then
+	/// too, once the spin's result is shown.
 	/// </summary>
 	public void CheckOutOfSpins(Action onClose = null, float delay = 0)
 	{
 		this.ExecuteDelayed(() =>
 		{
+			RouletteUtils.SetLocalNotification();
 			InventoryManager.instance.GetResource(UserResourcesKey.Spins, (spins) =>
 			{
 				// An auto-spin and the result feedback can both ask at once; the popup opens once.
@@ -248,8 +250,9 @@ public class RouletteController : InGamePlayNotifiable
 		{
 			app.model.RouletteModel.SpinsLeft = (int)resources[UserResourcesKey.Spins];
 
-			// Spending can take the spins below the maximum, which starts a wave.
-			CheckSpinsStatus(false);
+			// Spending can take the spins below the maximum, which starts a wave. The top bar is
+			// left to the slice's effect, which shows what the slice paid.
+			RouletteUtils.CalculateWavesPassed(false);
 			app.view.rouletteView.UpdateSpinsValueHUD();
 			InventoryManager.instance.CheckSpinsEvent();
 
@@ -400,10 +403,12 @@ public class RouletteController : InGamePlayNotifiable
 			app.hudManager.screenNavigationHandler.rouletteHUDHandler.ToggleUpgradeButton(false);
 			app.view.rouletteView.StartUpgradeAnimation(_sliceToUpgrade);
 
-			// Offers the next upgrade if one is left; otherwise the touches come back.
+			// Offers the next upgrade if one is left; otherwise the touches come back and the
+			// check's pending callback runs, such as the island-complete sequence's end.
 			app.view.rouletteView.UpdateSliceUpgradeButtonValue(() =>
 			{
-				app.view.rouletteView.CheckIfUpgradable(false, false, app.hudManager.interactionManager.EnableAllTouches);
+				app.hudManager.interactionManager.EnableAllTouches();
+				app.view.rouletteView.CheckIfUpgradable(false, false);
 			});
 		});
 	}

@@ -56,15 +56,16 @@ namespace Game.Tests
 		}
 
 		// the build popup's item for a building base's next level, as the popup's button calls it
+		// the swipe from the wheel to the island, the build popup opened as the deck's build button opens it, and
+		// its item for the building's next level
 		static BuildPopUpItem BuildItem(BuildingBase buildingBase)
 		{
-			GameObject itemObject = new GameObject("buildItem");
-			itemObject.transform.SetParent(App.hudManager.popUpsHandler.buildPopUp.transform, false);
-			itemObject.AddComponent<UnityEngine.UI.Image>();
-			itemObject.AddComponent<UnityEngine.UI.Button>();
-			BuildPopUpItem item = itemObject.AddComponent<BuildPopUpItem>();
-			item.buildingBaseReference = buildingBase;
-			return item;
+			App.hudManager.screenNavigationHandler.GoToConstructHUD();
+			Engine.Run(60);
+			App.hudManager.OpenBuildPopUp();
+			BuildPopUpHandler popup = App.hudManager.popUpsHandler.buildPopUp;
+			List<BuildPopUpItem> row = new[] { popup.categoryOneItems, popup.categoryTwoItems, popup.categoryThreeItems, popup.categoryFourItems, popup.categoryFiveItems }[App.model.IslandsModel.PlayerIsland.BuildingBases.IndexOf(buildingBase)];
+			return row[buildingBase.CurrentActiveBuildingNumber + 1];
 		}
 
 		// Raises the fifth building to its top level from the build popup and runs frames until the
@@ -142,9 +143,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => chest.gameObject.activeSelf && chest.isMysteryScreen, 150));
 			Assert.Equal((Chest)(int)Config["Island_ChestRewards"][0] + 1, ((RegularChest)chest.GetCurrentChest()).chestType);
 
-			// the island's chest opened (its Open button), its cards revealed and the popup closed; its cards drawn
-			// as with the seed 1 (no wheel upgrade, which the wheel would offer before the sequence goes on)
-			UnityEngine.Random.InitState(1);
+			// the island's chest opened (its Open button), its cards revealed and the popup closed
 			chest.OpenChestAction();
 			Assert.True(Engine.RunUntil(() => (int)Stored["ActiveIsland"]["Id"] == 1, 300));
 			// 20 spins for the island, beside what the chest's cards paid
@@ -158,7 +157,12 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => island.IslandNumber == 1 && island.BuildingBases.TrueForAll(b => b.CurrentActiveBuildingNumber == -1), 300));
 			// and the wheel counts the spins
 			Assert.True(Engine.RunUntil(() => App.model.RouletteModel.SpinsLeft == (double)Stored["UserResources"]["Spins"], 600));
-			// the rate-us popup's Cancel, then each unlock's popup closed: the sequence ends
+			// the first island's chest holds a wheel upgrade: the wheel offers it, touches blocked, and its button
+			// upgrades the wheel; then the rate-us popup's Cancel and each unlock's popup closed: the sequence ends
+			RouletteView wheel = App.view.rouletteView;
+			Assert.True(Engine.RunUntil(() => App.hudManager.screenNavigationHandler.rouletteHUDHandler.upgradeButtonContainer.activeInHierarchy && App.hudManager.interactionManager.touchBlocker.activeInHierarchy, 600));
+			wheel.sliceUpgradeButton.onClick.Invoke();
+			Assert.True(Engine.RunUntil(() => (int)Stored["RouletteInfo"]["RouletteUpgradeNumber"] == 1, 300));
 			RateUsHUDHandler rateUs = App.hudManager.popUpsHandler.rateUsPopup;
 			Assert.True(Engine.RunUntil(() => rateUs.gameObject.activeSelf, 600));
 			rateUs.Cancel();
@@ -197,9 +201,12 @@ namespace Game.Tests
 			BuyWorkerHUDHandler buy = navigation.workersHUDHandler.idleWorkersHandler.buyWorkersHUDHandler;
 			Assert.Equal(NumberFormatter.ToFormattedString(price), buy.priceTexts[0].text);
 			Assert.False(buy.checkMarks[0].activeSelf);
+			string next = buy.earningNext.text;
 			buy.workerButtons[0].onClick.Invoke();
 
+			// the panel's next rate is the rate that the hire gives
 			Assert.Equal(1, idle.WorkersPerIslands[1]);
+			Assert.Equal(IslandsIdleUtils.GetTotalGoldGeneratedPerDayWithIsland(1) + "/" + Localization.Instance.GetText("map_day"), next);
 			Assert.True(Engine.RunUntil(() => (int)Stored["CompletedIsland"]["1"]["Workers"] == 1, 300));
 			Assert.Equal(1000000 - price, Cash());
 			Assert.Empty(Engine.Exceptions);

@@ -55,7 +55,6 @@ namespace Game.Tests
 		{
 			ReturningPlayerAtTheWheel(record => record["ActiveIsland"]["Id"] = 5);
 			Assert.Equal(5, App.model.IslandsModel.PlayerIsland.IslandNumber);
-			Assert.True(Engine.RunUntil(() => !App.hudManager.interactionManager.touchBlocker.activeSelf, 60));
 			List<int> bets = new List<int>();
 			for (int i = 0; i < 5; i++)
 			{
@@ -71,20 +70,25 @@ namespace Game.Tests
 			ReturningPlayerAtTheWheel(record => record["UserResources"]["Spins"] = 10);
 			double cash = Resource("Cash");
 
-			// one shield a bet, shown in the top bar
+			// one shield a bet step, each counted once in the top bar by the slice's effect: at x2 two shields, and
+			// no spin given back
+			App.InGamePlayNotify("roulette.toggle");
 			SpinOnto("Shield");
-			Assert.Equal(1, Resource("Shields"));
-			Assert.Equal(1, Held(UserResourcesKey.Shields));
-			Assert.Equal(9, Resource("Spins"));
+			Assert.Equal(2, Resource("Shields"));
+			Assert.Equal(2, Held(UserResourcesKey.Shields));
+			Engine.Run(60);
+			Assert.Equal(8, Resource("Spins"));
 			UpperHUDHandler top = App.hudManager.upperHUDHandler;
-			Assert.True(Engine.RunUntil(() => top.shieldsImage[0].sprite == top.shieldFilledImage, 300), "shield shown");
+			Assert.Equal(new[] { true, true, false }, top.shieldsImage.ConvertAll(image => image.sprite == top.shieldFilledImage).GetRange(0, 3).ToArray());
 
 			// the spins that the slice holds, less the one bet
+			while (Wheel.currentMultiplier != 1)
+				App.InGamePlayNotify("roulette.toggle");
 			SpinOnto("MoreSpins");
 			int spins = Wheel.rouletteReference.GetSliceByName("MoreSpins").GetSliceIntValue();
 			Assert.True(spins > 0);
-			Assert.Equal(8 + spins, Resource("Spins"));
-			Assert.Equal(8 + spins, Wheel.SpinsLeft);
+			Assert.Equal(7 + spins, Resource("Spins"));
+			Assert.Equal(7 + spins, Wheel.SpinsLeft);
 
 			SpinOnto("Gold1");
 			Assert.Equal(cash + Wheel.rouletteReference.GetSliceByName("Gold1").GetSliceIntValue(), Resource("Cash"));
@@ -181,12 +185,14 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => !Wheel.rouletteReference.isSpinning, 900), "the wheel stays busy");
 		}
 
-		// a player who has finished the tutorial, booted a second time as the program does, up to the wheel;
-		// edit changes the stored record before that second start
+		// a player who has finished the tutorial, booted a second time as the program does, up to the wheel once
+		// the start's move back to it has ended (MVCApplication.EndQueueProcess); edit changes the stored record
+		// before that second start
 		static void ReturningPlayerAtTheWheel(Action<JObject> edit)
 		{
 			NewPlayer();
 			Continue((record, players) => edit(record));
+			Engine.Run(60);
 		}
 	}
 }

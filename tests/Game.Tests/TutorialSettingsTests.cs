@@ -19,6 +19,7 @@ namespace Game.Tests
 		readonly ITestOutputHelper m_output;
 		readonly List<string> m_played = new List<string>();
 		int m_touched;
+		int m_handShown;
 
 		public TutorialSettingsTests(ITestOutputHelper output) : base("job17")
 		{
@@ -88,8 +89,17 @@ namespace Game.Tests
 			return child;
 		}
 
-		// the player's part in the tutorial: a tap on the message or on the hand, or the swipe that the hand
-		// shows (as InteractionManager reports a swipe to its listeners), where the tutorial waits for one
+		// Hoots has asked for a shot since the last one (the first attack's, then the revenge's "Tap his island.")
+		bool AskedToShoot()
+		{
+			int last = m_played.FindLastIndex(step => step.StartsWith("attack "));
+			List<string> since = m_played.GetRange(last + 1, m_played.Count - last - 1);
+			return since.Contains("message: " + Localization.Instance.GetText("tutorial_attack_hoots_1b")) || since.Contains("message: " + Localization.Instance.GetText("tutorial_revenge_hoots_2c"));
+		}
+
+		// the player's part in the tutorial, once the game asks for it: a tap on the message, or on the hand or
+		// the swipe that it shows (as InteractionManager reports a swipe to its listeners) once it has shown for a
+		// player's reaction time
 		void PlayTutorialStep()
 		{
 			TutorialMessageHUD message = UnityEngine.Object.FindObjectOfType<TutorialMessageHUD>();
@@ -104,6 +114,9 @@ namespace Game.Tests
 			TutorialHandManager hand = UnityEngine.Object.FindObjectOfType<TutorialHandManager>();
 			if (hand && hand.handSpine.gameObject.activeInHierarchy && hand._button.gameObject.activeInHierarchy && hand._button.triggers.Count > 0)
 			{
+				if (++m_handShown < 6)
+					return;
+				m_handShown = 0;
 				string animation = hand.handSpine.AnimationState.GetCurrent(0).Animation.Name;
 				m_played.Add("hand: " + animation + " " + hand._currentHandAction.Method.Name);
 				if (animation == "swipe_right" || animation == "swipe_left")
@@ -113,6 +126,7 @@ namespace Game.Tests
 				m_touched = Time.frameCount;
 				return;
 			}
+			m_handShown = 0;
 			// the bottom message's confirm, the steal's first island, the revenge list's first row, the rewards and
 			// the popups after the tutorial; and where the tutorial waits for a shot or a spin, a building of the target's
 			// island or the spin button
@@ -120,8 +134,7 @@ namespace Game.Tests
 			CashKingIsland pick = App.hudManager.screenNavigationHandler.cashKingHUDHandler.cashKingIslands.Find(p => p.chooseButton.gameObject.activeInHierarchy && p.chooseButton.interactable);
 			AttackSocialList list = popups.attackSocialList;
 			TutorialManager tutorial = UnityEngine.Object.FindObjectOfType<TutorialManager>();
-			// (the first attack's once Hoots has asked for it)
-			BuildingBase target = App.gameStatus >= GameStatus.GAMEPLAY_DEFAULT || m_played.Contains("message: " + Localization.Instance.GetText("tutorial_attack_hoots_1b")) ? App.model.IslandsModel.AttackIsland.BuildingBases.Find(b => b.ButtonPosition.activeInHierarchy && b.ButtonPosition.GetComponent<Button>().interactable) : null;
+			BuildingBase target = AskedToShoot() ? App.model.IslandsModel.AttackIsland.BuildingBases.Find(b => b.ButtonPosition.activeInHierarchy && b.ButtonPosition.GetComponent<Button>().interactable) : null;
 			Action touch = null;
 			if (popups.BottomMessageBox.gameObject.activeInHierarchy && popups.BottomMessageBox.confirmButton.interactable)
 				touch = popups.BottomMessageBox.confirmButton.onClick.Invoke;
@@ -140,12 +153,12 @@ namespace Game.Tests
 				touch = popups.associatePopup.Close;
 			else if (popups.featureUnlockPopup.gameObject.activeInHierarchy)
 				touch = popups.featureUnlockPopup.Close;
-			else if (Time.frameCount - m_touched > 240 && App.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Attack && target)
+			else if (App.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Attack && target)
 			{
 				m_played.Add("attack " + target.name);
 				touch = target.ButtonPosition.GetComponent<Button>().onClick.Invoke;
 			}
-			else if (Time.frameCount - m_touched > 150 && !App.model.RouletteModel.rouletteReference.isSpinning && App.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Roulette)
+			else if (Time.frameCount - m_touched > 150 && !App.model.RouletteModel.rouletteReference.isSpinning && App.hudManager.screenNavigationHandler.currentBottomGameScreen == BottomGameScreens.Roulette && FlowManager.CurrentScreen == "Roulette")
 			{
 				m_played.Add("spin button");
 				touch = () => { App.hudManager.PressSpinButton(); App.hudManager.UnpressSpinButton(); };
