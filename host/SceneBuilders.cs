@@ -627,7 +627,8 @@ namespace Host
 		}
 
 		// the pet room's animator (its level-up triggers) and the unlock popup's prefab for a pet level's cards
-		// (its card the card prefab); the chest popup's keys-to-open label; the store's items and gems tabs, each
+		// (its card the card prefab) and for a pet chest's new level (its cards a prefab with an animator); the chest
+		// popup's keys-to-open label; the store's items and gems tabs, each
 		// with its group of tiles (the items bought with gems, the gems bought for money), and the tiles' and
 		// bundles' prefabs of each kind; the confirmation's reward view with three item entries (each an object
 		// with its background, title, count and image)
@@ -637,6 +638,8 @@ namespace Host
 			FeatureUnlockedHUDHandler unlock = hud.popUpsHandler.featureUnlockPopup;
 			unlock.m_petCardsUnlockedPrefab = Prefab<PetCardsUnlockedContent>("petCardsUnlocked").GetComponent<PetCardsUnlockedContent>();
 			unlock.m_petCardsUnlockedPrefab.m_cardPrefab = unlock.m_cardsUnlockedPrefab.m_cardPrefab;
+			unlock.m_petChestUnlockedContent = Prefab<PetChestUnlockedContent>("petChestUnlocked").GetComponent<PetChestUnlockedContent>();
+			Set(unlock.m_petChestUnlockedContent, "m_cardsPrefab", Prefab<Animator>("petChestCard"));
 			hud.popUpsHandler.chestPopUp.keysToOpenChest = new TextMeshProUGUI[] { Add<TextMeshProUGUI>(hud.popUpsHandler.chestPopUp.gameObject, "keysToOpenChest") };
 
 			StoreHUDHandler store = hud.popUpsHandler.storePopup;
@@ -881,12 +884,21 @@ namespace Host
 			upper.gems = Label(upper.gameObject, "gems", "0");
 			upper.stars = Label(upper.gameObject, "stars", "0");
 
+			// the power-up button and its label, the count held
+			hud.powerUpHud = Add<PowerUpHud>(hud.gameObject, "powerUpHud");
+			Button powerUp = Add<Button>(hud.powerUpHud.gameObject, "m_button");
+			Set(hud.powerUpHud, "m_button", powerUp);
+			Set(hud.powerUpHud, "m_amountText", Add<TextMeshProUGUI>(powerUp.gameObject, "m_amountText").gameObject);
+
 			ScreenNavigationHandler navigation = hud.screenNavigationHandler = Add<ScreenNavigationHandler>(hud.gameObject, "ScreenNavigation");
 			// the game starts on the wheel, the lower section
 			navigation.currentGameplayScreenSection = GameplayScreenSection.Lower;
 			navigation.mainOverlay = Add<Button>(navigation.gameObject, "mainOverlay").gameObject;
 			navigation.rouletteHUDHandler = Add<RouletteHUDHandler>(navigation.gameObject, "RouletteHUD");
 			navigation.rouletteHUDHandler.objectButton = Add<Button>(navigation.rouletteHUDHandler.gameObject, "objectButton").gameObject;
+			// the wheel's upgrade button starts off, until the wheel offers an upgrade
+			navigation.rouletteHUDHandler.upgradeButtonContainer = Child(navigation.rouletteHUDHandler.gameObject, "upgradeButtonContainer");
+			navigation.rouletteHUDHandler.upgradeButtonContainer.SetActive(false);
 			navigation.mainOptionsHUDHandler = Add<MainOptionsHUDHandler>(navigation.gameObject, "MainOptions");
 			navigation.mainOptionsHUDHandler.socialPanel = Add<SocialMenuHUDManager>(navigation.mainOptionsHUDHandler.gameObject, "SocialPanel");
 			navigation.mainOptionsHUDHandler.socialPanel.statsPrefab = Prefab<StatsHudHandler>("statsItem");

@@ -93,9 +93,14 @@ namespace Game.Tests
 			string me = Returning((record, players) => record["UserResources"]["CEasySteal"] = 1);
 
 			List<CashKingIsland> pickers = WinSteal();
-			Tap(App.hudManager.powerUpHud.GetComponentInChildren<Button>(true).gameObject);
+			// the power-up button's label reads the easy steals held
+			Button power = App.hudManager.powerUpHud.GetComponentInChildren<Button>(true);
+			TMPro.TextMeshProUGUI count = power.GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
+			Assert.Equal("1", count.text);
+			Tap(power.gameObject);
 
 			Assert.True(Engine.RunUntil(() => pickers.FindAll(p => p.wasCaughtOnEasySteal).Count == 1, 100), "a wrong island ruled out");
+			Assert.True(Engine.RunUntil(() => count.text == "0", 100), "label " + count.text);
 			Assert.False(pickers.Find(p => p.wasCaughtOnEasySteal).isCashKing);
 			Assert.Equal(GameStatus.GAMEPLAY_STEAL_ONEOFF, App.gameStatus);
 			Assert.Equal(0, (double)Server.Instance.GetPlayer(me)["UserResources"]["CEasySteal"]);

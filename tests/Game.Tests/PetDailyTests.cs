@@ -74,16 +74,26 @@ namespace Game.Tests
 			Assert.Equal(stars + 1, (double)Stored["UserResources"]["Exp"]);
 
 			// the level-up plays on the room's animator, the room shows level 3, then it ends: the unlocks' popups
-			// closed, the room's touch blocker off and its Level Up button usable again
+			// closed (the pet chest's counting up from level 2's 3 cards to level 3's 5), the room's touch blocker
+			// off and its Level Up button usable again
 			Assert.True(Engine.RunUntil(() => Get<TMPro.TextMeshProUGUI>(room, "m_levelText").text == "3", 300));
 			FeatureUnlockedHUDHandler unlock = app.hudManager.popUpsHandler.featureUnlockPopup;
+			string chestCards = null;
 			for (int popup = 0; popup < 5 && Engine.RunUntil(() => unlock.gameObject.activeSelf || room.m_levelUpButton.interactable, 150) && unlock.gameObject.activeSelf; popup++)
 			{
+				PetChestUnlockedContent chest = unlock.m_contentParent.GetComponentInChildren<PetChestUnlockedContent>();
+				if (chest)
+				{
+					Engine.Run(200);
+					chestCards = Get<TMPro.TextMeshProUGUI>(chest, "m_textMeshCardNumbers").text;
+				}
 				unlock.Close();
 				Engine.Run(20);
 			}
+			Assert.Equal("5", chestCards);
 			Assert.True(room.m_levelUpButton.interactable);
 			Assert.False(Get<GameObject>(room, "m_petRoomTouchBlocker").activeSelf);
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
