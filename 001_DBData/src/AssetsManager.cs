@@ -86,6 +86,7 @@ public class AssetsManager : MonoBehaviour {
             var versionRefList = JMng._JMng.GetStringList("versions", bundlesJson);
 
             BundleDict = new Dictionary<string, JSONObject>();
+            FileCount = 0;
             //Set the preloaded bundles container
             PreloadedBundles = new Dictionary<string, AssetBundle>();
             PreloadedAssets = new List<UnityEngine.Object>();
@@ -155,7 +156,7 @@ public class AssetsManager : MonoBehaviour {
             yield return null;
         }
 
-        while (FileCount != BundleDict.Count)
+        while (FileCount < BundleDict.Count)
         {
             yield return null;
         }
@@ -263,7 +264,7 @@ public class AssetsManager : MonoBehaviour {
                                 downloadCB();
                         }));
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             else {
                 if (downloadCB != null)
@@ -422,7 +423,7 @@ public class AssetsManager : MonoBehaviour {
                 
                 SetBundleVersion(bundleName, BundleDict[bundleName]);
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
     #endregion
     

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using Host;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -42,6 +44,24 @@ namespace Game.Tests
 			UpperHUDHandler topBar = MVCApplication.instance.hudManager.upperHUDHandler;
 			string cash = NumberFormatter.ToFormattedString(1234567d), gems = NumberFormatter.ToFormattedString(89d);
 			Assert.True(Engine.RunUntil(() => topBar.money.text == cash && topBar.gems.text == gems, 300), topBar.money.text + " / " + topBar.gems.text);
+		}
+
+		// a bundle lost from the device after the first load: loading again (as the download popup's button
+		// restarts it) fetches only that one, and calls back once it is there
+		[Fact]
+		public void LoadingAgainFetchesTheOneLostBundleAndCallsBack()
+		{
+			NewPlayer();
+			string pets = Path.Combine(Application.persistentDataPath, "pets");
+			Assert.True(File.Exists(pets));
+			File.Delete(pets);
+
+			bool? fetched = null;
+			AssetsManager.instance.GetVersion(() => fetched = File.Exists(pets));
+			Assert.True(Engine.RunUntil(() => fetched != null, 300), "no callback");
+			Assert.True(fetched, "called back before the bundle was fetched");
+			Assert.Equal(new[] { "pets" }, Get<Dictionary<string, JSONObject>>(AssetsManager.instance, "BundleDict").Keys);
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 }

@@ -2,7 +2,9 @@
 // it keeps the objects and scenes, sends the messages (Awake, OnEnable, Start, Update...), runs the frames with a
 // fixed frame time, and is how the host and the tests register and load scenes and step frames.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -56,6 +58,19 @@ namespace UnityEngine
 			internal AsyncOperation operation;
 		}
 
+		// Unity's main-thread SynchronizationContext: each frame runs with it as the current one, and what is
+		// posted to it (a continuation given TaskScheduler.FromCurrentSynchronizationContext()) runs at the
+		// start of the next frame, on the main thread.
+		sealed class MainThreadContext : SynchronizationContext
+		{
+			public override void Post(SendOrPostCallback d, object state)
+			{
+				s_posted.Enqueue(delegate () { d(state); });
+			}
+		}
+
+		static readonly MainThreadContext s_mainThread = new MainThreadContext();
+		static readonly ConcurrentQueue<Action> s_posted = new ConcurrentQueue<Action>();
 		static int s_nextHandle;
 		static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
 		static readonly List<GameObject> s_objects = new List<GameObject>();
@@ -107,6 +122,8 @@ namespace UnityEngine
 			if (s_inStep)
 				throw new InvalidOperationException("Engine.Step called from inside a frame");
 			s_inStep = true;
+			SynchronizationContext outer = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(s_mainThread);
 			try
 			{
 				Time.Advance();
@@ -126,6 +143,7 @@ namespace UnityEngine
 			finally
 			{
 				s_inStep = false;
+				SynchronizationContext.SetSynchronizationContext(outer);
 			}
 		}
 
@@ -177,6 +195,7 @@ namespace UnityEngine
 			s_objects.Clear();
 			s_behaviours.Clear();
 			s_after.Clear();
+			s_posted.Clear();
 			s_invokes.Clear();
 			s_destroys.Clear();
 			s_sceneRequests.Clear();
@@ -564,6 +583,8 @@ namespace UnityEngine
 
 		static void RunAfter()
 		{
+			for (int n = s_posted.Count; n > 0 && s_posted.TryDequeue(out Action posted); n--)
+				Guard(posted);
 			foreach (Timed t in s_after.ToArray())
 			{
 				if (t.frame >= Time.frameCount || Time.s_time + Epsilon < t.due)
