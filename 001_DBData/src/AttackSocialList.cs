@@ -54,9 +54,9 @@ public class AttackSocialList : MVCElement
 			userListPanel.Activate();
 			// The first-attack target row is refreshed before the list loads so SetupRevengeList
 			// can match its UserId and reuse that row instead of adding a duplicate.
-			SetupFirstTarget();
 			if (!isRevengeFilled)
 			{
+				SetupFirstTarget();
 				SocialManager.instance.GetRevengeList(delegate(List<DBData.Revenge> revenges) {
 					SetupRevengeList(revenges);
 					ShowRevengeList();
@@ -159,8 +159,8 @@ public class AttackSocialList : MVCElement
 		SetIslandEmpty(m_firstAttackTarget,true);
 		SetStolenAmountText(m_firstAttackTarget, 0);
 		Button button = m_firstAttackTarget.GetComponentInChildren<Button>();
-		// Listeners are cleared because the row is set up again on every revenge-tab visit;
-		// otherwise each visit would stack another callback.
+		// Listeners are cleared because the row is set up again each time the revenge list is rebuilt;
+		// otherwise each rebuild would stack another callback.
 		button.onClick.RemoveAllListeners();
 
 		button.onClick.AddListener(delegate {
