@@ -98,8 +98,9 @@ public class BundleItemView : MVCElement
 				}
 			}
 
-			// Subscribes once per slot on each Setup, while OnDisable removes only one, so
-			// OnLanguageSwitch can run several times per switch.
+			// Any earlier subscription is removed first, so OnLanguageSwitch stays subscribed
+			// once and OnDisable removes it.
+			Localization.Instance.OnLanguageSwitchEvent -= OnLanguageSwitch;
 			Localization.Instance.OnLanguageSwitchEvent += OnLanguageSwitch;
 		}
 

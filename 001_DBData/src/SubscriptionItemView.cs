@@ -59,8 +59,8 @@ public class SubscriptionItemView : MVCElement
 			}
 		});
 
-		// Setup subscribes on every call but OnDestroy unsubscribes only once, so calling Setup
-		// again leaves extra handlers attached.
+		// Any earlier subscription is removed first, so OnLanguageSwitch stays subscribed once.
+		Localization.Instance.OnLanguageSwitchEvent -= OnLanguageSwitch;
 		Localization.Instance.OnLanguageSwitchEvent += OnLanguageSwitch;
 		OnLanguageSwitch();
 	}
