@@ -289,10 +289,12 @@ public class CashKingHUDHandler : NavigableHUD
     {
         double _intervalValue = endValue - initialValue;
 
-        // A zero gain (multiplier of 1) skips the tween entirely, leaving the confirm button
-        // non-interactable and the actions indicator active.
+        // A zero gain skips the tween entirely, but still re-enables the confirm button and
+        // hides the actions indicator.
         if (_intervalValue == 0)
         {
+            app.hudManager.popUpsHandler.BottomMessageBox.confirmButton.interactable = true;
+            app.hudManager.multipleActionsIndicator.gameObject.Deactivate();
             yield break;
         }
 

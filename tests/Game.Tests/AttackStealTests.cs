@@ -68,6 +68,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStealAtX2FromIslandsWithNoCashCanStillBeConfirmed()
+		{
+			// on island 1 (where the bet goes up to x2); no one else holds cash, so the doubled sum has nothing to
+			// count up to
+			Returning((record, players) =>
+			{
+				record["ActiveIsland"]["Id"] = 1;
+				foreach (JProperty player in players.Properties())
+					if (player.Value != record)
+						player.Value["UserResources"]["Cash"] = 0;
+			});
+			// the wheel's bet button
+			App.view.rouletteView.ToggleMultiplier();
+			Assert.Equal(2, App.model.RouletteModel.currentMultiplier);
+
+			Tap(WinSteal()[0].chooseButton.gameObject);
+			LowerMessageBoxPopUp box = App.hudManager.popUpsHandler.BottomMessageBox;
+			Assert.True(Engine.RunUntil(() => box.gameObject.activeInHierarchy && box.messageTxt.text != "", 300), "message");
+			// the count up's end makes the confirm button usable and puts the bet's indicator away
+			Assert.True(Engine.RunUntil(() => box.confirmButton.interactable, 300), "confirm button not interactable");
+			Assert.False(App.hudManager.multipleActionsIndicator.gameObject.activeSelf);
+			ConfirmTheMessage();
+			Assert.Equal(GameStatus.GAMEPLAY_DEFAULT, App.gameStatus);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
 		public void APowerShotDoublesAShot()
 		{
 			// Rex's scenery stands at level 2, undamaged; the player holds one power shot
