@@ -83,6 +83,12 @@ public class DailyRewardHUDHandler : MVCElement
 
     public void CleanDailies()
     {
+        // Keeps the shared hand hint out of the tiles that are about to be destroyed.
+        if (handSpine != null && handSpine.IsChildOf(prefabsContainer.transform))
+        {
+            handSpine.SetParent(transform, false);
+        }
+
         // Counts down so destroying children does not shift the indices still to be visited.
         for (int i = prefabsContainer.transform.childCount - 1; i >= 0; i--)
         {

@@ -100,6 +100,15 @@ namespace UnityEngine
 			return current;
 		}
 
+		// true for the transform itself and for any transform below p
+		public bool IsChildOf(Transform p)
+		{
+			for (Transform t = this; (object)t != null; t = t.m_parent)
+				if (ReferenceEquals(t, p))
+					return true;
+			return false;
+		}
+
 		public int GetSiblingIndex()
 		{
 			return (object)m_parent != null ? m_parent.m_children.IndexOf(this) : Engine.RootIndex(this);
