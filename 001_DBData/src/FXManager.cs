@@ -60,9 +60,9 @@ public class FXManager : MonoBehaviour
         GameObject fxObj = Instantiate(fxToInstantiate.particleObjPrefab, transform, false);
         fxToInstantiate.parent = fxObj;
 
-        // HUD effects stay under this object. Otherwise they are reparented under the child of
-        // fxContainer named fxParent.
-        fxObj.transform.SetParent(isHUD ? gameObject.transform : fxToInstantiate.fxContainer.transform.Find(fxToInstantiate.fxParent));
+        // HUD effects, and effects without an fxContainer, stay under this object. Otherwise they are
+        // reparented under the child of fxContainer named fxParent.
+        fxObj.transform.SetParent(isHUD || !fxToInstantiate.fxContainer ? gameObject.transform : fxToInstantiate.fxContainer.transform.Find(fxToInstantiate.fxParent));
         fxObj.Deactivate();
 
         if (!isUI)
@@ -104,7 +104,7 @@ public class FXManager : MonoBehaviour
         }
         else
         {
-            fxObj.transform.SetParent(isHUD ? gameObject.transform : fx.fxContainer.transform.Find(fx.fxParent));
+            fxObj.transform.SetParent(isHUD || !fx.fxContainer ? gameObject.transform : fx.fxContainer.transform.Find(fx.fxParent));
         }
 
         if (destroyTimer > -1)
@@ -115,6 +115,7 @@ public class FXManager : MonoBehaviour
         if (!isUI)
         {
             fxObj.transform.localScale = Vector3.one;
+            fxObj.transform.position = position;
         }
         else if (isUI)
         {
@@ -300,7 +301,10 @@ public class FX
                 parent.gameObject.SetActive(true);
                 for (int i = 0; i < size; ++i)
                 {
-                    fxParticleSystems[i].transform.parent.gameObject.SetActive(true);
+                    if (fxParticleSystems[i].transform.parent)
+                    {
+                        fxParticleSystems[i].transform.parent.gameObject.SetActive(true);
+                    }
                     fxParticleSystems[i].Play();
                 }
                 if (particleOnScene || HasToInstantiate())
