@@ -17,6 +17,8 @@ public class FacebookPlugin : MonoBehaviour
 
     private Dictionary<string, Sprite> pictureCache = new Dictionary<string, Sprite>();
 
+    private List<System.Action> pendingInit = null;
+
     /// <summary>
     /// The first access creates a hidden GameObject kept across scene loads; OnDestroy clears the
     /// field so the next access builds a fresh one.
@@ -44,10 +46,21 @@ public class FacebookPlugin : MonoBehaviour
     {
         if (!FB.IsInitialized)
         {
+            if (pendingInit != null)
+            {
+                pendingInit.Add(success);
+                return;
+            }
+            pendingInit = new List<System.Action>() { success };
             FB.Init(delegate ()
             {
                 FB.ActivateApp();
-                success();
+                List<System.Action> waiting = pendingInit;
+                pendingInit = null;
+                foreach (System.Action cb in waiting)
+                {
+                    cb();
+                }
             });
         }
         else
