@@ -90,6 +90,7 @@ public class FriendGiftHUDHandler : MVCElement
 	{
 		spinButton.onClick.RemoveAllListeners();
 		spinButton.targetGraphic.color=Color.white;
+		spinButton.interactable = true;
 
 		if(hasEnergy)
 		{			
