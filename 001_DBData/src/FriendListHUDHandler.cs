@@ -48,6 +48,7 @@ public class FriendListHUDHandler : MVCElement
     private List<FriendGiftHUDHandler> m_friendsHUDList = new List<FriendGiftHUDHandler>();
     private List<FriendRequestHUDHandler> m_requestsHUDList = new List<FriendRequestHUDHandler>();
     private List<FriendsRewardHUDHandler> m_rewardsHUDList = new List<FriendsRewardHUDHandler>();
+    private int m_friendsFetchId;
 
     private void Start()
     {
@@ -93,8 +94,11 @@ public class FriendListHUDHandler : MVCElement
 
         // The friend list comes back asynchronously; both the success and the error callback must
         // hide the loading indicator.
+        int fetchId = ++m_friendsFetchId;
         SocialManager.instance.GetFriends(this.addAction<List<DBData.Friend>>((friends) =>
         {
+            if (fetchId != m_friendsFetchId)
+                return;
             m_loading.Deactivate();
 
             SetSpinsProgress();
@@ -213,8 +217,11 @@ public class FriendListHUDHandler : MVCElement
 
         m_loading.Activate();
 
+        int fetchId = ++m_friendsFetchId;
         SocialManager.instance.GetFriends(this.addAction<List<DBData.Friend>>((friends) =>
         {
+            if (fetchId != m_friendsFetchId)
+                return;
             m_loading.Deactivate();
 
             SetSpinsProgress();
@@ -292,9 +299,9 @@ public class FriendListHUDHandler : MVCElement
             maxCollectedSpins = MVCApplication.instance.serverJsonManager.GetIntField("MaxCollectedSpins");
         
         DateTime dateTime = DBData.DBUtils.DateTimeFromMilliseconds(app.model.UserModel.PlayerStatus.SpinsCollectedTime);
-        // Midnight following the last collection day, e.g. collected 15:00 day N gives reset at
-        // 00:00 day N+1.
-        DateTime tomorrow = dateTime.Date.AddDays(1);
+        // One day after the day's count began, as the server resets it, e.g. begun 15:00 day N gives
+        // reset at 15:00 day N+1.
+        DateTime tomorrow = dateTime.AddDays(1);
 
         int totalSpinsCollected = 0;
         
@@ -593,7 +600,7 @@ public class FriendListHUDHandler : MVCElement
             if ( maxCollectedSpins - (totalSpinsCollected + collectIDs.Count) < 0 )
             {
                 // Drops entries from the front, so the rows listed last are the ones kept.
-                collectIDs.RemoveRange(0, (totalSpinsCollected + collectIDs.Count) - maxCollectedSpins);
+                collectIDs.RemoveRange(0, Math.Min(collectIDs.Count, (totalSpinsCollected + collectIDs.Count) - maxCollectedSpins));
             }
 
             GameObject collectanimation = Instantiate(MVCApplication.instance.hudManager.popUpsHandler.socialPopup.m_spinEffectPrefab);
