@@ -353,6 +353,11 @@ public class GamesparksPlugin : MonoBehaviour {
             try {
                 if (response.HasErrors) {
                     if (errorResponse != null) {
+                        foreach (var requestRoutine in m_requestRoutines) {
+                            StopCoroutine(requestRoutine);
+                        }
+                        m_requestRoutines.Clear();
+                        MVCApplication.instance.scenesManager.loadingOverlay.DismissOverlay();
                         errorResponse.Invoke(response.Errors.JSON);
                     }
                     else {

@@ -58,6 +58,13 @@ namespace Game.Tests
 			Assert.Equal("NOT_ENOUGH", (string)JObject.Parse(error)["UserResources.Cash"]);
 			Assert.Equal(cash, (double)Stored["UserResources"]["Cash"]);
 			Assert.Equal(-1, (int)Stored["ActiveIsland"]["Buildings"][Mascot]);
+
+			// the refusal ends the request's timer: past its 5 seconds the loading overlay stays hidden
+			System.Threading.Thread.Sleep(5100);
+			Engine.Run(210);
+			Assert.False(Get<GameObject>(App.scenesManager.loadingOverlay, "m_loadingOverlay").activeSelf, "loading overlay shown");
+			Assert.Empty(Get<List<Coroutine>>(GamesparksPlugin.Instance, "m_requestRoutines"));
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		// Issue 24: the promotions of data/promotions.json in force (the starter offer always is; the other one,
