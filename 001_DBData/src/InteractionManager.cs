@@ -428,6 +428,7 @@ public class InteractionManager : MVCElement
         else if (m_touchState.touchButButtons)
         {
             DisableGestures();
+            touchBlocker.Deactivate();
             touchBlockerButButtons.Activate();
             blocked = true;
         }
