@@ -280,12 +280,13 @@ public static class IslandUtils
       if (island.BuildingBases[i].IsBuilt && RndDamage > 90) {
         island.BuildingBases[i].IsDamaged = true;
         DowngradeBuilding(island.BuildingBases[i]);
+        _hasAtLeastOneDamagedBuilding = false;
         RndDamage = UnityEngine.Random.Range(0, 10);
       } else island.BuildingBases[i].IsDamaged = false;
     }
 
-    // The flag is never cleared, so this call always rerolls the building numbers after the damage
-    // pass.
+    // The flag is cleared once a building is damaged, so the building numbers are rerolled only
+    // when no building was damaged.
     if (_hasAtLeastOneDamagedBuilding) SetRandomBuildingsNumber(ref island);
   }
 
