@@ -58,6 +58,10 @@ public class LoadingOverlay : MonoBehaviour
 
 	public void DismissFullScreenLoading()
 	{
+		if (progressRoutine != null)
+			StopCoroutine(progressRoutine);
+		progressRoutine = null;
+
 		m_loadingText.Deactivate();
 		m_loadingBar.normalizedValue = 0;
 		SetLoadingText("0%");
@@ -93,10 +97,15 @@ public class LoadingOverlay : MonoBehaviour
 		// 0.75 first gives about 0.0125, shown as "1%".
 		while(m_loadingBar.normalizedValue != perc)
 		{
-			float normalizedPerc = Mathf.Lerp(m_loadingBar.normalizedValue, perc, Time.deltaTime);
+			float current = m_loadingBar.normalizedValue;
+			float normalizedPerc = Mathf.Lerp(current, perc, Time.deltaTime);
+			if (normalizedPerc == current && Time.deltaTime > 0)
+				normalizedPerc = perc;
 			SetLoadingText(((int)(normalizedPerc * 100)) + "%");
 
 			m_loadingBar.normalizedValue = normalizedPerc;
+			if (normalizedPerc == perc)
+				yield break;
 			yield return null;
 		}
 	}
