@@ -45,7 +45,7 @@ public class Localization : MonoBehaviour {
 	/// Replaces the language list and the current language with the server reply, and only then
 	/// invokes the callback.
 	/// </summary>
-	public void LoadLanguages (int languageIndex, string playerId, Action preloadead)
+	public void LoadLanguages (int languageIndex, string playerId, Action preloadead, Action failed = null)
 	{
 		StartCoroutine (LocalizationDB.GetLocalization (languageIndex, playerId, 
 			json => {
@@ -61,7 +61,7 @@ public class Localization : MonoBehaviour {
 
 				m_currentLanguage = DBData.Language.FromJson(o.GetField("language").ToString());
 				preloadead.Invoke();
-		})
+		}, failed)
 			);
 	}
 
@@ -85,7 +85,8 @@ public class Localization : MonoBehaviour {
 				PlayerPrefs.SetInt (Settings.PP_LanguageKey, id);
 
 				MVCApplication.instance.scenesManager.loadingOverlay.DismissOverlay ();
-			});
+			},
+			() => MVCApplication.instance.scenesManager.loadingOverlay.DismissOverlay ());
 
 	}
 

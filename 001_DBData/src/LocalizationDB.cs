@@ -37,9 +37,9 @@ public class LocalizationDB {
 
     /// <summary>
     /// Coroutine; the host is chosen by GameSparksSettings.PreviewBuild, and the callback receives
-    /// the text after EncodeGS.
+    /// the text after EncodeGS; a failed request calls errorCB instead.
     /// </summary>
-    public static IEnumerator GetLocalization(int languageIndex, string playerId, Action<string> languageCB)
+    public static IEnumerator GetLocalization(int languageIndex, string playerId, Action<string> languageCB, Action errorCB = null)
 	{
 		string url = string.Format("https://YOUR_API_KEY.preview.gamesparks.net/callback/YOUR_API_KEY/localization/YOUR_CALLBACK_SECRET?language={0}&playerId={1}", languageIndex, playerId);
 		if (!GameSparksSettings.PreviewBuild)
@@ -48,6 +48,14 @@ public class LocalizationDB {
         WWW www = new WWW(url);
 		// Waits until the WWW request finishes before its text is read.
 		yield return www;
+
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            Debug.LogError("GetLocalization request failed: " + www.error);
+            if (errorCB != null)
+                errorCB();
+            yield break;
+        }
 
         string json = ExtensionDBData.EncodeGS(www.text);
         // Turns escaped "\\n" sequences into real line breaks.

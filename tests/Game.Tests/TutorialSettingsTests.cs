@@ -347,6 +347,41 @@ namespace Game.Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		[Fact]
+		public void ALanguageSwitchThatTheServerFailsDismissesTheLoadingOverlay()
+		{
+			// a player who plays in Portuguese, so the settings offer English too
+			AddPortuguese();
+			PlayerPrefs.SetInt(Settings.PP_LanguageKey, Portuguese);
+			ReturningPlayerAtTheWheel();
+			Assert.Equal(Portuguese, Localization.Instance.GetCurrentLanguage._id);
+
+			// the settings open and stay a second (the wheel screen's own requests are answered meanwhile)
+			SettingsHUDHandler settings = SettingsPopup();
+			settings.Open();
+			Engine.Run(60);
+
+			// the server answers the texts' request with an error; the settings' language arrow picks English and
+			// the loading overlay shows while it is asked
+			GameObject overlay = Get<GameObject>(App.scenesManager.loadingOverlay, "m_loadingOverlay");
+			Func<string, byte[], WebAnswer> server = Engine.WebHandler;
+			Engine.WebHandler = (url, posted) => url.Contains("/localization/") ? new WebAnswer { error = "500 Internal Server Error" } : server(url, posted);
+			try
+			{
+				settings.m_selectableText.m_nextButton.onClick.Invoke();
+				Assert.True(overlay.activeInHierarchy);
+				Engine.Run(30);
+			}
+			finally
+			{
+				Engine.WebHandler = server;
+			}
+			Assert.False(overlay.activeInHierarchy);
+			Assert.Equal(Portuguese, Localization.Instance.GetCurrentLanguage._id);
+			Assert.Equal(Portuguese, PlayerPrefs.GetInt(Settings.PP_LanguageKey));
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		// ---- the rules
 
 		[Fact]
