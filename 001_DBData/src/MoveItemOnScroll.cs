@@ -132,6 +132,7 @@ public class MoveItemOnScroll : MonoBehaviour
         if (m_verticalLayoutGroup) m_verticalLayoutGroup.enabled   = true;
 
         m_scrollRect.vertical = true;
+        started               = false;
     }
 
     float itemPosition(RectTransform item)
