@@ -541,6 +541,7 @@ public class PetQuestItem : MVCElement
     /// </summary>
     public void GetNewQuest(bool adsSkipped)
 	{
+		m_timer.StopTimer();
 		DisableButtons();
 		ShowHideQuest(false);
 
