@@ -84,7 +84,8 @@ public class RewardItemView : MVCElement
 
                     value = shopItem.Value;
                     // The "x" is drawn 8 points smaller than the number, e.g. "x1,000".
-                    m_valueItems[i].text = string.Format("<size=-8>x</size>{0}", value.ToFormattedString());
+                    if (m_valueItems.Length > 0)
+                        m_valueItems[i].text = string.Format("<size=-8>x</size>{0}", value.ToFormattedString());
                 }
                 else
                 {
@@ -156,7 +157,7 @@ public class RewardItemView : MVCElement
             {
                 ShopData shopItem = ShopData.LoadItem(RewardItem.Items[i]);
 
-                if (shopItem != null)
+                if (shopItem != null && m_title.Length > 0)
                 {
                     if (shopItem is ShopData.ShopItem)
                     {
