@@ -21,7 +21,7 @@ public static class RouletteUtils
 
     public static void SetNextWaveCompletionDate()
     {
-        app.model.RouletteModel.nextWaveCompletionDate = DateTime.Now.AddHours(1);
+        app.model.RouletteModel.nextWaveCompletionDate = app.serverTime.AddHours(1);
     }
 
     public static int CalculateWavesPassed(bool showFX)
