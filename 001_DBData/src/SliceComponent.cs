@@ -49,6 +49,11 @@ public class SliceComponent : MonoBehaviour
         Localization.Instance.OnLanguageSwitchEvent += SetSliceText;
     }
 
+    private void OnDestroy()
+    {
+        Localization.Instance.OnLanguageSwitchEvent -= SetSliceText;
+    }
+
     private void SetSliceText()
     {
         string sliceText = sliceData.sliceTextValue;
