@@ -208,6 +208,7 @@ public class SoundManager : MonoBehaviour
         else
         {
             source.pitch = pitch;
+            source.volume = sfxHolder.volume;
         }
         
         // The dictionaries hold one source per effect name, so replaying a name overwrites the
