@@ -68,6 +68,7 @@ public partial class StoreConfirmationHUDHandler : MVCElement
         gameObject.Activate();
 
         m_Button.gameObject.Activate();
+        m_backButton.Activate();
         // Listeners are cleared so repeated opens do not stack purchases on one click.
         m_Button.onClick.RemoveAllListeners();
         m_Button.onClick.AddListener(() =>
@@ -107,6 +108,7 @@ public partial class StoreConfirmationHUDHandler : MVCElement
         gameObject.Activate();
 
         m_Button.gameObject.Activate();
+        m_backButton.Activate();
         m_Button.onClick.RemoveAllListeners();
         m_Button.onClick.AddListener(() =>
         {

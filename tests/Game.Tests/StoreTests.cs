@@ -119,6 +119,25 @@ namespace Game.Tests
 			Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
 		}
 
+		// Confirming hides the back arrow while the purchase runs; an unpaid purchase leaves it hidden, and the
+		// next confirmation shows it again.
+		[Fact]
+		public void AConfirmationAfterAnUnpaidPurchaseCanBeClosed()
+		{
+			MVCApplication app = BootReturning(record => { });
+			BuyForMoney(app, "kingboom_gems_1");
+
+			OpenItemsTab(app, ShopData.ItemKind.IAP, "kingboom_gems_2").OpenConfirmation();
+			StoreConfirmationHUDHandler confirmation = app.hudManager.storeConfirmationHUDHandler;
+			Assert.True(confirmation.gameObject.activeInHierarchy);
+			Assert.True(confirmation.m_backButton.activeSelf, "back arrow hidden");
+			// the back arrow closes the confirmation back to the store
+			confirmation.Close();
+			Assert.False(confirmation.gameObject.activeSelf);
+			Assert.True(app.hudManager.popUpsHandler.storePopup.gameObject.activeSelf);
+			Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+		}
+
 		// The billing stand-in's switch makes its store pay and hand the game a receipt (ProcessPurchase), but
 		// the game's receipt check refuses every receipt (no store key here), so the item is not paid out.
 		[Fact]
