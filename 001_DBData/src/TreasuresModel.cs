@@ -42,7 +42,7 @@ public class TreasuresModel : MVCElement {
 	}
 
 	public double LimitOfSeconds {
-		get { return app.model.TreasuresModel.MaxKeysToClaimBase * app.model.TreasuresModel.MaxKeysToClaimBase; }
+		get { return app.model.TreasuresModel.MaxKeysToClaimBase * app.model.TreasuresModel.SecondsToCraftKey; }
 		set { }
 	}
 
