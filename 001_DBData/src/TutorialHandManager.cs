@@ -159,7 +159,11 @@ public partial class TutorialHandManager : MVCElement
     {
         handSpine.raycastTarget = false;
         _button.triggers.Clear();
-        AddListenerToHand(Touchedhand);
+        AddListenerToHand(() =>
+            {
+                app.hudManager.interactionManager.OnSwipeEvent -= Swipedhand;
+                Touchedhand();
+            });
         swipeDirection = direction;
         app.hudManager.interactionManager.OnSwipeEvent += Swipedhand;
     }

@@ -239,6 +239,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASwipeAfterTheSwipeHandWasTappedDoesNotAdvanceTheTutorial()
+		{
+			NewPlayerAtTheTutorial();
+			TutorialHandManager hand = UnityEngine.Object.FindObjectOfType<TutorialHandManager>();
+			TutorialManager tutorial = UnityEngine.Object.FindObjectOfType<TutorialManager>();
+			Play(() => hand.handSpine.gameObject.activeInHierarchy && hand._button.triggers.Count > 0 && hand.handSpine.AnimationState.GetCurrent(0).Animation.Name == "swipe_right", 3000);
+			Assert.Equal("TA_GoToRoulette", hand._currentHandAction.Method.Name);
+
+			// the hand tapped instead of swiped, as its button's trigger does: the wheel shows
+			hand._button.OnPointerDown(new PointerEventData(null));
+			int steps = tutorial.tutorialSteps;
+			Assert.Equal("TA_FirstSpinWheel", hand._currentHandAction.Method.Name);
+
+			// a swipe right afterwards, as InteractionManager reports it to its listeners (if any), leaves the next
+			// step waiting for its tap
+			App.hudManager.interactionManager.OnSwipeEvent?.Invoke(Direction.Right);
+			Engine.Run(5);
+			Assert.Equal(steps, tutorial.tutorialSteps);
+			Assert.Equal("TA_FirstSpinWheel", hand._currentHandAction.Method.Name);
+			Assert.False(App.model.RouletteModel.rouletteReference.isSpinning);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
 		public void TheBackButtonClosesTheOpenPopup()
 		{
 			ReturningPlayerAtTheWheel();
