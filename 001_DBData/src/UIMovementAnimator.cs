@@ -137,8 +137,8 @@ public class UIMovementAnimator : MonoBehaviour
         // fraction rather than overall progress.
         float acceleration = movementEasing.Evaluate(_timer / _elapsedTime);
 
-        // Records the resting position first, because the next line moves the panel off screen.
-        positionToComeBack = objRect.localPosition;
+        // Uses the stored resting position, because the panel may already be off screen.
+        positionToComeBack = defaultPosition;
         objRect.localPosition = GetOutOfScreenPosition();
 
         isAnimating = true;
