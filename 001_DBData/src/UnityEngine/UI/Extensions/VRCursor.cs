@@ -38,7 +38,8 @@ namespace UnityEngine.UI.Extensions
         private void OnTriggerExit(Collider other)
         {
             VRInputModule.PointerExit(other.gameObject);
-            currentCollider = null;
+            if (currentCollider == other)
+                currentCollider = null;
         }
     }
 }
