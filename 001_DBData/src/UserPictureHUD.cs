@@ -74,6 +74,7 @@ public class UserPictureHUD : MonoBehaviour {
     public void GetUserPicture(string socialId, SocialManager.SocialCodeTypes codeType)
     {
         socialCode = socialId;
+        socialType = codeType;
         if (loadingImage) loadingImage.Deactivate();
         LoadPicture(socialId, codeType);
     }
