@@ -306,8 +306,9 @@ public class WorkersHUDHandler : MVCElement
         bottomHUDs.Activate();
         idleWorkersHandler.gameObject.Activate();
         moneyCatSpine.gameObject.Activate();
-        // The gold scale stays hidden here, as in HideHUDSOnComplete.
+        // The gold scale stays hidden here, as in HideHUDSOnComplete; the gold sprite's panel is shown again.
         goldScale.gameObject.Deactivate();
+        this.goldImage.transform.parent.gameObject.Activate();
         idleScrollManager.DestroyScroll();
       
         lockerImage.gameObject.Deactivate();
