@@ -68,7 +68,10 @@ public class BundleItemView : MVCElement
 					// decides it.
 					m_titleText.fontMaterial = resourceImgColor.titleMaterial;
 
-					m_valueItems[i].text = string.Format("<size=-8>x</size>{0}", NumberFormatter.ToFormattedString(valueItem));
+					if(m_valueItems.Length > 0)
+					{
+						m_valueItems[i].text = string.Format("<size=-8>x</size>{0}", NumberFormatter.ToFormattedString(valueItem));
+					}
 	
 					// A bundle-specific image wins; otherwise the resource's generic sprite is
 					// used.
@@ -261,7 +264,7 @@ public class BundleItemView : MVCElement
 			if(i < BundleItem.Items.Count)
 			{
 				var shopItem = ShopData.LoadItem(BundleItem.Items[i]) as ShopData.ShopItem;
-				if(shopItem != null)
+				if(shopItem != null && m_title.Length > 0)
 				{
 					// Resource items take their name from the resource's key; other items use
 					// their own ID as key.
