@@ -374,9 +374,10 @@ namespace Host
 		}
 
 		// what attacks and steals need from the scene: the steal's, the hit's and the attacked island's effects;
-		// the steal islands' choose buttons; the bottom message box slides in by its own animator; the smoke of
-		// a damaged building draws with a renderer; the request's loading panel; the attack list's revenges
-		// scroll, and its first row (the first target, from the list's row prefab) on the list's panel
+		// the steal islands' choose buttons; the multiplier's counter animates; the bottom message box slides
+		// in by its own animator; the smoke of a damaged building draws with a renderer; the request's loading
+		// panel; the attack list's revenges scroll, and its first row (the first target, from the list's row
+		// prefab) on the list's panel
 		static void AttackAndStealContent(MVCMainScene main)
 		{
 			FXManager fx = main.hudManager.sceneFXManager;
@@ -390,6 +391,8 @@ namespace Host
 			// ready for the first steal (the tutorial's)
 			foreach (CashKingIsland picker in main.hudManager.screenNavigationHandler.cashKingHUDHandler.cashKingIslands)
 				picker.chooseButton.gameObject.SetActive(false);
+			main.hudManager.multipleActionsIndicator = Add<MultipleActionsIndicator>(main.hudManager.gameObject, "multipleActionsIndicator");
+			main.hudManager.multipleActionsIndicator.gameObject.AddComponent<Animator>();
 
 			LowerMessageBoxPopUp box = main.hudManager.popUpsHandler.BottomMessageBox;
 			box.uiMovementAnimator = box.gameObject.AddComponent<UIMovementAnimator>();
