@@ -11,17 +11,24 @@ public class StatsHudHandler : MonoBehaviour {
 
     /// <summary>
     /// The value resets to "0" until UpdateStats runs. Every call adds a further language-switch
-    /// handler that is never removed.
+    /// handler; OnDestroy removes one.
     /// </summary>
     public void SetupStats(DBData.Stats stats)
     {
         m_stats = stats;
         m_statsValue.text = "0";
         m_statsName.text = Localization.Instance.GetText("stats_" + m_stats.ToString());
-        Localization.Instance.OnLanguageSwitchEvent += delegate
-        {
-            m_statsName.text = Localization.Instance.GetText("stats_" + m_stats.ToString());
-        };
+        Localization.Instance.OnLanguageSwitchEvent += SetStatsName;
+    }
+
+    private void SetStatsName()
+    {
+        m_statsName.text = Localization.Instance.GetText("stats_" + m_stats.ToString());
+    }
+
+    private void OnDestroy()
+    {
+        Localization.Instance.OnLanguageSwitchEvent -= SetStatsName;
     }
 
     public void UpdateStats(double value)
