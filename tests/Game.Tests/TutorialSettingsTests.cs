@@ -239,6 +239,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASwipeAfterTheSwipeHandWasTappedDoesNotAdvanceTheTutorial()
+		{
+			NewPlayerAtTheTutorial();
+			TutorialHandManager hand = UnityEngine.Object.FindObjectOfType<TutorialHandManager>();
+			TutorialManager tutorial = UnityEngine.Object.FindObjectOfType<TutorialManager>();
+			Play(() => hand.handSpine.gameObject.activeInHierarchy && hand._button.triggers.Count > 0 && hand.handSpine.AnimationState.GetCurrent(0).Animation.Name == "swipe_right", 3000);
+			Assert.Equal("TA_GoToRoulette", hand._currentHandAction.Method.Name);
+
+			// the hand tapped instead of swiped, as its button's trigger does: the wheel shows
+			hand._button.OnPointerDown(new PointerEventData(null));
+			int steps = tutorial.tutorialSteps;
+			Assert.Equal("TA_FirstSpinWheel", hand._currentHandAction.Method.Name);
+
+			// a swipe right afterwards, as InteractionManager reports it to its listeners (if any), leaves the next
+			// step waiting for its tap
+			App.hudManager.interactionManager.OnSwipeEvent?.Invoke(Direction.Right);
+			Engine.Run(5);
+			Assert.Equal(steps, tutorial.tutorialSteps);
+			Assert.Equal("TA_FirstSpinWheel", hand._currentHandAction.Method.Name);
+			Assert.False(App.model.RouletteModel.rouletteReference.isSpinning);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
 		public void TheBackButtonClosesTheOpenPopup()
 		{
 			ReturningPlayerAtTheWheel();
@@ -343,6 +367,41 @@ namespace Game.Tests
 			Engine.Run(2);
 			Assert.Equal("Giros cheios", label.text);
 			Assert.Equal("Chaves prontas", tmpLabel.text);
+			Assert.Equal(Portuguese, PlayerPrefs.GetInt(Settings.PP_LanguageKey));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void ALanguageSwitchThatTheServerFailsDismissesTheLoadingOverlay()
+		{
+			// a player who plays in Portuguese, so the settings offer English too
+			AddPortuguese();
+			PlayerPrefs.SetInt(Settings.PP_LanguageKey, Portuguese);
+			ReturningPlayerAtTheWheel();
+			Assert.Equal(Portuguese, Localization.Instance.GetCurrentLanguage._id);
+
+			// the settings open and stay a second (the wheel screen's own requests are answered meanwhile)
+			SettingsHUDHandler settings = SettingsPopup();
+			settings.Open();
+			Engine.Run(60);
+
+			// the server answers the texts' request with an error; the settings' language arrow picks English and
+			// the loading overlay shows while it is asked
+			GameObject overlay = Get<GameObject>(App.scenesManager.loadingOverlay, "m_loadingOverlay");
+			Func<string, byte[], WebAnswer> server = Engine.WebHandler;
+			Engine.WebHandler = (url, posted) => url.Contains("/localization/") ? new WebAnswer { error = "500 Internal Server Error" } : server(url, posted);
+			try
+			{
+				settings.m_selectableText.m_nextButton.onClick.Invoke();
+				Assert.True(overlay.activeInHierarchy);
+				Engine.Run(30);
+			}
+			finally
+			{
+				Engine.WebHandler = server;
+			}
+			Assert.False(overlay.activeInHierarchy);
+			Assert.Equal(Portuguese, Localization.Instance.GetCurrentLanguage._id);
 			Assert.Equal(Portuguese, PlayerPrefs.GetInt(Settings.PP_LanguageKey));
 			Assert.Empty(Engine.Exceptions);
 		}
