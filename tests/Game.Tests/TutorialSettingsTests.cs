@@ -323,7 +323,9 @@ namespace Game.Tests
 			});
 			Assert.False(NotificationManager.Scheduled.ContainsKey((int)NotificationTypes.Spins));
 
-			// a spin, as the spin button starts it
+			// a spin onto a coin slice (one of spins would fill the wheel again), as the spin button starts it
+			App.model.RouletteModel.rouletteReference.rouletteSlicesList.ForEach(slice => slice.sliceData.sliceChance = 0);
+			App.model.RouletteModel.rouletteReference.GetSliceByName("Gold1").sliceData.sliceChance = 9000;
 			App.view.rouletteView.SpinRoulette(false);
 			Assert.True(Engine.RunUntil(() => NotificationManager.Scheduled.ContainsKey((int)NotificationTypes.Spins), 300));
 			Assert.Equal(full - 1, (int)Stored["UserResources"]["Spins"]);
