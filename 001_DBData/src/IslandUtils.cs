@@ -245,7 +245,7 @@ public static class IslandUtils
   /// ends with at least one building.
   /// </summary>
   public static void SetRandomBuildingsNumber(ref Island island) {
-    bool _hasAtLeastOneBuilding = true;
+    bool _noneBuilt = true;
 
     for (int i = 0; i < island.BuildingBases.Count; i++) {
       if (UnityEngine.Random.Range(0, 100) > 40) {
@@ -254,7 +254,7 @@ public static class IslandUtils
         island.BuildingBases[i].CurrentActiveBuildingNumber =  UnityEngine.Random.Range(0, BuildingBase.MaxBuildingsPerBase*1000)%(BuildingBase.MaxBuildingsPerBase-1);
         island.BuildingBases[i].CurrentActiveBuilding = island.BuildingBases[i].Buildings[island.BuildingBases[i].CurrentActiveBuildingNumber];
         island.BuildingBases[i].IsBuilt = true;
-        _hasAtLeastOneBuilding = false;
+        _noneBuilt = false;
       }
 
       else {
@@ -266,11 +266,11 @@ public static class IslandUtils
 
     // Recursion repeats until at least one base is built; with no bases at all it would never
     // stop.
-    if (_hasAtLeastOneBuilding) SetRandomBuildingsNumber(ref island);
+    if (_noneBuilt) SetRandomBuildingsNumber(ref island);
   }
 
   public static void SetRandomBuildingsDamaged(ref Island island) {
-    bool _hasAtLeastOneDamagedBuilding = true;
+    bool _noneDamaged = true;
 
     // The first built base is damaged only when this draw is 91 to 99; after a hit the next draw
     // is 0 to 9, which never exceeds 90.
@@ -280,14 +280,14 @@ public static class IslandUtils
       if (island.BuildingBases[i].IsBuilt && RndDamage > 90) {
         island.BuildingBases[i].IsDamaged = true;
         DowngradeBuilding(island.BuildingBases[i]);
-        _hasAtLeastOneDamagedBuilding = false;
+        _noneDamaged = false;
         RndDamage = UnityEngine.Random.Range(0, 10);
       } else island.BuildingBases[i].IsDamaged = false;
     }
 
     // The flag is cleared once a building is damaged, so the building numbers are rerolled only
     // when no building was damaged.
-    if (_hasAtLeastOneDamagedBuilding) SetRandomBuildingsNumber(ref island);
+    if (_noneDamaged) SetRandomBuildingsNumber(ref island);
   }
 
   public static void ScaleUpActiveBuildings(ref Island island) {
