@@ -394,9 +394,9 @@ namespace DBData
 
 		{
 
-			DateTime tmpjan11970 = new DateTime(1970, 1, 1, 0, 0, 0);
+			DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0);
 
-			double millisecs = (dateTime - tmpjan11970).TotalSeconds * 1000.0;
+			double millisecs = (dateTime - unixEpoch).TotalSeconds * 1000.0;
 
 			return millisecs;
 
@@ -412,9 +412,9 @@ namespace DBData
 
 		{
 
-			DateTime tmpjan11970 = new DateTime(1970, 1, 1, 0, 0, 0);
+			DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0);
 
-			DateTime returnDate = tmpjan11970.AddMilliseconds(milliseconds);
+			DateTime returnDate = unixEpoch.AddMilliseconds(milliseconds);
 
 			return returnDate;
 
