@@ -396,9 +396,7 @@ namespace DBData
 
 			DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0);
 
-			double millisecs = (dateTime - unixEpoch).TotalSeconds * 1000.0;
-
-			return millisecs;
+			return (dateTime - unixEpoch).TotalSeconds * 1000.0;
 
 		}
 
@@ -414,9 +412,7 @@ namespace DBData
 
 			DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0);
 
-			DateTime returnDate = unixEpoch.AddMilliseconds(milliseconds);
-
-			return returnDate;
+			return unixEpoch.AddMilliseconds(milliseconds);
 
 		}
 
