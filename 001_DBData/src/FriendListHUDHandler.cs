@@ -564,7 +564,7 @@ public class FriendListHUDHandler : MVCElement
 
         List <string> collectIDs = new List<string>();
         // Finds all energies to collect at the moment
-        List<string> collectIDs1 = new List<string>();
+        List<string> sendIDs = new List<string>();
         List<string> collectFacebookIDs = new List<string>();
         foreach (FriendGiftHUDHandler handler in m_friendsHUDList)
         {
@@ -575,7 +575,7 @@ public class FriendListHUDHandler : MVCElement
 
             if (handler.canSendEnergy)
             {
-                collectIDs1.Add(handler.id);
+                sendIDs.Add(handler.id);
                 collectFacebookIDs.Add(handler.facebookId);
             }
         }
@@ -610,9 +610,9 @@ public class FriendListHUDHandler : MVCElement
             CollectEnergy(collectIDs);
         }
 
-        if (collectIDs1.Count > 0)
+        if (sendIDs.Count > 0)
         {
-            SendEnergy(collectIDs1, collectFacebookIDs);
+            SendEnergy(sendIDs, collectFacebookIDs);
 
             // Disable send button
             foreach (FriendGiftHUDHandler handler in m_friendsHUDList)
