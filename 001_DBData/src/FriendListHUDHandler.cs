@@ -628,10 +628,10 @@ public class FriendListHUDHandler : MVCElement
         // Save CollectedEnergy to disable buttons on next restart of HUD
         for ( int i = 0; i < ids.Count; i++ )
         {
-            PlayerPrefs.SetInt("FriendGiftHUDHandler_Claimed_" + ids[i], 1);
+            PlayerPrefs.SetInt(FriendGiftHUDHandler.PrefixPPClaim + ids[i], 1);
         }
 
-        PlayerPrefs.SetInt("FriendGiftHUDHandler_TimeClaimed", DateTime.UtcNow.Day);
+        PlayerPrefs.SetInt(FriendGiftHUDHandler.LastTimeClaimed, DateTime.UtcNow.Day);
 
         UserSocial.CollectEnergy(ids, this.addAction<DBData.UserResources, DBData.PlayerStatus>((userResources, playerStatus) =>
         {
