@@ -521,18 +521,18 @@ public partial class TutorialManager : MVCElement
     //T11.0 - Parte 1 - Abre o Build Popup
     void TA_OpenToBuyBuilding()
     {
-        var sequencer1 = new MethodSequencer();
-        _currentSequencer = sequencer1;
+        var sequencer = new MethodSequencer();
+        _currentSequencer = sequencer;
 
-        sequencer1.AddToQueue(app.hudManager.OpenBuildPopUp, 0);
-        sequencer1.AddToQueue(() => { FillBuildingBuySequence(); }, 0);
+        sequencer.AddToQueue(app.hudManager.OpenBuildPopUp, 0);
+        sequencer.AddToQueue(() => { FillBuildingBuySequence(); }, 0);
         // The sequence pauses after the dialogue. HighlightBuildingToBuy runs only when something
         // resumes _currentSequencer, which is why the sequencer is stored in a field.
-        sequencer1.AddToQueue<character, string[], Action>(ShowMessagePopup, character.Hoots,
+        sequencer.AddToQueue<character, string[], Action>(ShowMessagePopup, character.Hoots,
                               new string[]{"tutorial_start_hoots_1e"}, null, 0);
-        sequencer1.PauseSequence();
-        sequencer1.AddToQueue(HighlightBuildingToBuy, 0);
-        sequencer1.StartSequence(this);
+        sequencer.PauseSequence();
+        sequencer.AddToQueue(HighlightBuildingToBuy, 0);
+        sequencer.StartSequence(this);
     }
 
     void HighlightBuildingToBuy()
@@ -742,13 +742,13 @@ public partial class TutorialManager : MVCElement
     //TUTORIAL ACTION 07
     void TA_BackToBuildScreen()
     {
-        var squence2 = new MethodSequencer();
-        squence2.AddToQueue(app.hudManager.screenNavigationHandler.GoToConstructHUD, 0);
+        var sequencer = new MethodSequencer();
+        sequencer.AddToQueue(app.hudManager.screenNavigationHandler.GoToConstructHUD, 0);
         // Scheduled independently of the sequencer, so it runs after 1.1 seconds whatever the
         // sequence's timing.
         this.ExecuteDelayed(app.hudManager.interactionManager.DisableAllTouches, 1.1f);
-        squence2.AddToQueue(OpenPopUp, 0);
-        squence2.StartSequence(this);
+        sequencer.AddToQueue(OpenPopUp, 0);
+        sequencer.StartSequence(this);
 
         if (app.hudManager.popUpsHandler.BottomMessageBox.gameObject.activeInHierarchy)
             app.hudManager.popUpsHandler.BottomMessageBox.uiMovementAnimator.StartUIMovement();
@@ -851,12 +851,12 @@ public partial class TutorialManager : MVCElement
     {
         app.hudManager.interactionManager.EnableTouchBlocker();
 
-        var sequencer3 = new MethodSequencer();
-        _currentSequencer = sequencer3;
-        sequencer3.AddToQueue(SetSliceToSteal, 0);
-        sequencer3.AddToQueue<Action>(SetHandAction, TA_BackToRoulette, 0);
-        sequencer3.AddToQueue(SetHandToSwipeRight, 0);
-        sequencer3.StartSequence(this);
+        var sequencer = new MethodSequencer();
+        _currentSequencer = sequencer;
+        sequencer.AddToQueue(SetSliceToSteal, 0);
+        sequencer.AddToQueue<Action>(SetHandAction, TA_BackToRoulette, 0);
+        sequencer.AddToQueue(SetHandToSwipeRight, 0);
+        sequencer.StartSequence(this);
     }
 
     //ROULETTE TUTORIAL ACTION 06
@@ -1332,12 +1332,12 @@ public partial class TutorialManager : MVCElement
 
     public void SimulateRevenge(DBData.SocialInfo socialInfo)
     {
-        var sequencer3 = new MethodSequencer();
-        sequencer3.AddToQueue(app.controller.IslandController.DisableAttackButtons, app.model.IslandsModel.AttackIsland, 0);
-        sequencer3.AddToQueue(app.hudManager.screenNavigationHandler.attackHUDHandler.MoveIslandToCamera, 0);
-        sequencer3.AddToQueue(app.view.rouletteView.PlaySkyMovementAnimation, 0);
+        var sequencer = new MethodSequencer();
+        sequencer.AddToQueue(app.controller.IslandController.DisableAttackButtons, app.model.IslandsModel.AttackIsland, 0);
+        sequencer.AddToQueue(app.hudManager.screenNavigationHandler.attackHUDHandler.MoveIslandToCamera, 0);
+        sequencer.AddToQueue(app.view.rouletteView.PlaySkyMovementAnimation, 0);
 
-        sequencer3.AddToQueue(() =>
+        sequencer.AddToQueue(() =>
         {
             GetSimulatedRevengeIsland(socialInfo, () =>
             {
@@ -1358,7 +1358,7 @@ public partial class TutorialManager : MVCElement
             });
         }, 1);
 
-        sequencer3.StartSequence(this);
+        sequencer.StartSequence(this);
     }
 
     public void EnablePowerShot()
