@@ -140,26 +140,26 @@ public static class AdsUtils
         }
         InventoryManager.instance.GetResources(DActionExtension.addAction<UserResources>(MVCApplication.instance, (usrResources) =>
         {
-            int tmpCurrentIndex = -1;
+            int chosenIndex = -1;
 
             // Starts one past the current index, wrapping, so the same resource is not offered
             // twice in a row if another qualifies.
-            int tmpAux = (currentAdIndex + 1 < resourcesList.Count) ? currentAdIndex + 1 : 0;
+            int candidateIndex = (currentAdIndex + 1 < resourcesList.Count) ? currentAdIndex + 1 : 0;
 
             for (int i = 0; i < resourcesList.Count; i++)
             {
-                if (!resourcesList[tmpAux].HasWatchedAllVideosPerRefresh)
+                if (!resourcesList[candidateIndex].HasWatchedAllVideosPerRefresh)
                 {
                     // The current index is only accepted when no other candidate has been found,
                     // making it the last resort.
-                    if (tmpAux != currentAdIndex || (tmpAux == currentAdIndex && tmpCurrentIndex == -1))
+                    if (candidateIndex != currentAdIndex || (candidateIndex == currentAdIndex && chosenIndex == -1))
                     {
-                        if (usrResources[resourcesList[tmpAux].type] < resourcesList[tmpAux].walletThreshold)
+                        if (usrResources[resourcesList[candidateIndex].type] < resourcesList[candidateIndex].walletThreshold)
                         {
 
-                            if (MVCApplication.instance.model.IslandsModel.PlayerIsland.IslandNumber >= resourcesList[tmpAux].islandToStart)
+                            if (MVCApplication.instance.model.IslandsModel.PlayerIsland.IslandNumber >= resourcesList[candidateIndex].islandToStart)
                             {
-                                tmpCurrentIndex = tmpAux;
+                                chosenIndex = candidateIndex;
                             }
                         }
                     }
@@ -167,25 +167,25 @@ public static class AdsUtils
 
                 // Stop at the first eligible resource other than the current one; the current one
                 // alone does not end the scan.
-                if (tmpAux != currentAdIndex && tmpCurrentIndex != -1)
+                if (candidateIndex != currentAdIndex && chosenIndex != -1)
                 {
                     break;
                 }
 
-                tmpAux++;
-                if (tmpAux >= resourcesList.Count)
+                candidateIndex++;
+                if (candidateIndex >= resourcesList.Count)
                 {
-                    tmpAux = 0;
+                    candidateIndex = 0;
                 }
             }
 
-            if (tmpCurrentIndex != -1)
+            if (chosenIndex != -1)
             {
                 // Arms a single Offered log, consumed by LogOfferAdEvent.
                 logAvailable = true;
             }
 
-            currentIndex(tmpCurrentIndex);
+            currentIndex(chosenIndex);
         }), true, true);
     }
 
