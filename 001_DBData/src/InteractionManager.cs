@@ -18,8 +18,8 @@ public class InteractionManager : MVCElement
     public GameObject touchBlockerButButtons;
     public GameObject touchFxPrefab;
 
-    private Vector3 fp;
-    private Vector3 lp;
+    private Vector3 touchStartPosition;
+    private Vector3 touchEndPosition;
     /// <summary>
     /// Swipe threshold as a fraction of the viewport. For example, on a 1080-pixel-wide screen a
     /// move of more than 108 px counts as a swipe.
@@ -111,8 +111,8 @@ public class InteractionManager : MVCElement
     /// </summary>
     void ResetSwipe()
     {
-        fp = GetPosition();
-        lp = GetPosition();
+        touchStartPosition = GetPosition();
+        touchEndPosition = GetPosition();
     }
 
     void TouchFX()
@@ -219,28 +219,28 @@ public class InteractionManager : MVCElement
         // reads only the input state of that frame.
         if (GetTouchPhase() == IMTouchPhase.Start)
         {
-            fp = GetPosition();
-            lp = GetPosition();
+            touchStartPosition = GetPosition();
+            touchEndPosition = GetPosition();
             TouchFX();
         }
         else if (GetTouchPhase() == IMTouchPhase.Move)
         {
-            lp = GetPosition();
+            touchEndPosition = GetPosition();
         }
         else if (GetTouchPhase() == IMTouchPhase.End)
         {
-            lp = GetPosition();
-            // fp and lp are converted to viewport coordinates so that dragDistance is independent
+            touchEndPosition = GetPosition();
+            // Both positions are converted to viewport coordinates so that dragDistance is independent
             // of resolution. They are screen positions again on the next Start.
-            fp = Camera.main.ScreenToViewportPoint(fp);
-            lp = Camera.main.ScreenToViewportPoint(lp);
+            touchStartPosition = Camera.main.ScreenToViewportPoint(touchStartPosition);
+            touchEndPosition = Camera.main.ScreenToViewportPoint(touchEndPosition);
 
-            if (Mathf.Abs((lp.x - fp.x)) > dragDistance || Mathf.Abs((lp.y - fp.y)) > dragDistance)
+            if (Mathf.Abs((touchEndPosition.x - touchStartPosition.x)) > dragDistance || Mathf.Abs((touchEndPosition.y - touchStartPosition.y)) > dragDistance)
             {
                 // The dominant axis decides the direction; on a tie the swipe is vertical.
-                if (Mathf.Abs((lp.x - fp.x)) > Mathf.Abs((lp.y - fp.y)))
+                if (Mathf.Abs((touchEndPosition.x - touchStartPosition.x)) > Mathf.Abs((touchEndPosition.y - touchStartPosition.y)))
                 {
-                    if ((lp.x > fp.x))
+                    if ((touchEndPosition.x > touchStartPosition.x))
                     {
                         Swipe(Direction.Right);
                     }
@@ -252,7 +252,7 @@ public class InteractionManager : MVCElement
                 }
                 else
                 {
-                    if (lp.y > fp.y)
+                    if (touchEndPosition.y > touchStartPosition.y)
                     {
                         Swipe(Direction.Up);
                     }
