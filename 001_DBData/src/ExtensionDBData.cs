@@ -88,13 +88,13 @@ public static class ExtensionDBData
 	/// </summary>
 	public static string GetJson(this GameSparks.Api.Responses.LogEventResponse response, string name)
 	{
-		string response2 = string.Empty;
+		string json = string.Empty;
 		if (response.ScriptData != null && response.ScriptData.ContainsKey(name) && response.ScriptData.GetGSData(name) != null)
 		{
-			response2 = response.ScriptData.GetGSData(name).JSON;
+			json = response.ScriptData.GetGSData(name).JSON;
 		}
 
-		return response2;
+		return json;
 	}
 
 	/// <summary>
