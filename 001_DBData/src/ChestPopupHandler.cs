@@ -1203,11 +1203,11 @@ public partial class ChestPopupHandler : MVCElement
                  );
                 }), false);
 
-        Card card2 = GetChestUtils.GetNextCard(cardsToReceive);
+        Card nextCard = GetChestUtils.GetNextCard(cardsToReceive);
 
-        ShowCard(card2, () =>
+        ShowCard(nextCard, () =>
         {
-            StartCoroutine(Co_DismissCard(card2));
+            StartCoroutine(Co_DismissCard(nextCard));
         });
 
         // The card is returned so the watched-video analytics can record its title.
