@@ -238,49 +238,49 @@ public class IslandsIdleController : InGamePlayNotifiable
                 });
 
 
-            var wltAmplitudeEvent = "Buy_Worker";
+            var buyWorkerEvent = "Buy_Worker";
 
-            var wltParams = new Dictionary<string, string>();
-            wltParams.Add("Purchases_Total", analytics.PurchasesTotal.ToString());
-            wltParams.Add("Resource", gemsPrice > 0 ? "Gems" : "Cash");
-            wltParams.Add("Resource_Value", gemsPrice > 0 ? gemsPrice.ToString() : price.ToString());
-            wltParams.Add("Resource_Value_Wallet", gemsPrice > 0 ? userResources[UserResourcesKey.Gems].ToString() : userResources[UserResourcesKey.Cash].ToString());
-            wltParams.Add("Worker_Island", islandNumber.ToString());
-            wltParams.Add("Worker_Number", islandCurrentNumberOfWorkers.ToString());
-            wltParams.Add("Worker_Total", TotalWorkersBought().ToString());
+            var buyWorkerParams = new Dictionary<string, string>();
+            buyWorkerParams.Add("Purchases_Total", analytics.PurchasesTotal.ToString());
+            buyWorkerParams.Add("Resource", gemsPrice > 0 ? "Gems" : "Cash");
+            buyWorkerParams.Add("Resource_Value", gemsPrice > 0 ? gemsPrice.ToString() : price.ToString());
+            buyWorkerParams.Add("Resource_Value_Wallet", gemsPrice > 0 ? userResources[UserResourcesKey.Gems].ToString() : userResources[UserResourcesKey.Cash].ToString());
+            buyWorkerParams.Add("Worker_Island", islandNumber.ToString());
+            buyWorkerParams.Add("Worker_Number", islandCurrentNumberOfWorkers.ToString());
+            buyWorkerParams.Add("Worker_Total", TotalWorkersBought().ToString());
 
-            AnalyticsPlugin.LogEvent(wltAmplitudeEvent, wltParams);
+            AnalyticsPlugin.LogEvent(buyWorkerEvent, buyWorkerParams);
 
             if (gemsPrice > 0)
             {
-                string wltAmplitudeEvent2 = "Resource_Spend";
-                var wltParams2 = new Dictionary<string, string>();
-                wltParams2.Add("Purchases_Total", app.model.UserModel.Analytics.PurchasesTotal.ToString());
-                wltParams2.Add("Wallet_Shields", userResources[UserResourcesKey.Shields].ToString());
-                wltParams2.Add("Island_Progression", (100f * IslandUtils.PlayerIslandCompletedPercentage()).ToString());
-                wltParams2.Add("Resource", UserResourcesKey.Gems.ToString());
-                wltParams2.Add("Resource_Value", gemsPrice.ToString());
-                wltParams2.Add("Item", analyticsWorkerKey);
-                wltParams2.Add("Resource_Purchased", UserResourcesKey.Cash.ToString());
+                string spendEvent = "Resource_Spend";
+                var spendParams = new Dictionary<string, string>();
+                spendParams.Add("Purchases_Total", app.model.UserModel.Analytics.PurchasesTotal.ToString());
+                spendParams.Add("Wallet_Shields", userResources[UserResourcesKey.Shields].ToString());
+                spendParams.Add("Island_Progression", (100f * IslandUtils.PlayerIslandCompletedPercentage()).ToString());
+                spendParams.Add("Resource", UserResourcesKey.Gems.ToString());
+                spendParams.Add("Resource_Value", gemsPrice.ToString());
+                spendParams.Add("Item", analyticsWorkerKey);
+                spendParams.Add("Resource_Purchased", UserResourcesKey.Cash.ToString());
                 // This is the coins bought with gems. In the example above, 500 - 320 = 180.
-                wltParams2.Add("Resource_Purchased_Value", (fullPrice - price).ToString());
+                spendParams.Add("Resource_Purchased_Value", (fullPrice - price).ToString());
 
-                AnalyticsPlugin.LogEvent(wltAmplitudeEvent2, wltParams2);
+                AnalyticsPlugin.LogEvent(spendEvent, spendParams);
             }
             else if (price > 0)
             {
-                string wltAmplitudeEvent2 = "Resource_Spend";
-                var wltParams2 = new Dictionary<string, string>();
-                wltParams2.Add("Purchases_Total", app.model.UserModel.Analytics.PurchasesTotal.ToString());
-                wltParams2.Add("Wallet_Shields", userResources[UserResourcesKey.Shields].ToString());
-                wltParams2.Add("Island_Progression", (100f * IslandUtils.PlayerIslandCompletedPercentage()).ToString());
-                wltParams2.Add("Resource", UserResourcesKey.Cash.ToString());
-                wltParams2.Add("Resource_Value", price.ToString());
-                wltParams2.Add("Item", "null");
-                wltParams2.Add("Resource_Purchased", analyticsWorkerKey);
-                wltParams2.Add("Resource_Purchased_Value", price.ToString());
+                string spendEvent = "Resource_Spend";
+                var spendParams = new Dictionary<string, string>();
+                spendParams.Add("Purchases_Total", app.model.UserModel.Analytics.PurchasesTotal.ToString());
+                spendParams.Add("Wallet_Shields", userResources[UserResourcesKey.Shields].ToString());
+                spendParams.Add("Island_Progression", (100f * IslandUtils.PlayerIslandCompletedPercentage()).ToString());
+                spendParams.Add("Resource", UserResourcesKey.Cash.ToString());
+                spendParams.Add("Resource_Value", price.ToString());
+                spendParams.Add("Item", "null");
+                spendParams.Add("Resource_Purchased", analyticsWorkerKey);
+                spendParams.Add("Resource_Purchased_Value", price.ToString());
 
-                AnalyticsPlugin.LogEvent(wltAmplitudeEvent2, wltParams2);
+                AnalyticsPlugin.LogEvent(spendEvent, spendParams);
             }
         });
     }
