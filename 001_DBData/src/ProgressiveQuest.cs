@@ -12,9 +12,9 @@ public class ProgressiveQuest : IQuest {
 
   // This method register your progress
   public override void IncrementProgress(int quantity) {
-    DBData.PetQuest pQ = GetPetQuest();
+    DBData.PetQuest petQuest = GetPetQuest();
     // Events are ignored when no pet quest data exists.
-    if (pQ != null) {
+    if (petQuest != null) {
       _lastProgress = GetPetQuest().Progression;
       GetPetQuest().Progression += quantity;
       CheckProgress();
