@@ -24,9 +24,9 @@ public class PlayerPrefsManager : MVCElement
     }
 
     /// <summary>
-    /// Despite its name, this overload reads the stored string back.
+    /// Reads the stored string back.
     /// </summary>
-    public string SetPlayerPrefValue()
+    public string GetPlayerPrefValue()
     {
         return PlayerPrefs.GetString(PreferencesConstants.playerPrefName);
     }

@@ -24,7 +24,7 @@ public class SaveAndLoadPreferences : MVCElement {
 	}
 
 	// Example of get function for player preferences
-	public string SetPlayerPrefValue () {
+	public string GetPlayerPrefValue () {
 		return PlayerPrefs.GetString ("PlayerPref_Constant");
 	}
 }
