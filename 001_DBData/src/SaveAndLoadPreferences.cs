@@ -20,11 +20,11 @@ public class SaveAndLoadPreferences : MVCElement {
 
 	// Example of set function for player preferences
 	public void SetPlayerPrefValue (string desiredString) {
-		PlayerPrefs.SetString ("PlayerPref_Constant", desiredString);
+		PlayerPrefs.SetString (PreferencesConstants.playerPrefName, desiredString);
 	}
 
 	// Example of get function for player preferences
 	public string GetPlayerPrefValue () {
-		return PlayerPrefs.GetString ("PlayerPref_Constant");
+		return PlayerPrefs.GetString (PreferencesConstants.playerPrefName);
 	}
 }
