@@ -564,7 +564,7 @@ public class FriendListHUDHandler : MVCElement
 
         List <string> collectIDs = new List<string>();
         // Finds all energies to collect at the moment
-        List<string> collectIDs1 = new List<string>();
+        List<string> sendIDs = new List<string>();
         List<string> collectFacebookIDs = new List<string>();
         foreach (FriendGiftHUDHandler handler in m_friendsHUDList)
         {
@@ -575,7 +575,7 @@ public class FriendListHUDHandler : MVCElement
 
             if (handler.canSendEnergy)
             {
-                collectIDs1.Add(handler.id);
+                sendIDs.Add(handler.id);
                 collectFacebookIDs.Add(handler.facebookId);
             }
         }
@@ -610,9 +610,9 @@ public class FriendListHUDHandler : MVCElement
             CollectEnergy(collectIDs);
         }
 
-        if (collectIDs1.Count > 0)
+        if (sendIDs.Count > 0)
         {
-            SendEnergy(collectIDs1, collectFacebookIDs);
+            SendEnergy(sendIDs, collectFacebookIDs);
 
             // Disable send button
             foreach (FriendGiftHUDHandler handler in m_friendsHUDList)
@@ -628,10 +628,10 @@ public class FriendListHUDHandler : MVCElement
         // Save CollectedEnergy to disable buttons on next restart of HUD
         for ( int i = 0; i < ids.Count; i++ )
         {
-            PlayerPrefs.SetInt("FriendGiftHUDHandler_Claimed_" + ids[i], 1);
+            PlayerPrefs.SetInt(FriendGiftHUDHandler.PrefixPPClaim + ids[i], 1);
         }
 
-        PlayerPrefs.SetInt("FriendGiftHUDHandler_TimeClaimed", DateTime.UtcNow.Day);
+        PlayerPrefs.SetInt(FriendGiftHUDHandler.LastTimeClaimed, DateTime.UtcNow.Day);
 
         UserSocial.CollectEnergy(ids, this.addAction<DBData.UserResources, DBData.PlayerStatus>((userResources, playerStatus) =>
         {
