@@ -149,8 +149,8 @@ public class JSONManager
 
 				// keys and list are parallel in an OBJECT node, so index i pairs a key with its
 				// value.
-				string key = (string)obj.keys[i];
-				JSONObject j = (JSONObject)obj.list[i];
+				string key = obj.keys[i];
+				JSONObject j = obj.list[i];
 				Debug.Log("key: " + key);
 				accessData(j);
 
