@@ -891,9 +891,7 @@ public class JSONManager
 	/// </summary>
 	public List<List<double>> GetListOfDoubleList (JSONObject _jsonObject){
 
-		JSONObject teste = _jsonObject;
-
-		List<JSONObject> tempList = teste.list;
+		List<JSONObject> tempList = _jsonObject.list;
 		List<List<double>> retorno_lista = new List<List<double>> ();
 
 		int listCount = tempList.Count;
@@ -915,7 +913,6 @@ public class JSONManager
 
 		tempJsonObject = jsonObject.GetField (fieldName);
 		List<JSONObject> tempList = tempJsonObject.list;
-		List<List<double>> tempList2 = new List<List<double>> ();
 		List<List<List<double>>> retorno_lista = new List<List<List<double>>> ();
 
 		int listCount = tempList.Count;
@@ -936,7 +933,6 @@ public class JSONManager
 	public Dictionary<string, Dictionary<string, Dictionary<string, string>>> GetCardsDic(string[] fieldNames) {
 
 		Dictionary<string, Dictionary<string, Dictionary<string, string>>> returnDic = new Dictionary<string, Dictionary<string, Dictionary<string, string>>>();
-		Dictionary<string, Dictionary<string, JSONObject>> tempRarityDic = new Dictionary<string, Dictionary<string, JSONObject>>();
 		Dictionary<string, string> tempDic_3 = new Dictionary<string, string> ();
 
 		for (int i = 0; i < fieldNames.Length; i++) {
@@ -945,13 +941,10 @@ public class JSONManager
 			string currentRarity = fieldNames[i];
 			JSONObject rarityJSONObject = jsonObject.GetField (currentRarity);
 
-			Dictionary<string, Dictionary<string, string>> tempDic_2 = new Dictionary<string, Dictionary<string, string>> ();
-
 			for (int j = 0; j < rarityJSONObject.keys.Count; j++) {
 
 				string currentGroup = rarityJSONObject.keys [j];
 				Dictionary<string, JSONObject> tempDic = GetDicionaryOfJSONObject(currentGroup, rarityJSONObject);
-				tempDic_2 = new Dictionary<string, Dictionary<string, string>> ();
 
 				// É UTILIZADO TEMPDIC_3 PARA OS SET'S PEGAR STATUS (ITENS) || ATÉ APARECER O PROXIMO GROUP (POBRE, RARO, ETC..)
 
