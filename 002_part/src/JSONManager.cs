@@ -933,35 +933,35 @@ public class JSONManager
 	public Dictionary<string, Dictionary<string, Dictionary<string, string>>> GetCardsDic(string[] fieldNames) {
 
 		Dictionary<string, Dictionary<string, Dictionary<string, string>>> returnDic = new Dictionary<string, Dictionary<string, Dictionary<string, string>>>();
-		Dictionary<string, string> tempDic_3 = new Dictionary<string, string> ();
+		Dictionary<string, string> cardTexts = new Dictionary<string, string> ();
 
 		for (int i = 0; i < fieldNames.Length; i++) {
 
-			Dictionary<string, Dictionary<string, string>> tempRarity2Dic = new Dictionary<string, Dictionary<string, string>> ();
+			Dictionary<string, Dictionary<string, string>> groupsOfRarity = new Dictionary<string, Dictionary<string, string>> ();
 			string currentRarity = fieldNames[i];
 			JSONObject rarityJSONObject = jsonObject.GetField (currentRarity);
 
 			for (int j = 0; j < rarityJSONObject.keys.Count; j++) {
 
 				string currentGroup = rarityJSONObject.keys [j];
-				Dictionary<string, JSONObject> tempDic = GetDicionaryOfJSONObject(currentGroup, rarityJSONObject);
+				Dictionary<string, JSONObject> groupCards = GetDicionaryOfJSONObject(currentGroup, rarityJSONObject);
 
-				// É UTILIZADO TEMPDIC_3 PARA OS SET'S PEGAR STATUS (ITENS) || ATÉ APARECER O PROXIMO GROUP (POBRE, RARO, ETC..)
+				// É UTILIZADO cardTexts PARA OS SET'S PEGAR STATUS (ITENS) || ATÉ APARECER O PROXIMO GROUP (POBRE, RARO, ETC..)
 
-				foreach (KeyValuePair<string, JSONObject> card in tempDic) {
+				foreach (KeyValuePair<string, JSONObject> card in groupCards) {
 
-					tempDic_3.Add (card.Key, card.Value.str);
+					cardTexts.Add (card.Key, card.Value.str);
 
 				}
 
-				// tempDic_3 is stored by reference, so it must be replaced with a new instance
+				// cardTexts is stored by reference, so it must be replaced with a new instance
 				// before the next group or both groups would share one dictionary.
-				tempRarity2Dic.Add(currentGroup, tempDic_3);
-				tempDic_3 = new Dictionary<string, string>();
+				groupsOfRarity.Add(currentGroup, cardTexts);
+				cardTexts = new Dictionary<string, string>();
 
 			}
 
-			returnDic.Add (currentRarity, tempRarity2Dic);
+			returnDic.Add (currentRarity, groupsOfRarity);
 
 		}
 
