@@ -144,7 +144,7 @@ public class UpperHUDHandler : MVCElement
 	{	
 		// VIP players can hold 4 shields, others 3. Images past that limit are greyed out.
 		int totalShields = app.controller.subscriptionController.IsVIP ? 
-			4 : 3;
+			Constants.MaxValues.ShieldsVIP : Constants.MaxValues.Shields;
         showingShields = Mathf.Min(amount, totalShields);
         for (int i = 0; i < shieldsImage.Count; i++)
         {
@@ -173,7 +173,7 @@ public class UpperHUDHandler : MVCElement
     // - Adds a shield to the showing ones, if it is not full yet.
     public bool ShowNextShield() {
         int totalShields = app.controller.subscriptionController.IsVIP ?
-            4 : 3;
+            Constants.MaxValues.ShieldsVIP : Constants.MaxValues.Shields;
 
         if (showingShields < totalShields)
         {
@@ -195,7 +195,7 @@ public class UpperHUDHandler : MVCElement
 
 	public void EnableShieldImages() {
 		int totalShields = app.controller.subscriptionController.IsVIP ?
-				4 : 3;
+				Constants.MaxValues.ShieldsVIP : Constants.MaxValues.Shields;
 
 		for(int i = 0; i < shieldsImage.Count; i++)
 		{
