@@ -380,9 +380,9 @@ public class AnalyticsPlugin : MonoBehaviour
 				{
 					LinkFriendCode = parameters["af_app_invites"];
 
-					// The code is answered only when gameStatus is at least 10000, then cleared so
+					// The code is answered only when gameStatus is at least TUTORIAL_START, then cleared so
 					// it is not answered again. Otherwise it stays in LinkFriendCode.
-					if (!string.IsNullOrEmpty(LinkFriendCode) && ((int)MVCApplication.instance.gameStatus >= 10000))
+					if (!string.IsNullOrEmpty(LinkFriendCode) && (MVCApplication.instance.gameStatus >= GameStatus.TUTORIAL_START))
 					{
 						SocialManager.instance.AnswerInviteRequest(LinkFriendCode, true, true, false, null);
 						LinkFriendCode = string.Empty;

@@ -231,7 +231,7 @@ public static class ExtensionMethods
   public static void PlayPetSound(this PetType petType, PetSounds petSound) {
     // Pet voice lines are muted until the game reaches TUTORIAL_START, set on leaving the intro
     // scene, or a later status.
-    if ((int)MVCApplication.instance.gameStatus >= (int)GameStatus.TUTORIAL_START) {
+    if (MVCApplication.instance.gameStatus >= GameStatus.TUTORIAL_START) {
       SoundManager.instance.PlayLocution(petType, petSound);
     }
   }
