@@ -103,5 +103,5 @@ public static class IslandsIdleUtils
 		return totalGoldPerDay * interactionSpan;
 	}
 
-	private static double totalSecondsPerDay = 86400;
+	private static double totalSecondsPerDay = Constants.TimeValues.secondsInDay;
 }

@@ -186,7 +186,7 @@ public static class RouletteUtils
             waves = waves - 1;
 
             double secondsToCompleteLastWave = (app.model.RouletteModel.nextWaveCompletionDate - System.DateTime.UtcNow).TotalSeconds;
-            double secondsForRestOfSpins = waves * 60 * 60;
+            double secondsForRestOfSpins = waves * Constants.TimeValues.secondsInHour;
 
             double secondsToSetNotification = secondsToCompleteLastWave + secondsForRestOfSpins;
 
