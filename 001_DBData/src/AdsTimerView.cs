@@ -58,9 +58,9 @@ public class AdsTimerView : MVCElement
         // Only the Hours component is printed, so any whole days in the remaining time are not
         // shown; 1 day 2 hours reads as 02:00:00.
         m_timerText.text = string.Format("{0:D2}:{1:D2}:{2:D2}",
-            (int)timeRemaining.Hours,
-            (int)timeRemaining.Minutes,
-            (int)timeRemaining.Seconds);
+            timeRemaining.Hours,
+            timeRemaining.Minutes,
+            timeRemaining.Seconds);
 
         float totalElapsed = 0;
         m_timer = TimerRoutine.CreateTimer(gameObject, 1, (elapsed) =>
@@ -69,9 +69,9 @@ public class AdsTimerView : MVCElement
             timeRemaining -= new TimeSpan(0, 0, 0, 0, (int)(elapsed * 1000));
 
             m_timerText.text = string.Format("{0:D2}:{1:D2}:{2:D2}",
-                (int)timeRemaining.Hours,
-                (int)timeRemaining.Minutes,
-                (int)timeRemaining.Seconds);
+                timeRemaining.Hours,
+                timeRemaining.Minutes,
+                timeRemaining.Seconds);
 
             //finish counter
             if (timeRemaining.TotalSeconds <= 0)

@@ -205,7 +205,7 @@ public class PetQuestItem : MVCElement
         TimeSpan timeRemaining = (novaData - DateTime.UtcNow);
 		
 		m_cooldownBar.value = (float)(timeRemaining.TotalSeconds / questResetLenght.TotalSeconds);
-		m_timerText.text = (string.Format("{0:D1}:{1:D2}:{2:D2}", (int)timeRemaining.Hours, (int)timeRemaining.Minutes, (int)timeRemaining.Seconds));
+		m_timerText.text = (string.Format("{0:D1}:{1:D2}:{2:D2}", timeRemaining.Hours, timeRemaining.Minutes, timeRemaining.Seconds));
 
 		m_title.text = Localization.Instance.GetText("m_title_cooldown");
 
@@ -219,7 +219,7 @@ public class PetQuestItem : MVCElement
                 timeRemaining -= new TimeSpan(0, 0, 0, 0, (int)(elapsed*1000f));
                 
                 m_cooldownBar.value = (float)(timeRemaining.TotalSeconds / questResetLenght.TotalSeconds);
-                m_timerText.text = (string.Format("{0:D1}:{1:D2}:{2:D2}", (int)timeRemaining.Hours, (int)timeRemaining.Minutes, (int)timeRemaining.Seconds));
+                m_timerText.text = (string.Format("{0:D1}:{1:D2}:{2:D2}", timeRemaining.Hours, timeRemaining.Minutes, timeRemaining.Seconds));
 
                 if(timeRemaining.TotalSeconds <= 0)
                 {
