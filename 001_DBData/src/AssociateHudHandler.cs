@@ -271,7 +271,7 @@ public class AssociateHudHandler : MVCElement
     public void Switch()
     {
         // Stores the last-login flag before the connection is closed.
-        PlayerPrefs.SetInt("AccountLogin_LastLogin", 1);
+        PlayerPrefs.SetInt(AccountLogin.LastLoginKey, 1);
         GamesparksPlugin.Instance.CloseConnection(true);
     }
     public void CloseAlreadyAssociate()

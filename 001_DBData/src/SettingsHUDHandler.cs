@@ -61,8 +61,8 @@ public class SettingsHUDHandler : MVCElement
         m_versionNumber.text = Application.version + "v";
 
         // A missing key counts as on (default 1).
-        m_sfxToggle.isOn = (PlayerPrefs.GetInt("Settings_Sound", 1) == 1 ? true : false);
-        m_musicToggle.isOn = (PlayerPrefs.GetInt("Settings_Music", 1) == 1 ? true : false);
+        m_sfxToggle.isOn = (PlayerPrefs.GetInt(Settings.PP_SoundKey, 1) == 1 ? true : false);
+        m_musicToggle.isOn = (PlayerPrefs.GetInt(Settings.PP_MusicKey, 1) == 1 ? true : false);
 
         m_selectableText.Texts.Clear();
 
@@ -92,7 +92,7 @@ public class SettingsHUDHandler : MVCElement
 
         SoundManager.instance.PlaySoundEffect("Play_ButtonPressGeneric");
         // Saved after muting so the next Open shows the same state.
-        PlayerPrefs.SetInt("Settings_Music", m_musicToggle.isOn ? 1 : 0);
+        PlayerPrefs.SetInt(Settings.PP_MusicKey, m_musicToggle.isOn ? 1 : 0);
     }
 
     public void SetupSound()
@@ -104,7 +104,7 @@ public class SettingsHUDHandler : MVCElement
             soundManager.MuteSFX();
 
         SoundManager.instance.PlaySoundEffect("Play_ButtonPressGeneric");
-        PlayerPrefs.SetInt("Settings_Sound", m_sfxToggle.isOn ? 1 : 0);
+        PlayerPrefs.SetInt(Settings.PP_SoundKey, m_sfxToggle.isOn ? 1 : 0);
     }
 
     public void SetupLanguage()
@@ -123,7 +123,7 @@ public class SettingsHUDHandler : MVCElement
     public void Logout()
     {
         // Cleared first so the last login is not reused, even if the logout chain below stops.
-        PlayerPrefs.SetInt("AccountLogin_LastLogin", 0);
+        PlayerPrefs.SetInt(AccountLogin.LastLoginKey, 0);
 
         // Logouts run one after another: Facebook, then Google, then the GameSparks connection
         // closes.
