@@ -123,7 +123,7 @@ public class SettingsHUDHandler : MVCElement
     public void Logout()
     {
         // Cleared first so the last login is not reused, even if the logout chain below stops.
-        PlayerPrefs.SetInt(AccountLogin.LastLoginKey, 0);
+        PlayerPrefs.SetInt(AccountLogin.LastLoginKey, (int)AccountLogin.LoginKind.NOT_CONNECTED);
 
         // Logouts run one after another: Facebook, then Google, then the GameSparks connection
         // closes.

@@ -269,7 +269,7 @@ public class SocialManager : MVCElement
             GamesparksPlugin.Instance.AuthenticateFB(token, false,
                 () =>
                 {
-                    PlayerPrefs.SetInt(AccountLogin.LastLoginKey, 1);
+                    PlayerPrefs.SetInt(AccountLogin.LastLoginKey, (int)AccountLogin.LoginKind.FACEBOOK_LOGIN);
                     UpdateSocialInfo(() =>
                     {
                         GetFriends(DActionExtension.addAction<List<Friend>>(this, friends =>
@@ -298,7 +298,7 @@ public class SocialManager : MVCElement
             GamesparksPlugin.Instance.AuthenticateGP(code, false,
                 () =>
                 {
-                    PlayerPrefs.SetInt(AccountLogin.LastLoginKey, 3);
+                    PlayerPrefs.SetInt(AccountLogin.LastLoginKey, (int)AccountLogin.LoginKind.GOOGLE_LOGIN);
                     UpdateSocialInfo(() =>
                     {
                         GetFriends(DActionExtension.addAction<List<Friend>>(this, friends =>
