@@ -149,8 +149,8 @@ public class JSONManager
 
 				// keys and list are parallel in an OBJECT node, so index i pairs a key with its
 				// value.
-				string key = (string)obj.keys[i];
-				JSONObject j = (JSONObject)obj.list[i];
+				string key = obj.keys[i];
+				JSONObject j = obj.list[i];
 				Debug.Log("key: " + key);
 				accessData(j);
 
@@ -891,9 +891,7 @@ public class JSONManager
 	/// </summary>
 	public List<List<double>> GetListOfDoubleList (JSONObject _jsonObject){
 
-		JSONObject teste = _jsonObject;
-
-		List<JSONObject> tempList = teste.list;
+		List<JSONObject> tempList = _jsonObject.list;
 		List<List<double>> retorno_lista = new List<List<double>> ();
 
 		int listCount = tempList.Count;
@@ -915,7 +913,6 @@ public class JSONManager
 
 		tempJsonObject = jsonObject.GetField (fieldName);
 		List<JSONObject> tempList = tempJsonObject.list;
-		List<List<double>> tempList2 = new List<List<double>> ();
 		List<List<List<double>>> retorno_lista = new List<List<List<double>>> ();
 
 		int listCount = tempList.Count;
@@ -936,39 +933,35 @@ public class JSONManager
 	public Dictionary<string, Dictionary<string, Dictionary<string, string>>> GetCardsDic(string[] fieldNames) {
 
 		Dictionary<string, Dictionary<string, Dictionary<string, string>>> returnDic = new Dictionary<string, Dictionary<string, Dictionary<string, string>>>();
-		Dictionary<string, Dictionary<string, JSONObject>> tempRarityDic = new Dictionary<string, Dictionary<string, JSONObject>>();
-		Dictionary<string, string> tempDic_3 = new Dictionary<string, string> ();
+		Dictionary<string, string> cardTexts = new Dictionary<string, string> ();
 
 		for (int i = 0; i < fieldNames.Length; i++) {
 
-			Dictionary<string, Dictionary<string, string>> tempRarity2Dic = new Dictionary<string, Dictionary<string, string>> ();
+			Dictionary<string, Dictionary<string, string>> groupsOfRarity = new Dictionary<string, Dictionary<string, string>> ();
 			string currentRarity = fieldNames[i];
 			JSONObject rarityJSONObject = jsonObject.GetField (currentRarity);
-
-			Dictionary<string, Dictionary<string, string>> tempDic_2 = new Dictionary<string, Dictionary<string, string>> ();
 
 			for (int j = 0; j < rarityJSONObject.keys.Count; j++) {
 
 				string currentGroup = rarityJSONObject.keys [j];
-				Dictionary<string, JSONObject> tempDic = GetDicionaryOfJSONObject(currentGroup, rarityJSONObject);
-				tempDic_2 = new Dictionary<string, Dictionary<string, string>> ();
+				Dictionary<string, JSONObject> groupCards = GetDicionaryOfJSONObject(currentGroup, rarityJSONObject);
 
-				// É UTILIZADO TEMPDIC_3 PARA OS SET'S PEGAR STATUS (ITENS) || ATÉ APARECER O PROXIMO GROUP (POBRE, RARO, ETC..)
+				// É UTILIZADO cardTexts PARA OS SET'S PEGAR STATUS (ITENS) || ATÉ APARECER O PROXIMO GROUP (POBRE, RARO, ETC..)
 
-				foreach (KeyValuePair<string, JSONObject> card in tempDic) {
+				foreach (KeyValuePair<string, JSONObject> card in groupCards) {
 
-					tempDic_3.Add (card.Key, card.Value.str);
+					cardTexts.Add (card.Key, card.Value.str);
 
 				}
 
-				// tempDic_3 is stored by reference, so it must be replaced with a new instance
+				// cardTexts is stored by reference, so it must be replaced with a new instance
 				// before the next group or both groups would share one dictionary.
-				tempRarity2Dic.Add(currentGroup, tempDic_3);
-				tempDic_3 = new Dictionary<string, string>();
+				groupsOfRarity.Add(currentGroup, cardTexts);
+				cardTexts = new Dictionary<string, string>();
 
 			}
 
-			returnDic.Add (currentRarity, tempRarity2Dic);
+			returnDic.Add (currentRarity, groupsOfRarity);
 
 		}
 
