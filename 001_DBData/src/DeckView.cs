@@ -88,7 +88,7 @@ public class DeckView : MVCElement
     {
         // The hint is always hidden first; it can reappear only from island 2 onward.
         holdText.Deactivate();
-        if (app.model.IslandsModel.PlayerIsland.IslandNumber >= 2)
+        if (app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.AutoSpin)
         {
             holdText.SetActive(setActive);
         }

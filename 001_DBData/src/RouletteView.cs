@@ -118,7 +118,7 @@ public class RouletteView : MVCElement
         // island 5 and up allows x5, island 4 allows x3, islands 1 to 3 allow x2. maxMultiplier is
         // set before the "roulette.toggle" notify, so the listener cycles currentMultiplier within
         // the new cap.
-        if (!app.model.RouletteModel.rouletteReference.isSpinning && !app.hudManager.interactionManager.touchBlocker.activeSelf && app.model.IslandsModel.PlayerIsland.IslandNumber >= 5)
+        if (!app.model.RouletteModel.rouletteReference.isSpinning && !app.hudManager.interactionManager.touchBlocker.activeSelf && app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Multiplier5)
         {
             // The previous value is captured before the notify, because the listener changes
             // currentMultiplier and the animation name needs both, for example "press_x2 to x3".
@@ -128,7 +128,7 @@ public class RouletteView : MVCElement
             app.view.deckView.SetMultiplierAnimation(0, string.Format("press_x{0} to x{1}", previousMultiplier, app.model.RouletteModel.currentMultiplier), false);            
             app.view.deckView.AddMultiplierAnimation(0, string.Format("idle_x{0}", app.model.RouletteModel.currentMultiplier), false, 0f);
         }
-        else if (!app.model.RouletteModel.rouletteReference.isSpinning && !app.hudManager.interactionManager.touchBlocker.activeSelf && app.model.IslandsModel.PlayerIsland.IslandNumber >= 4)
+        else if (!app.model.RouletteModel.rouletteReference.isSpinning && !app.hudManager.interactionManager.touchBlocker.activeSelf && app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Multiplier3)
         {
             int previousMultiplier = app.model.RouletteModel.currentMultiplier;
             app.model.RouletteModel.maxMultiplier = 3;
@@ -136,7 +136,7 @@ public class RouletteView : MVCElement
             app.view.deckView.SetMultiplierAnimation(0, string.Format(  "press_x{0} to x{1}", previousMultiplier, app.model.RouletteModel.currentMultiplier), false);
             app.view.deckView.AddMultiplierAnimation(0, string.Format("idle_x{0}", app.model.RouletteModel.currentMultiplier), false, 0f);
         }
-        else if (!app.model.RouletteModel.rouletteReference.isSpinning && !app.hudManager.interactionManager.touchBlocker.activeSelf && app.model.IslandsModel.PlayerIsland.IslandNumber >= 1)
+        else if (!app.model.RouletteModel.rouletteReference.isSpinning && !app.hudManager.interactionManager.touchBlocker.activeSelf && app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Multiplier2)
         {
             int previousMultiplier = app.model.RouletteModel.currentMultiplier;
             app.model.RouletteModel.maxMultiplier = 2;
@@ -155,7 +155,7 @@ public class RouletteView : MVCElement
         }
         // The warning is shown only for islands below 1, so a toggle refused for spinning or
         // blocked touch gives no warning.
-        if (app.model.IslandsModel.PlayerIsland.IslandNumber < 1)
+        if (app.model.IslandsModel.PlayerIsland.IslandNumber < Constants.UnlockIslandRequirement.Multiplier2)
         {
             app.view.deckView.ShowMultiplierWarning();
         }
@@ -315,7 +315,7 @@ public class RouletteView : MVCElement
     {
         // Auto-spin needs the default gameplay state and island 2 or higher. Otherwise the
         // coroutine ends at once and a hold acts like a tap.
-        if (app.gameStatus == GameStatus.GAMEPLAY_DEFAULT && app.model.IslandsModel.PlayerIsland.IslandNumber >= 2)
+        if (app.gameStatus == GameStatus.GAMEPLAY_DEFAULT && app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.AutoSpin)
         {
             // The 0.3s wait separates a tap from a hold. If the button is released first,
             // isHoldingSpinButton is false and nothing happens.
