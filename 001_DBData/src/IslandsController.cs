@@ -1969,15 +1969,15 @@ public partial class IslandsController : InGamePlayNotifiable
     /// </summary>
     void CheckNewIsland()
     {
-        if (app.model.IslandsModel.PlayerIsland.IslandNumber == 2)
+        if (app.model.IslandsModel.PlayerIsland.IslandNumber == Constants.UnlockIslandRequirement.IdleWorkers)
         {
             app.hudManager.popUpsHandler.featureUnlockPopup.SetupGenericImageUnlocked(GenericImageUnlockedContent.type.workers);
         }
-        if (app.model.IslandsModel.PlayerIsland.IslandNumber == 1)
+        if (app.model.IslandsModel.PlayerIsland.IslandNumber == Constants.UnlockIslandRequirement.Multiplier2)
             app.hudManager.popUpsHandler.featureUnlockPopup.SetupGenericImageUnlocked(GenericImageUnlockedContent.type.spin2);
-        if (app.model.IslandsModel.PlayerIsland.IslandNumber == 1)
+        if (app.model.IslandsModel.PlayerIsland.IslandNumber == Constants.UnlockIslandRequirement.Missions)
             app.hudManager.popUpsHandler.featureUnlockPopup.SetupGenericImageUnlocked(GenericImageUnlockedContent.type.missions);
-        if (app.model.IslandsModel.PlayerIsland.IslandNumber == 2)
+        if (app.model.IslandsModel.PlayerIsland.IslandNumber == Constants.UnlockIslandRequirement.AutoSpin)
             app.hudManager.popUpsHandler.featureUnlockPopup.SetupGenericImageUnlocked(GenericImageUnlockedContent.type.autoSpin);
 
         app.hudManager.popUpsHandler.featureUnlockPopup.SetupPetUnlocked(app.controller.petController.GetUnlockablesPets(), "unlocked_desc_pet");
