@@ -38,7 +38,7 @@ public class IdleWorkersHUDHandler : MVCElement
 	{
 		// Below island 2 with no gold generated yet, the worker slots stay hidden whatever count
 		// the caller passed.
-		if(app.model.IslandsModel.PlayerIsland.IslandNumber < 2 && IslandsIdleUtils.GetTotalGoldGeneratedPerSecond() <= 0)
+		if(app.model.IslandsModel.PlayerIsland.IslandNumber < Constants.UnlockIslandRequirement.IdleWorkers && IslandsIdleUtils.GetTotalGoldGeneratedPerSecond() <= 0)
 		{
 			workersOnIsland = -1;
 		}

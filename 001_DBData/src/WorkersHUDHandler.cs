@@ -72,7 +72,7 @@ public class WorkersHUDHandler : MVCElement
 
             // Shows the idle tutorial once per handler lifetime, from island 2 onward, while no
             // gold is being generated yet.
-            if(app.model.IslandsModel.PlayerIsland.IslandNumber >= 2 &&
+            if(app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.IdleWorkers &&
                 IslandsIdleUtils.GetTotalGoldGeneratedPerSecond() <= 0 && 
                 app.gameStatus == GameStatus.GAMEPLAY_DEFAULT &&
                 !fromIslandComplete && !watchedTutorial) // this is how the default message to disable the gestures is triggered
@@ -451,7 +451,7 @@ public class WorkersHUDHandler : MVCElement
     /// </summary>
     private bool IsIdleLocked()
     {
-        return app.model.IslandsModel.PlayerIsland.IslandNumber < 2 && IslandsIdleUtils.GetTotalGoldGeneratedPerSecond() <= 0;
+        return app.model.IslandsModel.PlayerIsland.IslandNumber < Constants.UnlockIslandRequirement.IdleWorkers && IslandsIdleUtils.GetTotalGoldGeneratedPerSecond() <= 0;
     }
     #endregion
 }
