@@ -124,7 +124,7 @@ public class NewsfeedList : MVCElement
             || app.model.InGameplayModel.canNotify[(int)NotificationType.Newsfeed])
         {
             // Should not show Newsfeed if first Expedition is first step active
-            if (app.hudManager.popUpsHandler.petQuestsPopup.isFirstTime && app.model.IslandsModel.PlayerIsland.IslandNumber >= 1 )
+            if (app.hudManager.popUpsHandler.petQuestsPopup.isFirstTime && app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Missions )
             {
                 // Dont show the PopUp
             }

@@ -99,7 +99,7 @@ public class PetController : InGamePlayNotifiable
                 CheckUpgradablePets();
 
                 //quests
-                if (app.model.IslandsModel.PlayerIsland.IslandNumber >= 1)
+                if (app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Missions)
                 {
                     app.controller.questController.FillMissingQuests();
 

@@ -22,7 +22,7 @@ public class QuestController : MVCElement {
     /// </summary>
     private void MVCStart() {
         // Quests are filled only once the player has reached island 1.
-        if (app.model.IslandsModel.PlayerIsland.IslandNumber >= 1) {
+        if (app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Missions) {
             FillMissingQuests();
         }
     }

@@ -79,7 +79,7 @@ public class QuestHUDManager : MVCElement
     public void CheckMissionsAvailability()
     {
         //If player is not allowed, deactivate menu
-        if (app.model.IslandsModel.PlayerIsland.IslandNumber >= 1 && !isPanelLocked)
+        if (app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Missions && !isPanelLocked)
         {
             m_panelButton.GetComponent<Button>().interactable = true;
             m_panelButton.Activate();
@@ -323,7 +323,7 @@ public class QuestHUDManager : MVCElement
     /// </summary>
     public bool StartupCheckMissionsTutorial()
     {
-        if (isFirstTime && app.model.IslandsModel.PlayerIsland.IslandNumber >= 1)
+        if (isFirstTime && app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Missions)
             return true;
         else
             return false;
@@ -335,7 +335,7 @@ public class QuestHUDManager : MVCElement
         {
             // The tutorial starts at once only on the Roulette screen with the wheel still;
             // otherwise hasTutorial is set so the next call starts it.
-            if (isFirstTime && app.model.IslandsModel.PlayerIsland.IslandNumber >= 1)
+            if (isFirstTime && app.model.IslandsModel.PlayerIsland.IslandNumber >= Constants.UnlockIslandRequirement.Missions)
             {
                 if (FlowManager.CurrentOpenedScreen == FlowManager.screen.Roulette.ToString() && !app.model.RouletteModel.rouletteReference.isSpinning)
                 {
