@@ -10,7 +10,7 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	// Issue 11: attacking an island, stealing from the cash king, the power-ups, being attacked or robbed;
+	// attacking an island, stealing from the cash king, the power-ups, being attacked or robbed;
 	// each test boots a returning player into the main scene as the host does, with its own data folder.
 	public class AttackStealTests : MainScene
 	{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 10: the boot as the host program runs it, each test with its own data folder.
+	// the boot as the host program runs it, each test with its own data folder.
 	public class BootTests : MainScene
 	{
 		public BootTests() : base("boot")

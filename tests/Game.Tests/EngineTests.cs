@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 3: the game's own timing helpers running over the engine stand-in's frames.
+	// the game's own timing helpers running over the engine stand-in's frames.
 	public class EngineTests
 	{
 		// a bare behaviour to run the game's coroutines on

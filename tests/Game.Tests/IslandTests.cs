@@ -9,7 +9,7 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	// Issue 12: building and upgrading the island, completing it, the idle workers and the piggy bank, each
+	// building and upgrading the island, completing it, the idle workers and the piggy bank, each
 	// through the main scene as the host starts it for a returning player.
 	public class IslandTests : MainScene
 	{

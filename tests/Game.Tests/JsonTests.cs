@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 4: the game's JSONManager and a DBData parser reading through the JSONObject stand-in.
+	// the game's JSONManager and a DBData parser reading through the JSONObject stand-in.
 	public class JsonTests
 	{
 		const string Config = @"{

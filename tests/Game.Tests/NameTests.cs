@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 7: the resource names that the game matches against the server's keys.
+	// the resource names that the game matches against the server's keys.
 	public class NameTests
 	{
 		// every key of UserResources in a player's record as the server keeps it (data/new_player.json)

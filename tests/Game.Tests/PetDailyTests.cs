@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 14: pets, pet missions, the daily reward and rewarded videos, driven through the main scene as the
+	// pets, pet missions, the daily reward and rewarded videos, driven through the main scene as the
 	// host builds it, for a returning player on island 1 past the tutorials.
 	public class PetDailyTests : MainScene
 	{

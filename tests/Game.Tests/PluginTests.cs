@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 6: the game's billing and ads plugins over the SDK stand-ins, as the shop and the chests call them.
+	// the game's billing and ads plugins over the SDK stand-ins, as the shop and the chests call them.
 	public class PluginTests
 	{
 		public PluginTests()

@@ -8,7 +8,7 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	// Issue 9: the wheel as RouletteController runs it in the main scene that the host builds, each test
+	// the wheel as RouletteController runs it in the main scene that the host builds, each test
 	// booting a returning player with its own data folder.
 	public class RouletteTests : MainScene
 	{

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 5: the game's own server calls (UserDB through GamesparksPlugin) against the server stand-in, for
+	// the game's own server calls (UserDB through GamesparksPlugin) against the server stand-in, for
 	// a player signed in as the boot signs in a new one, with its own data folder.
 	public class ServerTests : MainScene
 	{
@@ -67,7 +67,7 @@ namespace Game.Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Issue 24: the promotions of data/promotions.json in force (the starter offer always is; the other one,
+		// the promotions of data/promotions.json in force (the starter offer always is; the other one,
 		// bought, is not offered): the startup offers it, the store shows it with its timer, its popup counts down
 		[Fact]
 		public void APromotionInForceShowsInTheStoreAndItsOfferPopupWithItsTimer()
@@ -96,7 +96,7 @@ namespace Game.Tests
 			Assert.NotEqual(timer, Get<TMPro.TextMeshProUGUI>(popup, "m_subTitle").text);
 		}
 
-		// Issue 24: a build counts its price towards the next chest and may move the player in their league room:
+		// a build counts its price towards the next chest and may move the player in their league room:
 		// past Chest_IndexValue (300000) a chest drops; past a room mate's stars (Mia Coral's 32, division 1) the
 		// rank banner shows, and she hears of her loss
 		[Fact]
@@ -141,7 +141,7 @@ namespace Game.Tests
 			}
 		}
 
-		// Issue 24: an immunity lasts the time that data/config.json holds for its type (none for another key of
+		// an immunity lasts the time that data/config.json holds for its type (none for another key of
 		// it); a steal on an immune player is refused
 		[Fact]
 		public void AnImmunityLastsItsTypesTimeAndRefusesSteals()

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 16: friends, invites and referrals, the profile, the news feed and leagues, driven through the main
+	// friends, invites and referrals, the profile, the news feed and leagues, driven through the main
 	// scene as the host builds it, for a returning player past the tutorials, with the other players of data/.
 	public class SocialTests : MainScene
 	{

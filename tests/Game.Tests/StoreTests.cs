@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 15: the store, its tiered offers and the VIP pass, driven through the main scene as the host builds
+	// the store, its tiered offers and the VIP pass, driven through the main scene as the host builds
 	// it, for a returning player past the tutorial.
 	public class StoreTests : MainScene
 	{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Issue 13: the treasure room, its keys, chests and cards, driven through the main scene as the host builds
+	// the treasure room, its keys, chests and cards, driven through the main scene as the host builds
 	// it, for a returning player past the tutorials.
 	public class TreasureTests : MainScene
 	{

@@ -13,7 +13,7 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	// Issue 17: the intro's tutorial, settings and languages, screen navigation and local notifications.
+	// the intro's tutorial, settings and languages, screen navigation and local notifications.
 	public class TutorialSettingsTests : MainScene
 	{
 		readonly ITestOutputHelper m_output;
