@@ -21,7 +21,7 @@ namespace Game.Tests
 		int m_touched;
 		int m_handShown;
 
-		public TutorialSettingsTests(ITestOutputHelper output) : base("job17")
+		public TutorialSettingsTests(ITestOutputHelper output) : base("tutorial")
 		{
 			m_output = output;
 			NotificationManager.Scheduled.Clear();
