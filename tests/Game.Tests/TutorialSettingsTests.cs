@@ -13,7 +13,7 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	// Issue 17: the intro's tutorial, settings and languages, screen navigation and local notifications.
+	// the intro's tutorial, settings and languages, screen navigation and local notifications.
 	public class TutorialSettingsTests : MainScene
 	{
 		readonly ITestOutputHelper m_output;
@@ -21,7 +21,7 @@ namespace Game.Tests
 		int m_touched;
 		int m_handShown;
 
-		public TutorialSettingsTests(ITestOutputHelper output) : base("job17")
+		public TutorialSettingsTests(ITestOutputHelper output) : base("tutorial")
 		{
 			m_output = output;
 			NotificationManager.Scheduled.Clear();
