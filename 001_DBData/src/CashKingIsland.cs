@@ -81,8 +81,8 @@ public class CashKingIsland : MVCElement
     void SelectTutorialCashKing()
     {
         isCashKing = true;
-        UpdateHUD(SocialManager.instance.m_currentCashKing.SocialInfo, false);
         money = SocialManager.instance.m_currentCashKing.Cash;
+        UpdateHUD(SocialManager.instance.m_currentCashKing.SocialInfo, false);
         app.InGamePlayNotify("cash.king.dummy.guess", null, this);
     }
 

@@ -422,6 +422,7 @@ public class NewsfeedList : MVCElement
             }
         }
         m_feedListLoading = false;
+        m_loading.SetActive(false);
         // Also saves the last-seen time; on first load, unseen feed opens the feed tab instead of
         // news.
         if (!CheckLastInteraction(feedNews, true) && isFirstLoad)

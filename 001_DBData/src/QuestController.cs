@@ -56,11 +56,9 @@ public class QuestController : MVCElement {
     /// </summary>
     public void FillMissingQuests() {
         foreach (Pet pet in app.model.UserModel.pets) {
-            // The empty-quest clause makes one empty quest in the list count as present for every
-            // pet, so no other pet gets a quest on this pass.
             bool petQuestExists =
                 app.model.QuestsModel.QuestList.Exists(
-                    q => q.GetPetType().Equals(pet.PetType) || q.IsEmptyQuest());
+                    q => q.GetPetType().Equals(pet.PetType));
             // Pets that are not unlocked (level 0) never get a quest.
             if (!petQuestExists && pet.Level > 0) {
                 SetNewPetQuest(pet.PetType, IQuest.GetEmptyQuest(), false);

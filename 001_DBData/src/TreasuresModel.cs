@@ -47,9 +47,9 @@ public class TreasuresModel : MVCElement {
 	}
 
 	public bool isLimitTimePassed {
-		// The setter of SecondsToKey clamps to TotalSecondsLimit, so this strict comparison cannot
-		// become true through that setter.
-		get { return SecondsToKey > TotalSecondsLimit; }
+		// The setter of SecondsToKey clamps to TotalSecondsLimit, so the limit counts as passed once
+		// it is reached.
+		get { return SecondsToKey >= TotalSecondsLimit; }
 		set { }
 	}
 

@@ -32,11 +32,11 @@ public class VersionManager
 
                 if (StringVersionCheck(reviewVersion))
                 {
-                    CurrentServerType = ServerType.Live;
+                    CurrentServerType = ServerType.Review;
                 }
                 else if (StringVersionCheck(liveVersion))
                 {
-                    CurrentServerType = ServerType.Review;
+                    CurrentServerType = ServerType.Live;
                 }
                 else
                 {
@@ -72,7 +72,7 @@ public class VersionManager
         for (int i = 0; i < newVersion.Length; i++)
         {
             int newValue = int.Parse(newVersion[i]);
-            int currentValue = int.Parse(currentVersion[i]);
+            int currentValue = i < currentVersion.Length ? int.Parse(currentVersion[i]) : 0;
             if (newValue > currentValue)
             {
                 return false;

@@ -154,6 +154,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EveryUnlockedPetWithNoMissionSlotGetsOne()
+		{
+			BootReturning(record =>
+			{
+				record["Pets"]["Wolf"]["Level"] = 1;
+				record["UserQuests"]["PetQuestList"] = new JObject();
+			});
+
+			// the start gives the Pig a slot, and the Wolf one too
+			Assert.True(Engine.RunUntil(() => ((JObject)Stored["UserQuests"]["PetQuestList"]).Count == 2, 30));
+		}
+
+		[Fact]
 		public void ClaimingTodaysDailyRewardPaysItAndCountsTheStreak()
 		{
 			MVCApplication app = BootReturning(record =>

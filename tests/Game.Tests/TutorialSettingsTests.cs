@@ -142,8 +142,13 @@ namespace Game.Tests
 				return;
 			else if (pick)
 			{
-				m_played.Add("steal island " + pick.number);
-				touch = pick.chooseButton.onClick.Invoke;
+				// the island picked shows the cash king's cash, which it holds
+				touch = () =>
+				{
+					pick.chooseButton.onClick.Invoke();
+					string cash = NumberFormatter.ToFormattedString(SocialManager.instance.m_currentCashKing.Cash, false);
+					m_played.Add("steal island " + pick.number + " shows " + (pick.socialHudHandler.userCash.text == cash ? "the cash king's cash" : pick.socialHudHandler.userCash.text));
+				};
 			}
 			else if (list.userListPanel.activeInHierarchy && list.revengeScroll.content.childCount > 0)
 				touch = list.revengeScroll.content.GetChild(0).GetComponent<AttackSocialHUDHandler>().btnChoose.onClick.Invoke;
@@ -235,6 +240,7 @@ namespace Game.Tests
 			Play(() => StoredStatus() == (int)GameStatus.GAMEPLAY_DEFAULT && !UnityEngine.Object.FindObjectOfType<TutorialManager>() && Boot.Waiting() == "wheel screen", 9000);
 			Assert.Equal(GameStatus.GAMEPLAY_DEFAULT, App.gameStatus);
 			Assert.Equal("wheel screen", Boot.Waiting());
+			Assert.EndsWith(" shows the cash king's cash", m_played.Find(step => step.StartsWith("steal island ")));
 			Assert.Empty(Engine.Exceptions);
 		}
 
