@@ -80,7 +80,7 @@ namespace Game.Tests
 			Engine.Run(10);
 			BundleItemView offer = Assert.Single(Get<List<BundleItemView>>(store, "m_promotionItems"));
 			Assert.Equal("kingboom_offer_starter1", offer.BundleItem.Id);
-			// an offer for a later build, whose version has one part more than this build's 1.0.0, is not
+			// an offer for a later build (1.0.0.1, one part more than this build's 1.0.0) is not for this one
 			Assert.False(VersionManager.StringVersionCheck("1.0.0.1"));
 			Assert.Matches(@"^\d Days, \d\d Hours", Get<TMPro.TextMeshProUGUI>(offer, "m_dailyOfferTime").text);
 			store.Close();
